@@ -1,0 +1,11 @@
+using TMPro;
+using DG.Tweening;
+using UnityEngine;
+using Combos.GameAnalyticsSDK;
+
+/// <summary>
+/// This panel adds no behaviour to IntroPanel.
+/// </summary>
+public class ArenaIntroPanel : IntroPanel
+{
+}

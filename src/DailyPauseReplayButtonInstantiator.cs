@@ -1,0 +1,18 @@
+public class DailyPauseReplayButtonInstantiator : InstantiableUIWidgetInstantiator {
+	public DailyChallengePausePanel panel;
+	
+	/// <summary>
+	/// Only "restart" is handled; any other action name is ignored.
+	/// </summary>
+	public override void OnAction(string button)
+	{
+		switch (button)
+		{
+		case "restart":
+			panel.RestartLevel ();
+			break;
+		default:
+			break;
+		}
+	}
+}

@@ -1,0 +1,6 @@
+using UnityEngine;
+
+/// <summary>
+/// Behaviour comes from UIPanelBase.
+/// </summary>
+public class NotTallEnoughPanel : UIPanelBase {}

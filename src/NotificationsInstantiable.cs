@@ -1,0 +1,28 @@
+using UnityEngine;
+
+/// <summary>
+/// Notification button that can show or hide a marker object and reports clicks to its
+/// instantiator.
+/// </summary>
+public class NotificationsInstantiable : InstantiableUIWidget
+{
+    [SerializeField]
+    public GameObject notification;
+
+    public void ShowNotification()
+    {
+        notification.SetActive(true);
+    }
+
+    public void HideNotification()
+    {
+        notification.SetActive(false);
+    }
+
+    public void OnClick()
+    {
+        // Sends "notificationClicked", which NotificationsInstantiator does not handle; it only
+        // reacts to "clicked".
+        instantiator.OnAction("notificationClicked");
+    }
+}

@@ -1,0 +1,7 @@
+using UnityEngine;
+
+/// <summary>
+/// Locked-mode panel whose behaviour comes entirely from UIPanelBase.
+/// </summary>
+public class RabbitRushLockedPanel : UIPanelBase {
+}

@@ -1,0 +1,14 @@
+using UnityEngine;
+using Rabbit.Scripts.UI.Panels;
+
+/// <summary>
+/// Route parameter that selects the tab to open.
+/// </summary>
+public class SettingsPanelParam{
+	public  SettingsPanelNEW.SettingsTab tab;
+
+	public SettingsPanelParam()
+	{
+		
+	}
+}

@@ -1,0 +1,12 @@
+public enum StateRewardType
+{
+    /// <summary>
+    /// Undefined is 0, so an unset reward type reads as Undefined.
+    /// </summary>
+    Undefined,
+    LevelFinish,
+    LevelFinishVideoWatch,
+    DailyRewardVideoWatch,
+    FirstTimeReward,
+    ArenaRefundVideoWatch
+}

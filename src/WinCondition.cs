@@ -1,0 +1,7 @@
+public enum WinCondition
+{
+    /// <summary>
+    /// CarrotPickup is 0 and the default, because there is no None member.
+    /// </summary>
+    CarrotPickup, CoinRun
+}
