@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using Tutorial1;
 using UnityEngine;
 
 public enum AchievementRarity

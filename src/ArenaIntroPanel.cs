@@ -1,7 +1,6 @@
 using TMPro;
 using DG.Tweening;
 using UnityEngine;
-using Combos.GameAnalyticsSDK;
 
 /// <summary>
 /// This panel adds no behaviour to IntroPanel.

@@ -204,7 +204,7 @@ public class ArenaLevelManager : MultipleObjectsOnSingleton<LevelManager, ArenaL
 			{
 				LoadManager.Instance.currentSceneData.playerActionsData.winTime = e.eventTime;
 			}
-			else if (e.type == PlayerEvent.Type.Change && e.newState == PLAYERSTATE.DEAD)
+			else if (e.type == PlayerEvent.Type.PlayerAction && e.newState == PLAYERSTATE.DEAD)
 			{
 				LoadManager.Instance.currentSceneData.playerActionsData.deathTime = e.eventTime;
 			}
@@ -384,7 +384,7 @@ public class ArenaLevelManager : MultipleObjectsOnSingleton<LevelManager, ArenaL
 
 	private bool IsEventPertinent(PlayerEvent.Type eventType)
 	{
-		if (eventType == PlayerEvent.Type.Change ||
+		if (eventType == PlayerEvent.Type.PlayerAction ||
 		    eventType == PlayerEvent.Type.CoinPickup ||
 		    eventType == PlayerEvent.Type.PlayerWon ||
 		    eventType == PlayerEvent.Type.PlayerGrappleRelease ||
@@ -477,7 +477,7 @@ public class ArenaLevelManager : MultipleObjectsOnSingleton<LevelManager, ArenaL
 
 	private void CheckVictoryConditions()
 	{
-		if (LoadManager.Instance.currentSceneData.levelSettings.GetWinCondition() == WinConditions.CrossFinishLine)
+		if (LoadManager.Instance.currentSceneData.levelSettings.GetWinCondition() == WinCondition.CrossFinishLine)
 		{
 		}
 	}

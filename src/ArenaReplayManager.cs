@@ -65,7 +65,7 @@ public class ArenaReplayManager : MultipleObjectsOnSingleton<LevelManager, Arena
     private void LevelEventRecieved(object sender, LevelEvent e)
     {
         if (e.type == LevelEvent.Type.PreLevelLoad) PreLevelLoad(e.obj);
-        if (e.type == LevelEvent.Type.LevelLoad) OnLevelLoad(e.obj);
+        if (e.type == LevelEvent.Type.LevelLoaded) OnLevelLoad(e.obj);
 
         // PreLevelLoad and LevelLoad are handled before the active check because OnLevelLoad is
         // what sets amIActive for this level.

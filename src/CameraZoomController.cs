@@ -272,8 +272,8 @@ public class CameraZoomController : MonoBehaviour, ISizeOverrider, IPositionOver
             yield break;
 
         Player plyr = Player.GetPlayer();
-        // Zoom is only allowed while the player is in the Free state.
-        if (plyr != null && plyr.state != Player.State.Free)
+        // Zoom is only allowed while the player is standing idle.
+        if (plyr != null && plyr.state != PLAYERSTATE.IDLE)
             yield break;
 
         inZoom = true;

@@ -1,7 +1,6 @@
 using System.Collections;
 using System.Linq;
-using ApiAnalytic;
-using ApiUserBox;
+using static ApiUserBox;
 using DG.Tweening;
 using UnityEngine;
 

@@ -6,8 +6,6 @@ using UnityEngine;
 using System.IO;
 using UnityEngine.SceneManagement;
 using System.Linq;
-using DE.Build;
-using Fenreto;
 
 public class Data
 {

@@ -1,6 +1,5 @@
 using System;
 using Firebase.Messaging;
-using Helpers;
 using UnityEngine;
 
 /// <summary>
@@ -70,11 +69,11 @@ public class DebugSingleton : SingletonBase<DebugSingleton>
 		}
 		if (Input.GetKeyDown(KeyCode.F9))
 		{
-			SingletonBase<Router>.Instance.StartRoute("LOOTBOX_RECIEVED", new LootboxRecievedParams(new XPParams(), freeLootbox: true));
+			SingletonBase<Router>.Instance.StartRoute("LOOTBOX_RECIEVED", new LootboxRecievedParams(new XPParams(), true));
 		}
 		if (Input.GetKeyDown(KeyCode.F10))
 		{
-			SingletonBase<Router>.Instance.StartRoute("LOOTBOX_RECIEVED", new LootboxRecievedParams(new XPParams(), freeLootbox: false));
+			SingletonBase<Router>.Instance.StartRoute("LOOTBOX_RECIEVED", new LootboxRecievedParams(new XPParams(), false));
 		}
 		if (Input.GetKeyDown(KeyCode.F11))
 		{

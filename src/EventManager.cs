@@ -47,6 +47,11 @@ public class EventManager : SingletonBase<EventManager>
             handler(this, e);
     }
 
+    public void SendAnalyticMenuEvent(string routeId, object param, string tabId)
+    {
+        MenuLifecycleManager.Instance.SendAnalyticMenuEvent(routeId, param, tabId);
+    }
+
     /// <summary>
     /// If the singleton is gone, for example during shutdown, adding or removing does nothing and
     /// does not throw. A listener added then is lost.

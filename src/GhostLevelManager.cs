@@ -116,7 +116,7 @@ public class GhostLevelManager : MultipleObjectsOnSingleton<LevelManager, GhostL
 		if (e.type == LevelEvent.Type.PreLevelLoad)
 			PreLevelLoad (e.obj);
 		
-		if (e.type == LevelEvent.Type.LevelLoad)
+		if (e.type == LevelEvent.Type.LevelLoaded)
 			OnLevelLoad (e.obj);
 		
 		if (!amIActive)
@@ -226,7 +226,7 @@ public class GhostLevelManager : MultipleObjectsOnSingleton<LevelManager, GhostL
 			// timer. winTime is later used for stars and for the stored run.
 			if (e.type == PlayerEvent.Type.PlayerWon)
 				SingletonBase<LoadManager>.Instance.currentSceneData.playerActionsData.winTime = e.eventTime;
-			else if (e.type == PlayerEvent.Type.PlayerState)
+			else if (e.type == PlayerEvent.Type.PlayerAction)
 			{
 				if (e.newState == PLAYERSTATE.DEAD)
 				{
@@ -531,14 +531,14 @@ public class GhostLevelManager : MultipleObjectsOnSingleton<LevelManager, GhostL
 
 			if (SingletonBase<LoadManager>.Instance.currentSceneData.levelSettings.isForDummies)
 			{
-				introParams = new IntroPanelParams (isTitle: false, isDummies: true, isOnboarding: false, isCutscene: false);
+				introParams = new IntroPanelParams (false, true, false, false);
 			} else if (SingletonBase<LoadManager>.Instance.currentSceneData.levelSettings.isOnboardingLevel)
 			{
-				introParams = new IntroPanelParams (isTitle: false, isDummies: false, isOnboarding: true, isCutscene: false);
+				introParams = new IntroPanelParams (false, false, true, false);
 			} else
 			{
 				bool isCutsceneAndNotEmpty = ((SingletonBase<LoadManager>.Instance.currentSceneData.levelSettings.isCutscene && SingletonBase<LoadManager>.Instance.currentSceneData.levelSettings.isEmptyLevel) == false);
-				introParams = new IntroPanelParams (isTitle: false, isDummies: false, isOnboarding: isCutsceneAndNotEmpty, isCutscene: true);
+				introParams = new IntroPanelParams (false, false, isCutsceneAndNotEmpty, true);
 			}
 			SingletonBase<Router>.Instance.StartRouteInstant ("INTRO_PANEL", introParams);
 
@@ -1018,7 +1018,7 @@ public class GhostLevelManager : MultipleObjectsOnSingleton<LevelManager, GhostL
 	private bool IsEventPertinent (PlayerEvent.Type eventType)
 	{
 		// Only these event types are kept in playerEvents.
-		if (eventType == PlayerEvent.Type.PlayerState ||
+		if (eventType == PlayerEvent.Type.PlayerAction ||
 			eventType == PlayerEvent.Type.CoinPickup ||
 			eventType == PlayerEvent.Type.PlayerWon ||
 			eventType == PlayerEvent.Type.PlayerGrappleRelease ||

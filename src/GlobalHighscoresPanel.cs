@@ -3,7 +3,6 @@ using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
-using RabbitAnalytics;
 using Facebook.Unity;
 using DG.Tweening;
 

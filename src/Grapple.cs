@@ -349,7 +349,7 @@ public class Grapple : MonoBehaviour {
                     StartCoroutine(AddRigidBodyImpulse());
                 } else if (player.isPlayer()) {
                     Player playerObj = (Player)player;
-                    playerObj.eventRecorder.SaveEvent(playerObj.state, playerObj.facingRight, grappled: true);
+                    playerObj.eventRecorder.SaveEvent(playerObj.state, playerObj.facingRight, forceSync: true);
                 }
 
 
@@ -369,7 +369,7 @@ public class Grapple : MonoBehaviour {
         player.GetRigidBody2D().velocity += new Vector2(V.x, V.y);
         if (player.isPlayer()) {
             Player playerObj = (Player)player;
-            playerObj.eventRecorder.SaveEvent(playerObj.state, playerObj.facingRight, grappled: true);
+            playerObj.eventRecorder.SaveEvent(playerObj.state, playerObj.facingRight, forceSync: true);
         }
     }
 
@@ -385,7 +385,7 @@ public class Grapple : MonoBehaviour {
         player.GetRigidBody2D().AddForce(Vector2.up * afterHookJumpForce, ForceMode2D.Impulse);
         if (player.isPlayer()) {
             Player playerObj = (Player) player;
-            playerObj.eventRecorder.SaveEvent(playerObj.state, playerObj.facingRight, grappled: true);
+            playerObj.eventRecorder.SaveEvent(playerObj.state, playerObj.facingRight, forceSync: true);
         }
     }
 }

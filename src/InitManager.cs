@@ -140,7 +140,7 @@ public class InitManager : SingletonBase<InitManager> {
 			Debug.LogError("Missing +++StartPosition!");
 		}
 		
-		if( SingletonBase<LoadManager>.Instance.currentSceneData.levelSettings.GetWinCondition() == WinConditionTypes.TOUCH_WIN ){
+		if( SingletonBase<LoadManager>.Instance.currentSceneData.levelSettings.GetWinCondition() == WinCondition.TOUCH_WIN ){
 			GameObject winTag = GameObject.FindGameObjectWithTag(TAGS.WIN);
 			if(winTag == null){
 				Debug.LogError("No Carrot (Win tag) condition!");				

@@ -23,7 +23,7 @@ public class InputBuffer  {
         timeLimit = inTimeLimit;
     }
 
-    public void StartBuffer (bool inCanDoCircus) {
+    public void StartBuffer (bool inCanDoCircus = false) {
         // Presses are ignored during a StopAndDisableFor period. Before any such call, both fields
         // are zero, so only a press at time zero is dropped.
         if (Time.time - disableStartTime <= disablePeriod)

@@ -3,7 +3,6 @@ using System.Linq;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
-using Com.ForbiddenByte.OSA.CoreSystems;
 using System;
 
 /// <summary>

@@ -21,6 +21,9 @@ public class LevelEvent : EventArgs
         action = inAction;
         obj = inObj;
     }
+    public LevelEvent(Type inType, SceneData inCurrent, SceneData inLast) : this(inType, new SceneData[] { inCurrent, inLast })
+    {
+    }
 
     public enum Type
     {
@@ -61,6 +64,11 @@ public class LevelEvent : EventArgs
         EnableControlsRequest,
         LevelPlayerFinished,
         CountdownWidgetStart,
-        ReplayReadyToFinish
+        ReplayReadyToFinish,
+        LevelFailed,
+        CompleteLevel,
+        FirstCollectionOpen,
+        LevelData,
+        GameplayStarted
     }
 }

@@ -145,7 +145,7 @@ public class LevelManager : SingletonBase<LevelManager>
 
         // LevelLoad is handled before the amIActive check because OnLevelLoad is what sets
         // amIActive. Checking first would leave the manager inactive for good.
-        if (e.type == LevelEvent.Type.LevelLoad)
+        if (e.type == LevelEvent.Type.LevelLoaded)
         {
             OnLevelLoad(e.obj);
         }
@@ -294,7 +294,7 @@ public class LevelManager : SingletonBase<LevelManager>
             {
                 LoadManager.Instance.currentSceneData.playerActionsData.winTime = e.eventTime;                
             }
-            else if (e.type == PlayerEvent.Type.StateChange && e.newState == PLAYERSTATE.DEAD)
+            else if (e.type == PlayerEvent.Type.PlayerAction && e.newState == PLAYERSTATE.DEAD)
             {
                 LoadManager.Instance.currentSceneData.playerActionsData.deathTime = e.eventTime;                
             }
@@ -714,7 +714,7 @@ public class LevelManager : SingletonBase<LevelManager>
 
     void CheckVictoryConditions()
     {
-        if (LoadManager.Instance.currentSceneData.levelSettings.GetWinCondition() == LevelWinCondition.CollectAll)
+        if (LoadManager.Instance.currentSceneData.levelSettings.GetWinCondition() == WinCondition.CollectAll)
         {
         }
     }
@@ -782,7 +782,7 @@ public class LevelManager : SingletonBase<LevelManager>
                     {
                         tab = SettingsPanelNEW.SettingsTab.Help
                     });
-                }, feedType: UITransitionCanvas.FadeType.FadeIn);
+                }, fade: UITransitionCanvas.FadeType.FadeIn);
             }
             else
             {
@@ -1116,7 +1116,7 @@ public class LevelManager : SingletonBase<LevelManager>
 
     bool IsEventPertinent(PlayerEvent.Type eventType)
     {
-        if (eventType == PlayerEvent.Type.StateChange ||
+        if (eventType == PlayerEvent.Type.PlayerAction ||
             eventType == PlayerEvent.Type.CoinPickup ||
             eventType == PlayerEvent.Type.PlayerWon ||
             eventType == PlayerEvent.Type.PlayerGrappleRelease ||

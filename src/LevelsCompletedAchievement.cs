@@ -1,6 +1,5 @@
 using System.Collections;
 using System.Collections.Generic;
-using Tutorial1;
 using UnityEngine;
 
 /// <summary>

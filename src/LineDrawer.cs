@@ -168,7 +168,7 @@ public class LineDrawer : MonoBehaviour {
         }
     }
 
-    public void DoFadeout (float duration) {
+    public void DoFadeout (float duration = 0.2f) {
         DoFade(duration, 0,fadeoutEase);
         if (hasFadein) {
             fadeinStartTime = -1f;

@@ -4,9 +4,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Diagnostics;
 using DG.Tweening;
-using DM;
 using TMPro;
-using ZenririoGames;
 using UnityEngine.UI;
 
 /// <summary>

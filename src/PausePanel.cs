@@ -1,6 +1,5 @@
 using UnityEngine;
 using TMPro;
-using DM;
 using System.Collections;
 using System.Collections.Generic;
 

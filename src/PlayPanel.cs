@@ -3,7 +3,6 @@ using UnityEngine;
 using UnityEngine.UI;
 using System.Collections;
 using DG.Tweening;
-using Rabbit.Scripts.Utils;
 using System.Collections.Generic;
 
 /// <summary>

@@ -122,6 +122,7 @@ public partial class Player : Character, ITeleportable
     /// </summary>
     private float wallSlidingTimeBuffer = 0.04f;
     private float setWallSlidingTime;
+    private float speedDecreasement;
     /// <summary>
     /// A field rather than a local; it is used only as the loop index in FixedUpdate.
     /// </summary>
@@ -1167,6 +1168,21 @@ public partial class Player : Character, ITeleportable
         WindupFX.SetActive(false);
         SendPlayerEvent(PlayerEvent.Type.CircusStopped);
         swipeStarted = false;
+    }
+
+    /// <summary>
+    /// Debug key helpers: the number only tags the log line.
+    /// </summary>
+    void DisableCircus(int debugTag)
+    {
+        Debug.Log("DisableCircus " + debugTag);
+        circusMaximus.gameObject.SetActive(false);
+    }
+
+    void StopWallSliding(int debugTag)
+    {
+        Debug.Log("StopWallSliding " + debugTag);
+        if (state == PLAYERSTATE.WALL_SLIDING) state = PLAYERSTATE.FLY;
     }
 
     /// <summary>

@@ -3,7 +3,6 @@ using UnityEngine;
 using System.Collections.Generic;
 using System.Linq;
 using TMPro;
-using TankyClassExtensions;
 public class ProfileArenaGroupWidget : MonoBehaviour {
 
 

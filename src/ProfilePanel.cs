@@ -5,7 +5,6 @@ using UnityEngine;
 using UnityEngine.UI;
 using DG.Tweening;
 using TMPro;
-using UI;
 
 /// <summary>
 /// Route parameter that picks the initial profile tab. arenaTab is applied only when tab is Arena

@@ -3,7 +3,6 @@ using System.Collections;
 using System;
 using SA.Common.Models;
 using UnityEngine.Networking;
-using UI;
 
 public class RabbitNetworkManager : SingletonBase<RabbitNetworkManager> {
 
@@ -59,6 +58,12 @@ public class RabbitNetworkManager : SingletonBase<RabbitNetworkManager> {
 	{
 		base.Awake ();
 		if(willBeDestroyedImmedately) return;
+		AddCallers();
+		SetupListeners();
+		GameCenterManager.OnAuthFinished += OnGameCenterAuthFinished;
+		StartCoroutine(WaitForInit());
+		GameCenterManager.Init();
+		SA.Common.Pattern.Singleton<SPFacebook>.Instance.Init();
 	}
 
 	void OnGameCenterAuthFinished (SA.Common.Models.Result res) {

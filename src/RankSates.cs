@@ -1,14 +1,9 @@
 using System.Collections.Generic;
 using System.Linq;
-using ApiParameters;
 using ApiStructures;
-using Boomlagoon.JSON;
-using ClipperLib;
-using Coffee.UIEffects;
 using DG.Tweening;
 using DG.Tweening.Core.Easing;
 using Facebook.Unity;
-using Sirenix.Utilities;
 using UnityEngine;
 using UnityEngine.UI;
 

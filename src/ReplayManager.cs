@@ -100,7 +100,7 @@ public class ReplayManager : MultipleObjectsOnSingleton<LevelManager, ReplayMana
             PreLevelLoad(e.obj);
         }
         
-        if (e.type == LevelEvent.Type.LevelLoad)
+        if (e.type == LevelEvent.Type.LevelLoaded)
         {
             OnLevelLoad(e.obj);
         }
@@ -479,9 +479,9 @@ public class ReplayManager : MultipleObjectsOnSingleton<LevelManager, ReplayMana
                 
                 // Each ghost faces its recorded starting direction before it plays.
                 if (holder.replayer.GetFirstFacing()) {
-                    holder.character.FaceRight(jump:true);
+                    holder.character.FaceRight(forceChange:true);
                 } else {
-                    holder.character.FaceLeft(jump:true);
+                    holder.character.FaceLeft(forceChange:true);
                 }
         
                 replayHolderList.Add(holder);
@@ -705,7 +705,7 @@ public class ReplayManager : MultipleObjectsOnSingleton<LevelManager, ReplayMana
         // Unfinished replays are followed fastest first, so the quickest run gets weight 1.
         SetCameraListInitial(new List<Transform>(from y in replayHolderList orderby y.winTime where y.eventsFinished == false select y.character.transform));
         LevelManager.SendLevelEvent(new LevelEvent(LevelEvent.Type.PrepareForLevelIntro));
-        SingletonBase<Router>.Instance.StartRoute("REPLAY_PANEL", new CountDownWidgetParams(StoryText.GetReplayList(), playsound: false, start: true));
+        SingletonBase<Router>.Instance.StartRoute("REPLAY_PANEL", new CountDownWidgetParams(StoryText.GetReplayList(), false, true));
     }
 
     private void StopReplay(bool startLevelInfo = true) {
@@ -751,7 +751,7 @@ public class ReplayManager : MultipleObjectsOnSingleton<LevelManager, ReplayMana
             } else {
                 // Restarting: the current level is stopped and the same play mode is reloaded.
                 LevelManager.SendLevelEvent(new LevelEvent(LevelEvent.Type.StopLevel));
-                SingletonBase<LoadManager>.Instance.WatchReplayOnCurrentLevel(SingletonBase<LoadManager>.Instance.currentSceneData.playMode, hideRoutingGO:true, force:true);
+                SingletonBase<LoadManager>.Instance.WatchReplayOnCurrentLevel(SingletonBase<LoadManager>.Instance.currentSceneData.playMode, startEmptyRoute:true, showTransitionScreen:true);
             }
         });
         

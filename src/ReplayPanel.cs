@@ -1,11 +1,9 @@
 using System;
 using System.Collections.Generic;
 using System.Collections;
-using Bradalia.Global;
 using UnityEngine;
 using UnityEngine.UI;
 using DG.Tweening;
-using Rabbit.Scripts.Utils;
 using TMPro;
 
 /// <summary>

@@ -1,6 +1,4 @@
-using MultipleObjectsOnSingleton;
 using UnityEngine;
-using DigitalRubyShared;
 using System.Collections;
 using System.Collections.Generic;
 

@@ -1,5 +1,4 @@
 using UnityEngine;
-using Rabbit.Scripts.UI.Panels;
 
 /// <summary>
 /// Route parameter that selects the tab to open.

@@ -7,8 +7,6 @@ using UnityEngine;
 using UnityEngine.UI;
 using TMPro;
 
-using MultipleObjectsOnSingleton;
-using Rabbit;
 
 
 public class ShopPanelParams

@@ -1,6 +1,5 @@
 using UnityEngine;
 using Facebook.Unity;
-using MultipleObjectsOnSingleton;
 
 
 public class SkinChangePanel : UIPanelBase

@@ -35,5 +35,6 @@ public enum SoundEventType
     ArenaMusic3,
     ArenaMusicInfo,
     SoundLevelUp,
-    Yaaaaay
+    Yaaaaay,
+    SoundOnApplicationStart
 }

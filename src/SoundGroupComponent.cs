@@ -6,15 +6,6 @@ using System.Collections;
 using System.Linq;
 using UnityEngine.Audio;
 
-public enum SoundGroupType
-{
-    Continuous,
-    StartStop,
-    ArenaContinuous,
-    StartStopLooping
-}
-
-
 /// <summary>
 /// Plays a random clip from a pool of AudioSources when its event fires, and for looping group
 /// types restarts playback from Update while isPlaying stays set.

@@ -9,7 +9,7 @@ using static SpineAnimationListSkinBox;
 
 /// <summary>
 /// Plays skin-box animations with a skin per state. Requests are queued and each waits for the
-/// previous list's Complete event.
+/// previous list's AnimationFinished event.
 /// </summary>
 public class SpineAnimationListSkinBox : SpineAnimationList
 {
@@ -89,7 +89,7 @@ public class SpineAnimationListSkinBox : SpineAnimationList
 
     void CheckUnprocessedCall()
     {
-        // Only one request is dequeued per frame and only after Complete. If Complete never
+        // Only one request is dequeued per frame and only after AnimationFinished. If it never
         // arrives, the queue stalls.
         if (unprocessedCall.Count > 0 && readyForAnotherCall)
         {
@@ -106,7 +106,7 @@ public class SpineAnimationListSkinBox : SpineAnimationList
 
         switch (e.type)
         {
-            case EventType.Complete:
+            case AnimationListEventType.AnimationFinished:
                 readyForAnotherCall = true;
                 break;
             default:

@@ -1,7 +1,5 @@
 using UnityEngine;
 using System;
-using MibeFen.NetworkCommunication;
-using MibeFen.NetworkCommunication.ClientApiFiles;
 
 /// <summary>
 /// Client copy of a server product. Fill reads an API record and GetApiProduct writes one back;

@@ -1,6 +1,4 @@
 using UnityEngine;
-using MibeFen.NetworkCommunication;
-using MibeFen.NetworkCommunication.ClientApiFiles;
 
 /// <summary>
 /// Client copy of a server reward. Fill and GetApiReward convert between it and the API record.

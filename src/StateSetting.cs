@@ -1,7 +1,5 @@
 using UnityEngine;
 using System.Linq;
-using MibeFen.NetworkCommunication;
-using MibeFen.NetworkCommunication.ClientApiFiles;
 
 public class StateSetting
 {

@@ -2,8 +2,6 @@ using UnityEngine;
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using MibeFen.NetworkCommunication;
-using MibeFen.NetworkCommunication.ClientApiFiles;
 
 [System.Serializable]
 public class StateUser

@@ -1,8 +1,5 @@
 using UnityEngine;
 using System;
-using MibeFen.NetworkCommunication;
-using ApiRequests;
-using MibeFen.NetworkCommunication.ClientApiFiles;
 
 /// <summary>
 /// Client copy of a box owned by the user.

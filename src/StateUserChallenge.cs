@@ -1,6 +1,4 @@
 using UnityEngine;
-using MibeFen.NetworkCommunication;
-using MibeFen.NetworkCommunication.ClientApiFiles;
 
 public class StateUserChallenge
 {

@@ -4,7 +4,6 @@ using Spine.Unity;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
-using UnityEngine.UI.Extensions;
 
 /// <summary>
 /// Lines to show in order and the skin ID for the speaking rabbit; a null ID is passed straight to

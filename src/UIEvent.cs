@@ -27,6 +27,8 @@ public class UIEvent : EventArgs
 		ShowLootboxRecieved,
 		ShowFakeAd,
 		ShowAchievementCompleted,
+		StartGame,
+		SetControlsButtonEnabled,
 
 	}
 

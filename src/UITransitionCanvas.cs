@@ -45,7 +45,7 @@ public class UITransitionCanvas : SceneSingletonBase<UITransitionCanvas>
 
         public void AnimationEvent(object sender, AnimationControllerEvent e)
         {
-            if (e.type == AnimationControllerEvent.Type.CurrentFinished)
+            if (e.type == AnimationEventType.QueueEmpty)
             {
                 animationFinished = true;
             }

@@ -3,5 +3,5 @@ public enum WinCondition
     /// <summary>
     /// CarrotPickup is 0 and the default, because there is no None member.
     /// </summary>
-    CarrotPickup, CoinRun
+    CarrotPickup, CoinRun, CrossFinishLine, TOUCH_WIN, CollectAll, Touch
 }

@@ -22,6 +22,20 @@ public static class ZenririoNetwork
     public static bool networkInitialized = true;
     public static string lastErrorMessage;
 
+    /// <summary>
+    /// The setting GAME_SERVER_URL (e.g. http://127.0.0.1:4000) points the game at that server as the debug server.
+    /// </summary>
+    static ZenririoNetwork()
+    {
+        string url = System.Environment.GetEnvironmentVariable("GAME_SERVER_URL");
+        if (!string.IsNullOrEmpty(url))
+        {
+            PRODUCTION_SERVER = false;
+            DEBUG_SERVER = true;
+            _debugApiUrl = url.TrimEnd('/') + "/api";
+        }
+    }
+
     public static bool isOnline
     {
         get { return ZenririoNetwork._isOnline; }

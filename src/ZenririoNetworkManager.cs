@@ -1,9 +1,7 @@
 using UnityEngine;
 using System.Collections;
-using BestHTTP;
 using System;
 using System.Collections.Generic;
-using ProcessFunctions;
 using Firebase.Messaging;
 using System.Linq;
 

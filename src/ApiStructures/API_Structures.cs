@@ -75,6 +75,14 @@ namespace ApiStructures
     }
 
     /// <summary>
+    /// Has no fields, so it is written as an empty object.
+    /// </summary>
+    [Serializable]
+    public struct ArenaPlayEmptyPut
+    { 
+    }
+
+    /// <summary>
     /// Each request wrapper holds a single field whose name (here arena_play) is the outer key of
     /// the serialized body. Keep that name when renaming the type.
     /// </summary>
@@ -1020,5 +1028,115 @@ namespace ApiStructures
         public Challenge challenge;
 
         public Level level;
+    }
+
+    [Serializable]
+    public struct UserChallengeResponse
+    { 
+        public UserChallenge[] user_challenges;
+    }
+
+    /// <summary>
+    /// ErrorHandler plus meta. A rejected user update carries the user the request clashed with in
+    /// meta.user.
+    /// </summary>
+    [Serializable]
+    public struct UserErrorHandler
+    { 
+        public Error[] errors;
+
+        public UserErrorHandlerMeta meta;
+    }
+
+    [Serializable]
+    public struct UserErrorHandlerMeta
+    { 
+        public User user;
+    }
+
+    [Serializable]
+    public struct UserExperience
+    { 
+        public int xp_points;
+
+        public int xp_level;
+
+        public UserExperienceMeta meta;
+    }
+
+    [Serializable]
+    public struct UserExperienceMeta
+    { 
+        public UserExperienceTier tier;
+    }
+
+    /// <summary>
+    /// The points range of one xp level, from lo to hi.
+    /// </summary>
+    [Serializable]
+    public struct UserExperienceTier
+    { 
+        public int lo;
+
+        public int hi;
+
+        public int level;
+    }
+
+    [Serializable]
+    public struct UserFacebook
+    { 
+        public string fb_id;
+    }
+
+    [Serializable]
+    public struct UserFacebookRequest
+    { 
+        public UserFacebook user;
+    }
+
+    [Serializable]
+    public struct UserMetadata
+    { 
+        public Skin skin;
+    }
+
+    [Serializable]
+    public struct UserRequest
+    { 
+        public User user;
+    }
+
+    [Serializable]
+    public struct UserSkin
+    { 
+        public int id;
+
+        public int parts;
+
+        public bool selected;
+
+        public Skin skin;
+    }
+
+    /// <summary>
+    /// Only the selection flag is sent when a skin is selected.
+    /// </summary>
+    [Serializable]
+    public struct UserSkinPut
+    { 
+        public bool selected;
+    }
+
+    [Serializable]
+    public struct UserSkinRequest
+    { 
+        public UserSkinPut user_skin;
+    }
+
+    [Serializable]
+    public struct UserSkinsResponse
+    { 
+        public UserSkin[] user_skins;
     }
 }

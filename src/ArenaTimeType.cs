@@ -1,0 +1,7 @@
+public enum ArenaTimeType
+{
+    Player,
+    Best,
+    Friend,
+    Country
+}

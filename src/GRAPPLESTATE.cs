@@ -1,0 +1,7 @@
+public enum GRAPPLESTATE
+{
+    DISABLED,
+    MOVING,
+    SWINGING,
+    STOPPING
+}

@@ -1,0 +1,6 @@
+public enum HelpDialogOptions
+{
+    DailyRewards,
+    StoryMode,
+    SpaceArena
+}

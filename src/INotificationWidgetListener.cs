@@ -1,0 +1,4 @@
+public interface INotificationWidgetListener
+{
+    void NotificationClicked();
+}

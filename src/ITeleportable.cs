@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public interface ITeleportable
+{
+    void TeleportTo(Vector2 newPosition);
+}

@@ -1,0 +1,5 @@
+public enum LevelInfoTabType
+{
+    Rehearsal,
+    RabbitRush
+}

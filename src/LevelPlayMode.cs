@@ -1,0 +1,7 @@
+public enum LevelPlayMode
+{
+    Undefined,
+    Rehearsal,
+    RabbitRush,
+    DailyChallenge
+}

@@ -1,0 +1,12 @@
+public enum LevelState
+{
+    INVALID,
+    MainMenu,
+    PreIntro,
+    Intro,
+    ReadyToStart,
+    Playing,
+    Paused,
+    Outro,
+    Stopped
+}

@@ -1,0 +1,10 @@
+public enum PanelAnimationDirection
+{
+    SlideUp,
+    SlideDown,
+    SlideLeft,
+    SlideRight,
+    FadeIn,
+    FadeOut,
+    Instant
+}

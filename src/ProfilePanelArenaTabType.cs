@@ -1,0 +1,6 @@
+public enum ProfilePanelArenaTabType
+{
+    Undefined,
+    History,
+    Points
+}
