@@ -217,7 +217,7 @@ public class ApiPurchase : ApiBase
     /// Reports a store transaction; on any failure the callback gets an empty Order rather than
     /// null, so callers can read it without a null check.
     /// </summary>
-    public void AquireInAppPurchaseProduct(Action<ApiStructures.Order, bool> response, StateProduct product, VoxelBusters.NativePlugins.BillingProduct bProduct, VoxelBusters.NativePlugins.BillingTransaction transaction, int quantity)
+    public void AquireInAppPurchaseProduct(Action<ApiStructures.Order, bool> response, StateProduct product, VoxelBusters.NativePlugins.BillingProduct bProduct, VoxelBusters.NativePlugins.BillingTransaction transaction, int quantity = 1)
     {
         SingletonBase<ZenririoNetworkManager>.Instance.SC(HandleServerStatus(CSendRequestInApp(ApiCallType.POST, response, product, bProduct, transaction, quantity), delegate
         {
@@ -225,7 +225,7 @@ public class ApiPurchase : ApiBase
         }));
     }
 
-    public void AquireInAppPurchaseProduct(Action<ApiStructures.Order, bool> response, StateProduct product, VoxelBusters.NativePlugins.BillingProduct bProduct, TransactionEntry transaction, int quantity)
+    public void AquireInAppPurchaseProduct(Action<ApiStructures.Order, bool> response, StateProduct product, VoxelBusters.NativePlugins.BillingProduct bProduct, TransactionEntry transaction, int quantity = 1)
     {
         SingletonBase<ZenririoNetworkManager>.Instance.SC(HandleServerStatus(CSendRequestInApp(ApiCallType.POST, response, product, bProduct, transaction, quantity), delegate
         {

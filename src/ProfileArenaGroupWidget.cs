@@ -296,8 +296,8 @@ public class ProfileArenaGroupWidget : MonoBehaviour {
         lastSeenData = currentHistoryArena;
         LevelDataEntry levelData = Data.GetLevelDataEntry(currentHistoryArena.arena.level.name);
         SingletonBase<LoadManager>.Instance.LoadSpecificLevel(levelData.worldNumber, levelData.worldIndex, PlayMode.ArenaReplay,
-            showAnimation: true, isHistory: true, levelPlayMode: LevelPlayMode.Undefined, 
-            rankScope: currentRankScope, arenaForReplay: currentHistoryArena.arena);
+            startEmptyRoute: true, showTransitionScreen: true, levelPlayMode: LevelPlayMode.Undefined, 
+            inReplayScope: currentRankScope, inArena: currentHistoryArena.arena);
     }
 
     void SetUpHistoryArrows()

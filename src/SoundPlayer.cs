@@ -63,7 +63,7 @@ public class SoundPlayer : MonoBehaviour
 
         // The object is passed as the owner only when stopOnDisable is set, so that Stop can find
         // the sound and end it.
-        SoundManager.Play(sound, stopOnDisable ? gameObject : null, volume, pitch, generateInstigatorEvent: false);
+        SoundManager.Play(sound, stopOnDisable ? gameObject : null, volume, pitch);
     }
 
     public void StopSoundPlayer()
