@@ -84,7 +84,7 @@ static class Program
 
 		// The player types the name into INPUT_PANEL's text field and confirms it.
 		InputPanel panel = null;
-		if (!PlayerLoop.RunUntil(() => (panel = Object.FindObjectOfType<InputPanel>()) != null, MaxFrames))
+		if (!PlayerLoop.RunUntil(() => (panel = UnityEngine.Object.FindObjectOfType<InputPanel>()) != null, MaxFrames))
 		{
 			Console.WriteLine("[start] INPUT_PANEL did not open; the name was not entered");
 			return 1;

@@ -1,0 +1,92 @@
+// Runs the game on the engine stand-in against the stand-in server, as the start does: each test begins
+// as a fresh launch (no objects, the game's statics at their first values, an empty data folder).
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using GameServerStandIn;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+
+public static class GameHost
+{
+	public static readonly GameServer Server = StartServer();
+
+	static GameServer StartServer()
+	{
+		GameServer server = GameServer.Start(0);
+		// Read by ZenririoNetwork's static constructor, so set before any game type is touched.
+		Environment.SetEnvironmentVariable("GAME_SERVER_URL", server.BaseUrl);
+		return server;
+	}
+
+	/// <summary>A fresh launch on a new, empty data folder; the build's scenes are registered.</summary>
+	public static void NewLaunch(string dataDir = null)
+	{
+		PlayerLoop.Reset();
+		ResetStatics();
+		dataDir ??= Path.Combine(Path.GetTempPath(), "game-tests", Guid.NewGuid().ToString("N"));
+		Directory.CreateDirectory(dataDir);
+		Environment.SetEnvironmentVariable("GAME_DATA_DIR", dataDir);
+		RabbitNetwork.hostName = Server.BaseUrl;
+		SceneManager.RegisterScene("Preload", BuildPreload);
+		SceneManager.RegisterScenes("MainMenu", "UIRootScene", "UITransitionCanvasScene", "GhostScene", "OpponentScene");
+		foreach (LevelDataEntry level in Data.GetLevelDataList()) SceneManager.RegisterScenes(level.scenePath);
+	}
+
+	/// <summary>Loads Preload, as the player does, and runs frames until done() or the cap.</summary>
+	public static bool Boot(Func<bool> done, int maxFrames = 3000)
+	{
+		SceneManager.LoadScene("Preload");
+		return PlayerLoop.RunUntil(done, maxFrames);
+	}
+
+	public static bool Run(Func<bool> done, int maxFrames = 3000) => PlayerLoop.RunUntil(done, maxFrames);
+
+	/// <summary>What the Preload scene holds: a camera, the LevelSettings object, InitManager and MainMenuLoader.</summary>
+	static void BuildPreload()
+	{
+		new GameObject("Main Camera") { tag = "MainCamera" }.AddComponent<Camera>();
+		new GameObject("LevelSettings") { tag = TAGS.LEVEL_SETTINGS }.AddComponent<LevelSettings>();
+		new GameObject("+InitManager").AddComponent<InitManager>();
+		new GameObject("MainMenuLoader").AddComponent<MainMenuLoader>();
+	}
+
+	static List<(FieldInfo field, object value)> firstValues;
+
+	/// <summary>The game's static fields back to their first values (copied anew), as in a new process.</summary>
+	static void ResetStatics()
+	{
+		if (firstValues == null)
+		{
+			firstValues = new List<(FieldInfo, object)>();
+			foreach (Type t in typeof(InitManager).Assembly.GetTypes())
+				if (!t.IsGenericTypeDefinition && !t.Name.StartsWith("<"))
+					foreach (FieldInfo f in t.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+						if (!f.IsLiteral && !f.IsInitOnly) firstValues.Add((f, Copy(f.GetValue(null), new Dictionary<object, object>(ReferenceEqualityComparer.Instance))));
+		}
+		foreach ((FieldInfo f, object value) in firstValues) f.SetValue(null, Copy(value, new Dictionary<object, object>(ReferenceEqualityComparer.Instance)));
+	}
+
+	static readonly MethodInfo memberwiseClone = typeof(object).GetMethod("MemberwiseClone", BindingFlags.Instance | BindingFlags.NonPublic);
+
+	static object Copy(object o, Dictionary<object, object> seen)
+	{
+		if (o == null || o is string || o is Type || o is Delegate || o is MemberInfo || o is UnityEngine.Object || o.GetType().IsPrimitive || o.GetType().IsEnum) return o;
+		if (seen.TryGetValue(o, out object c)) return c;
+		if (o is Array a)
+		{
+			var b = (Array)a.Clone();
+			seen[o] = b;
+			if (a.Rank == 1 && !a.GetType().GetElementType().IsPrimitive)
+				for (int i = 0; i < a.Length; i++) b.SetValue(Copy(a.GetValue(i), seen), i);
+			return b;
+		}
+		seen[o] = c = memberwiseClone.Invoke(o, null);
+		for (Type t = o.GetType(); t != null; t = t.BaseType)
+			foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+				if (!f.FieldType.IsPrimitive) f.SetValue(c, Copy(f.GetValue(c), seen));
+		return c;
+	}
+}
