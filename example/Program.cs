@@ -1,4 +1,4 @@
-// The start: does what Unity's player would (scenes, Preload contents, the frame loop) and nothing more.
+// The start: does what Unity's player would (the build's scenes and bundles from HostScenes, the frame loop) and nothing more.
 // Usage: dotnet run --project example [playerName]
 // Settings: GAME_SERVER_PORT (default 4000), GAME_DATA_DIR (default ./gamedata).
 using System;
@@ -45,17 +45,11 @@ static class Program
 	{
 		RabbitNetwork.hostName = baseUrl;
 
-		// The scenes in the build: Preload first, MainMenu, the level list's scenes, the bundle scenes.
-		var levels = JsonUtility.FromJson<Data.LevelDataListSerialWrapper>(Resources.Load<TextAsset>("LevelDataList").text).GetList();
-		SceneManager.RegisterScene("Preload", BuildPreload);
-		SceneManager.RegisterScenes("MainMenu");
-		foreach (LevelDataEntry level in levels) SceneManager.RegisterScenes(level.scenePath);
-		SceneManager.RegisterScenes("UIRootScene", "UITransitionCanvasScene", "GhostScene", "OpponentScene");
-
+		HostScenes.RegisterAll();
 		string firstRoute = null, lastRoute = null, levelLoaded = null;
 		SceneManager.sceneLoaded += (scene, mode) =>
 		{
-			if (mode == LoadSceneMode.Single && levels.Any(l => l.scenePath == scene.path && !l.IsMainMenu())) levelLoaded = scene.name;
+			if (mode == LoadSceneMode.Single && scene.name != "Preload" && scene.name != "MainMenu") levelLoaded = scene.name;
 		};
 		bool listening = false;
 		Func<bool> started = () =>
@@ -80,15 +74,24 @@ static class Program
 		Console.WriteLine(done
 			? "[start] frame " + Time.frameCount + ": " + (firstRoute != null ? "route " + firstRoute + " started" : "level " + levelLoaded + " loaded")
 			: "[start] no route started and no level loaded within " + MaxFrames + " frames");
-		if (playerName == null) return done ? 0 : 1;
-
-		// The player types the name into INPUT_PANEL's text field and confirms it.
-		InputPanel panel = null;
-		if (!PlayerLoop.RunUntil(() => (panel = UnityEngine.Object.FindObjectOfType<InputPanel>()) != null, MaxFrames))
+		if (playerName == null || !done) return done ? 0 : 1;
+		if (levelLoaded == null)
 		{
-			Console.WriteLine("[start] INPUT_PANEL did not open; the name was not entered");
-			return 1;
+			Console.WriteLine("[start] a player is saved already; the name is not entered");
+			return 0;
 		}
+
+		// The player plays the onboarding level (its intro, then two seconds); winning it leads to CHOOSE_MEH_PANEL.
+		// There the player picks the first skin and confirms, then types the name into INPUT_PANEL and confirms it.
+		PlayerLoop.RunUntil(() => lastRoute == "INTRO_PANEL", MaxFrames);
+		PlayerLoop.RunFrames(100);
+		SingletonBase<Router>.Instance.StartRoute("CHOOSE_MEH_PANEL");
+		ChooseMehPanel choose = Shown<ChooseMehPanel>();
+		if (choose == null) return 1;
+		choose.SkinPressed(1);
+		choose.SelectPressed();
+		InputPanel panel = Shown<InputPanel>();
+		if (panel == null) return 1;
 		Console.WriteLine("[start] entering the name " + playerName + " in INPUT_PANEL");
 		lastRoute = null;
 		panel.inputText.text = playerName;
@@ -99,14 +102,12 @@ static class Program
 		return routed ? 0 : 1;
 	}
 
-	/// <summary>What the Preload scene holds: a camera, the LevelSettings object, InitManager and MainMenuLoader.</summary>
-	static void BuildPreload()
+	/// <summary>Runs frames until the panel of that class is shown and ready for the player.</summary>
+	static T Shown<T>() where T : UIPanelBase
 	{
-		var camera = new GameObject("Main Camera") { tag = "MainCamera" };
-		camera.AddComponent<Camera>();
-		var settings = new GameObject("LevelSettings") { tag = TAGS.LEVEL_SETTINGS };
-		settings.AddComponent<LevelSettings>();
-		new GameObject("+InitManager").AddComponent<InitManager>();
-		new GameObject("MainMenuLoader").AddComponent<MainMenuLoader>();
+		T panel = null;
+		if (PlayerLoop.RunUntil(() => (panel = UnityEngine.Object.FindObjectOfType<T>()) != null && panel.PanelShownAndReady(), MaxFrames)) return panel;
+		Console.WriteLine("[start] " + typeof(T).Name + " was not shown");
+		return null;
 	}
 }

@@ -124,11 +124,11 @@ public class ArenaSummaryPanel : UIPanelBase
         // The level is stopped before the video starts, so it does not keep running behind the ad.
         LevelManager.SendLevelEvent(new LevelEvent(LevelEvent.Type.StopLevel));
 
-        // The callback ignores success, so the refund event is sent and the panel leaves to
-        // ARENA_MAIN even when the video fails.
+        // Only a watched video sends the refund event; the panel leaves to ARENA_MAIN either way.
         SingletonBase<AdsManager>.Instance.ShowVideo((success) =>
         {
-            SingletonBase<ZenririoNetworkManager>.Instance.apiEvent.SendEvent((s) => { Debug.Log(s); }, ApiEvent.EventType.ArenaRefundVideoWatch, currentArena.serverPlay, currentArena.currencyType);
+            if (success)
+                SingletonBase<ZenririoNetworkManager>.Instance.apiEvent.SendEvent((s) => { Debug.Log(s); }, ApiEvent.EventType.ArenaRefundVideoWatch, currentArena.serverPlay, currentArena.currencyType);
             MultipleObjectsOnSingleton<LevelManager, ArenaLevelManager>.Instance.SendArenaAnalytic(ArenaAnalyticType.VideoWatchExit);
             UITransitionCanvas.WaitForFadeInAutonomous(() =>
             {

@@ -4,7 +4,7 @@
 public enum NewScene
 {
     Current,
-    ThisLevel,
+    ThisLevel = Current,
     NextLevel,
     SpecificLevel,
     MainMenu

@@ -30,9 +30,7 @@ public static class GameHost
 		Directory.CreateDirectory(dataDir);
 		Environment.SetEnvironmentVariable("GAME_DATA_DIR", dataDir);
 		RabbitNetwork.hostName = Server.BaseUrl;
-		SceneManager.RegisterScene("Preload", BuildPreload);
-		SceneManager.RegisterScenes("MainMenu", "UIRootScene", "UITransitionCanvasScene", "GhostScene", "OpponentScene");
-		foreach (LevelDataEntry level in Data.GetLevelDataList()) SceneManager.RegisterScenes(level.scenePath);
+		HostScenes.RegisterAll();
 	}
 
 	/// <summary>Loads Preload, as the player does, and runs frames until done() or the cap.</summary>
@@ -44,15 +42,6 @@ public static class GameHost
 
 	public static bool Run(Func<bool> done, int maxFrames = 3000) => PlayerLoop.RunUntil(done, maxFrames);
 
-	/// <summary>What the Preload scene holds: a camera, the LevelSettings object, InitManager and MainMenuLoader.</summary>
-	static void BuildPreload()
-	{
-		new GameObject("Main Camera") { tag = "MainCamera" }.AddComponent<Camera>();
-		new GameObject("LevelSettings") { tag = TAGS.LEVEL_SETTINGS }.AddComponent<LevelSettings>();
-		new GameObject("+InitManager").AddComponent<InitManager>();
-		new GameObject("MainMenuLoader").AddComponent<MainMenuLoader>();
-	}
-
 	static List<(FieldInfo field, object value)> firstValues;
 
 	/// <summary>The game's static fields back to their first values (copied anew), as in a new process.</summary>
@@ -61,12 +50,19 @@ public static class GameHost
 		if (firstValues == null)
 		{
 			firstValues = new List<(FieldInfo, object)>();
-			foreach (Type t in typeof(InitManager).Assembly.GetTypes())
-				if (!t.IsGenericTypeDefinition && !t.Name.StartsWith("<"))
-					foreach (FieldInfo f in t.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-						if (!f.IsLiteral && !f.IsInitOnly) firstValues.Add((f, Copy(f.GetValue(null), new Dictionary<object, object>(ReferenceEqualityComparer.Instance))));
+			Type[] types = typeof(InitManager).Assembly.GetTypes().Where(t => !t.IsGenericTypeDefinition && !t.Name.StartsWith("<")).ToArray();
+			// The closed generic bases too (SingletonBase<T>, SceneSingletonBase<T>, ...): each has its own statics.
+			foreach (Type t in types.Concat(types.SelectMany(t => Bases(t))).Distinct())
+				foreach (FieldInfo f in t.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+					if (!f.IsLiteral && !f.IsInitOnly) firstValues.Add((f, Copy(f.GetValue(null), new Dictionary<object, object>(ReferenceEqualityComparer.Instance))));
 		}
 		foreach ((FieldInfo f, object value) in firstValues) f.SetValue(null, Copy(value, new Dictionary<object, object>(ReferenceEqualityComparer.Instance)));
+	}
+
+	static IEnumerable<Type> Bases(Type t)
+	{
+		for (Type b = t.BaseType; b != null; b = b.BaseType)
+			if (b.IsGenericType) yield return b;
 	}
 
 	static readonly MethodInfo memberwiseClone = typeof(object).GetMethod("MemberwiseClone", BindingFlags.Instance | BindingFlags.NonPublic);

@@ -29,7 +29,10 @@ namespace UnityEngine
 			var pairs = new List<(Component, Component)>();
 			GameObject copy = CopyTree(src, null, map, pairs);
 			foreach ((Component s, Component d) in pairs)
+			{
 				CopyFields(s, d, s.GetType(), s is Transform ? typeof(Transform) : typeof(Component), map);
+				if (d is MonoBehaviour) Deserialized(d);
+			}
 			copy.name = src.name + "(Clone)";
 			Transform ct = copy.transform, st = src.transform;
 			if (pose != null) { ct.SetParent(parent, false); ct.position = pose.Value.position; ct.rotation = pose.Value.rotation; }
@@ -72,6 +75,19 @@ namespace UnityEngine
 			foreach (Transform child in src.transform.children.ToArray())
 				CopyTree(child.gameObject, go.transform, map, pairs);
 			return go;
+		}
+
+		/// <summary>As Unity's serializer leaves a copy: an empty serialized field of a [Serializable] class or a List gets a new one.</summary>
+		static void Deserialized(Component c)
+		{
+			for (Type x = c.GetType(); x != typeof(MonoBehaviour); x = x.BaseType)
+				foreach (FieldInfo f in x.GetFields(Fields))
+				{
+					Type t = f.FieldType;
+					if (f.GetValue(c) == null && (f.IsPublic || f.IsDefined(typeof(SerializeField), true)) && !f.IsNotSerialized && !t.IsAbstract && !typeof(Object).IsAssignableFrom(t) && !typeof(Delegate).IsAssignableFrom(t)
+						&& (t.IsGenericType ? t.GetGenericTypeDefinition() == typeof(List<>) : t.IsClass && t.IsDefined(typeof(SerializableAttribute), false) && !(t.Namespace ?? "").StartsWith("System")))
+						f.SetValue(c, New(t));
+				}
 		}
 
 		static object New(Type t)

@@ -1,0 +1,348 @@
+// What Unity's scenes and asset bundles hold, made by the host: the scenes of the build (Preload, MainMenu, the
+// level list's scenes and the bundle scenes UIRootScene, UITransitionCanvasScene, GhostScene, OpponentScene) and
+// the panel holder prefabs of panelholders.unity3d. No art: each script gets the objects its references point to.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+using AssetBundles;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+
+public static class HostScenes
+{
+	const string HolderBundle = "panelholders.unity3d";
+
+	/// <summary>The panel class behind each route of RouterLists.staticRoutes.</summary>
+	static readonly Dictionary<string, Type> panelOf = new Dictionary<string, Type>
+	{
+		["INPUT_PANEL"] = typeof(InputPanel), ["MAIN_MENU"] = typeof(MainPanel), ["LEVEL_SELECT"] = typeof(LevelSelectPanelNew),
+		["HELP"] = typeof(HelpPanel), ["USERNAME_DIALOG"] = typeof(UsernameDialog), ["DEBUG_PANEL"] = typeof(DebugPanel),
+		["SHOP_PANEL"] = typeof(ShopPanel), ["WIN_PANEL"] = typeof(WinPanel), ["REPLAY_PANEL"] = typeof(ReplayPanel),
+		["PAUSE_PANEL"] = typeof(PausePanel), ["DEATH_PANEL"] = typeof(DeathPanel), ["DEATH_PANEL_ALTERNATE"] = typeof(DeathPanelAlternate),
+		["LEVEL_INFO"] = typeof(LevelInfoPanelNew), ["LEVEL_INFO_D"] = typeof(LevelInfoPanelNew), ["PLAY_PANEL"] = typeof(PlayPanel),
+		["INTRO_PANEL"] = typeof(IntroPanel), ["NOTIFICATIONS_DIALOG"] = typeof(NotificationsDialog), ["ARENA_FIRST"] = typeof(ArenaMainPanel),
+		["ARENA_MAIN"] = typeof(ArenaMainPanel), ["ARENA_SUMMARY"] = typeof(ArenaSummaryPanel), ["HELP_DIALOG"] = typeof(HelpDialog),
+		["EMPTY_ROUTE"] = typeof(EmptyRoute), ["ARENA_DEATH_PANEL"] = typeof(ArenaDeathPanel), ["ARENA_INTRO_PANEL"] = typeof(ArenaIntroPanel),
+		["ARENA_PAUSE_PANEL"] = typeof(ArenaPausePanel), ["ARENA_PLAY_PANEL"] = typeof(ArenaPlayPanel), ["ARENA_REPLAY_PANEL"] = typeof(ArenaReplayPanel),
+		["ARENA_BETWEEN_PANEL"] = typeof(ArenaBetweenPanel), ["ARENA_PAY_DIALOG"] = typeof(ArenaPayDialog), ["GOLD_RECIEVED"] = typeof(GoldRecieved),
+		["LOOTBOX_RECIEVED"] = typeof(LootboxRecieved), ["PROFILE_PANEL"] = typeof(ProfilePanel), ["LOOTBOX_PANEL"] = typeof(LootboxPanel),
+		["DAILY_CHALLENGES_PANEL"] = typeof(DailyChallengesPanel), ["DAILY_REWARD_PANEL"] = typeof(DailyRewardPanel),
+		["SETTINGS_PANEL_NEW"] = typeof(SettingsPanelNEW), ["MESSAGES_PANEL"] = typeof(MessagesPanel),
+		["DAILY_CHALLENGE_PAUSE_PANEL"] = typeof(DailyChallengePausePanel), ["DAILY_CHALLENGE_FAIL_PANEL"] = typeof(DailyChallengeFailPanel),
+		["NOT_TALL_ENOUGH_PANEL"] = typeof(NotTallEnoughPanel), ["ARENA_UNLOCKED"] = typeof(ArenaUnlocked), ["CHOOSE_MEH_PANEL"] = typeof(ChooseMehPanel),
+		["ARENA_COMPLETED_PANEL"] = typeof(ArenaCompletedPanel), ["ARENA_HELP_PANEL"] = typeof(ArenaHelpPanel), ["EXIT_LEVEL_DIALOG"] = typeof(ExitLevelDialog),
+		["FIRST_TIME"] = typeof(FirstTimeTutorialPanel), ["FIRST_TIME_AFTER"] = typeof(FirstTimeAfterPanel), ["RABBIT_RUSH_LOCKED"] = typeof(RabbitRushLockedPanel),
+		["REPLAY_AFTER"] = typeof(ReplayAfterDialog), ["LOADING_PANEL"] = typeof(LoadingPanel), ["FAILURE_PANEL"] = typeof(FailurePanel),
+		["CONNECT_FACEBOOK_PANEL"] = typeof(ConnectFacebookPanel), ["ARENA_LOOTBOX_PANEL"] = typeof(ArenaLootboxPanel),
+		["USER_DETECTED_PANEL"] = typeof(UserDetectedPanel), ["EXIT_GAME"] = typeof(ExitGameDialog),
+	};
+
+	/// <summary>The panel group of a route: the main menu's, the menus' between (loaded without a scene change), the level's.</summary>
+	static UIPanelTags TagOf(RouteTypeTag tag) =>
+		tag == RouteTypeTag.MAIN_MENU ? UIPanelTags.MainMenu : tag == RouteTypeTag.LEVEL || tag == RouteTypeTag.ARENA ? UIPanelTags.PlayMode : UIPanelTags.Middle;
+
+	static string HolderPath(UIPanelTags tag) => "Assets/PanelHolders/" + tag + "Panels.prefab";
+
+	static readonly UIPanelTags[] holderTags = { UIPanelTags.MainMenu, UIPanelTags.Middle, UIPanelTags.PlayMode };
+
+	/// <summary>Tells the scene manager and the asset bundle manager what the build holds.</summary>
+	public static void RegisterAll()
+	{
+		SceneManager.RegisterScene("Preload", () =>
+		{
+			MenuScene();
+			new GameObject("+InitManager").AddComponent<InitManager>();
+			new GameObject("MainMenuLoader").AddComponent<MainMenuLoader>();
+		});
+		SceneManager.RegisterScene("MainMenu", MenuScene);
+		string list = Resources.Load<TextAsset>("LevelDataList").text;
+		foreach (LevelDataEntry level in JsonUtility.FromJson<Data.LevelDataListSerialWrapper>(list).GetList().Where(l => !l.IsMainMenu()))
+			SceneManager.RegisterScene(level.scenePath, () => Settings(level));
+		SceneManager.RegisterScene("UIRootScene", UIRootScene);
+		SceneManager.RegisterScene("UITransitionCanvasScene", TransitionCanvasScene);
+		SceneManager.RegisterScene("GhostScene", () => Scripted("+Ghost", typeof(Ghost)));
+		SceneManager.RegisterScene("OpponentScene", () => Scripted("+Opponent", typeof(Opponent)));
+		foreach (UIPanelTags tag in holderTags) AssetBundleManager.RegisterAsset(HolderBundle, HolderPath(tag), () => Holder(tag));
+	}
+
+	/// <summary>A camera and the LevelSettings object.</summary>
+	static void MenuScene()
+	{
+		new GameObject("Main Camera") { tag = "MainCamera" }.AddComponent<Camera>();
+		Settings(null);
+	}
+
+	/// <summary>The scene's LevelSettings, tagged so LoadManager finds it; in a level, named after its level list entry and with its StoryText.</summary>
+	static void Settings(LevelDataEntry level)
+	{
+		GameObject g = Inactive("LevelSettings");
+		g.tag = TAGS.LEVEL_SETTINGS;
+		var s = g.AddComponent<LevelSettings>();
+		if (level != null)
+		{
+			s.levelName = level.levelName;
+			s.displayName = level.displayName;
+			s.isOnboardingLevel = level.levelName == "onboarding";
+			Add(g, typeof(StoryText), 1);
+		}
+		g.SetActive(true);
+	}
+
+	static void Scripted(string name, Type script)
+	{
+		GameObject g = Inactive(name);
+		Add(g, script, 2);
+		g.SetActive(true);
+	}
+
+	/// <summary>"+UIRoot": the canvas the panels go under, a panel entry per route and a holder entry per panel group.</summary>
+	static void UIRootScene()
+	{
+		GameObject g = Inactive("+UIRoot");
+		var ui = (UIRoot)Add(g, typeof(UIRoot), 1);
+		ui.panels = RouterLists.staticRoutes.Select((r, i) => new UIPanelEntry { routeID = r.Key, objectName = r.Key, tag = TagOf(r.Value.tag), index = i }).ToList();
+		ui.tagPanelHolders = holderTags.Select(t => new UIPanelTagEntry { tag = t, objectName = t + "Panels", fullPath = HolderPath(t) }).ToList();
+		g.SetActive(true);
+	}
+
+	/// <summary>"+UITransitionCanvas": canvas, curtains (open and close lists without animation names), the texts and one fluff line.</summary>
+	static void TransitionCanvasScene()
+	{
+		GameObject g = Inactive("+UITransitionCanvas");
+		var tc = g.AddComponent<UITransitionCanvas>();
+		tc.myCanvas = g.AddComponent<Canvas>();
+		g.AddComponent<UnityEngine.UI.CanvasScaler>();
+		tc.transitionCanvasGroup = g.AddComponent<CanvasGroup>();
+		Wire(tc, 2);
+		tc.fluffList.Add("Loading");
+		tc.fluffListSuffix.Add("...");
+		g.SetActive(true);
+	}
+
+	/// <summary>A panel holder prefab: its group's panels, each with RectTransform, CanvasGroup, Canvas, Route, the panel class and UIPanelAnimation.</summary>
+	static GameObject Holder(UIPanelTags tag)
+	{
+		GameObject g = Inactive(tag + "Panels");
+		var holder = g.AddComponent<UIHolder>();
+		holder.uiTag = tag;
+		holder.panels = new List<UIholderEntry>();
+		foreach (KeyValuePair<string, RouteData> r in RouterLists.staticRoutes.Where(r => TagOf(r.Value.tag) == tag))
+		{
+			GameObject panel = Child(g.transform, r.Key);
+			panel.AddComponent<RectTransform>();
+			panel.AddComponent<CanvasGroup>();
+			panel.AddComponent<Canvas>();
+			panel.AddComponent<Route>().id = r.Key;
+			Add(panel, panelOf[r.Key], 3);
+			panel.AddComponent<UIPanelAnimation>();
+			holder.panels.Add(new UIholderEntry { panel = panel, routeId = r.Key, panelName = r.Key });
+		}
+		return g;
+	}
+
+	static GameObject Inactive(string name)
+	{
+		var g = new GameObject(name);
+		g.SetActive(false);
+		return g;
+	}
+
+	/// <summary>A blank child; under a RectTransform it is an interface object, with a RectTransform of its own. A list's content
+	/// sits in a scroll view, as Unity's Scroll View makes it: ScrollRect, then Viewport, then the content.</summary>
+	static GameObject Child(Transform parent, string name)
+	{
+		if (name.EndsWith("content", StringComparison.OrdinalIgnoreCase) && parent.GetComponent<UnityEngine.UI.ScrollRect>() == null)
+		{
+			GameObject scroll = Child(parent, "Scroll View");
+			scroll.AddComponent<UnityEngine.UI.ScrollRect>();
+			parent = Child(scroll.transform, "Viewport").transform;
+		}
+		var g = new GameObject(name);
+		g.transform.SetParent(parent, false);
+		if (parent is RectTransform) g.AddComponent<RectTransform>();
+		return g;
+	}
+
+	static readonly Dictionary<Type, ILookup<string, Type>> lookups = new Dictionary<Type, ILookup<string, Type>>();
+
+	/// <summary>The components a script (or serializable class) looks up, read off its code: GetComponent&lt;T&gt;() or
+	/// GetComponentInChildren&lt;T&gt;() called on itself (key "", also from its coroutines and lambdas) or on the object of one
+	/// of its fields (key: the field's name), for concrete T that is not a singleton.</summary>
+	static ILookup<string, Type> Lookups(Type script)
+	{
+		if (lookups.TryGetValue(script, out ILookup<string, Type> found)) return found;
+		var pairs = new List<(string on, Type type)>();
+		for (Type b = script; b.Assembly == typeof(InitManager).Assembly; b = b.BaseType)
+			foreach (Type t in b.GetNestedTypes(BindingFlags.NonPublic).Prepend(b))
+				foreach (MethodInfo m in t.GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+				{
+					byte[] il = m.GetMethodBody()?.GetILAsByteArray() ?? new byte[0];
+					for (int i = 0; i + 5 < il.Length; i++)
+					{
+						if (il[i + 1] != 0x28 && il[i + 1] != 0x6F) continue;
+						string on = il[i] == 0x02 ? "" : i >= 5 && il[i - 4] == 0x7B ? Field(t, il, i - 3) : null;
+						if (on == "<>4__this") on = "";
+						else if (on != "" && on != null && il[i - 5] != 0x02 && !(i >= 10 && il[i - 9] == 0x7B && Field(t, il, i - 8) == "<>4__this")) continue;
+						MethodBase called;
+						try { called = t.Module.ResolveMethod(BitConverter.ToInt32(il, i + 2)); } catch (Exception) { continue; }
+						if (on != null && called is MethodInfo mi && (mi.Name == "GetComponent" || mi.Name == "GetComponentInChildren") && mi.IsGenericMethod
+							&& (mi.DeclaringType == typeof(Component) || mi.DeclaringType == typeof(GameObject))
+							&& mi.GetGenericArguments()[0] is Type x && typeof(Component).IsAssignableFrom(x) && !x.IsAbstract && !Singleton(x)) pairs.Add((on, x));
+					}
+				}
+		return lookups[script] = pairs.Distinct().ToLookup(p => p.on, p => p.type);
+	}
+
+	static string Field(Type t, byte[] il, int at)
+	{
+		try { return t.Module.ResolveField(BitConverter.ToInt32(il, at)).Name; } catch (Exception) { return null; }
+	}
+
+	/// <summary>The widget prefab an instantiator spawns, by the end of its class's or its object's name, and the scripts it carries.</summary>
+	static readonly (string name, Type[] scripts)[] widgets =
+	{
+		("ReplayButton", new[] { typeof(RestartButtonInstantiable) }), ("PlayButton", new[] { typeof(PlayButtonInstantiable) }),
+		("Header", new[] { typeof(HeaderWidget) }), ("GloveTextButton", new[] { typeof(GloveTextButtonInstantiable) }),
+		("Discount", new[] { typeof(DiscountInstantiable) }), ("InfoImage", new[] { typeof(InfoImageInstantiable) }),
+		("LevelSelectImage", new[] { typeof(LevelSelectImageInstantiable) }), ("MainImage", new[] { typeof(MainImageInstantiable) }),
+		("Notifications", new[] { typeof(NotificationsInstantiable) }), ("Quests", new[] { typeof(QuestsWidgetExtended), typeof(InstantiableUIWidget) }),
+	};
+
+	/// <summary>The list entry prefabs that GameObject references point to, by "Class.field", and the scripts each carries
+	/// (an interface: the object above that carries it).</summary>
+	static readonly Dictionary<string, Type[]> entries = new Dictionary<string, Type[]>
+	{
+		["ComputerGroupMessages.notificationEntry"] = new[] { typeof(MessagesEntry) }, ["LootboxPanel.lootboxEntryMaster"] = new[] { typeof(LootboxEntry) },
+		["ShopPanel.skinGroupMaster"] = new[] { typeof(SkinGroupWidget) }, ["ShopPanel.epicSkinGroupMaster"] = new[] { typeof(SkinEpicGroupWidget) },
+		["SkinGroupWidget.entryMaster"] = new[] { typeof(ShopSkinEntry) }, ["SkinEpicGroupWidget.bigMaster"] = new[] { typeof(ShopSkinEntryBig) },
+		["MainImagesWidget.defaultMainImageObject"] = new[] { typeof(MainImageInstantiable) }, ["InfoImagesWidget.defaultInfoImageObject"] = new[] { typeof(InfoImageInstantiable) },
+		["LevelSelectImagesWidget.defaultLevelSelectImageObject"] = new[] { typeof(LevelSelectImageInstantiable) },
+		["NotificationsInstantiator.listenerObject"] = new[] { typeof(INotificationWidgetListener) },
+	};
+
+	/// <summary>The prefab of the panel holders' bundle (carrying its scripts) that a GameObject reference points to, if it is one.</summary>
+	static GameObject Reference(Component owner, Type declaring, FieldInfo f)
+	{
+		(string name, Type[] scripts) = owner is InstantiableUIWidgetInstantiator && f.Name == "UIWidget"
+			? widgets.First(w => new[] { owner.GetType().Name, owner.name }.Any(n => n.Replace("Instantiator", "").EndsWith(w.name, StringComparison.OrdinalIgnoreCase)))
+			: entries.TryGetValue(declaring.Name + "." + f.Name, out Type[] e) ? (declaring.Name + "." + f.Name, e) : (null, null);
+		if (name == null) return null;
+		if (scripts[0].IsInterface)
+		{
+			Transform p = owner.transform;
+			while (p != null && p.GetComponent(scripts[0]) == null) p = p.parent;
+			return p?.gameObject;
+		}
+		string path = "Assets/Prefabs/" + name + ".prefab";
+		AssetBundleManager.RegisterAsset(HolderBundle, path, () =>
+		{
+			GameObject g = Inactive(name);
+			g.AddComponent<RectTransform>();
+			foreach (Type t in scripts) Add(g, t, 2);
+			return g;
+		});
+		return (GameObject)AssetBundleManager.LoadAssetWithName(HolderBundle, path, typeof(GameObject));
+	}
+
+	/// <summary>Adds a script and what it looks up on its own object, and wires it.</summary>
+	static Component Add(GameObject g, Type t, int depth = 0)
+	{
+		Component c = g.AddComponent(t);
+		Carry(g, Lookups(t)[""]);
+		Wire(c, depth);
+		Content(c);
+		return c;
+	}
+
+	/// <summary>What the editor put in the lists and names a script picks from: an option switcher's three options, the skins of
+	/// the first-run choice (those FirstTimeSelectSkin knows).</summary>
+	static void Content(Component c)
+	{
+		if (c is SingleObjectActivateWidget objects && objects.options.Count == 0)
+			objects.options.AddRange(Enumerable.Range(0, 3).Select(i => Child(c.transform, "option" + i)));
+		if (c is SingleImageActivateWidget images && images.options.Count == 0)
+			images.options.AddRange(Enumerable.Range(0, 3).Select(i => new Sprite { name = "option" + i }));
+		if (c is ChooseMehPanel choose)
+			(choose.skin1Name, choose.skin2Name, choose.skin3Name, choose.skin4Name) = ("Kill Bill", "Blood Baron", "Green Menace", "Blue Thunder");
+	}
+
+	/// <summary>Adds the components an object is looked up for, unless a kin of one is there already (a Ghost is no Player).</summary>
+	static GameObject Carry(GameObject g, IEnumerable<Type> types)
+	{
+		foreach (Type x in types)
+			if (!g.GetComponents<Component>().Any(k => Kin(k.GetType(), x))) Add(g, x);
+		return g;
+	}
+
+	/// <summary>Of one family: one is the other, or both come from the same class of the game.</summary>
+	static bool Kin(Type a, Type b)
+	{
+		for (Type x = b; x != null && (x == b || x.Assembly == typeof(InitManager).Assembly); x = x.BaseType)
+			if (x.IsAssignableFrom(a)) return true;
+		return false;
+	}
+
+	/// <summary>As the editor's wiring and Unity's loading leave a script: strings, lists, arrays and serializable classes are
+	/// never null (the classes' fields filled in turn), and a status list gets one entry per status; an empty reference to one of
+	/// the game's scripts points to that script on the object or above it, if there is one. While depth lasts, other empty
+	/// references to components get a blank child carrying the component (wired with one level less), GameObject references a
+	/// blank child or the prefab they stand for, other assets a blank asset.</summary>
+	static void Wire(Component c, int depth) => Fill(c, c.GetType(), c, depth, 0);
+
+	/// <summary>Fills the fields of a script (or of a serializable class it holds), making children under the script c.</summary>
+	static void Fill(object o, Type type, Component c, int depth, int nesting)
+	{
+		for (Type t = type; t.Assembly == typeof(InitManager).Assembly && nesting < 3; t = t.BaseType)
+			foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+			{
+				if (!(f.IsPublic || f.IsDefined(typeof(SerializeField))) || f.Attributes.HasFlag(FieldAttributes.NotSerialized) || f.IsInitOnly) continue;
+				Type ft = f.FieldType;
+				object v = f.GetValue(o);
+				bool hidden = f.IsDefined(typeof(HideInInspector));
+				bool data = Data(ft);
+				if (v is Array a && a.Length > 0 && a.GetValue(0) == null && Data(ft.GetElementType()))
+				{
+					FieldInfo status = ft.GetElementType().GetField("status");
+					for (int i = 0; i < a.Length; i++)
+					{
+						object e = Activator.CreateInstance(ft.GetElementType());
+						status?.SetValue(e, Enum.GetValues(status.FieldType).GetValue(i));
+						a.SetValue(e, i);
+					}
+				}
+				if (v == null && data && ft.GetConstructor(Type.EmptyTypes) != null) f.SetValue(o, v = Activator.CreateInstance(ft));
+				if (v != null)
+				{
+					if (data) Fill(v, ft, c, depth, nesting + 1);
+					continue;
+				}
+				if (ft == typeof(GameObject) && !hidden && depth > 0) f.SetValue(o, Reference(c, t, f) ?? Carry(Child(c.transform, f.Name), Lookups(o.GetType())[f.Name]));
+				else if (typeof(Component).IsAssignableFrom(ft) && !hidden && !ft.IsAbstract && ft != typeof(Route) && !Singleton(ft))
+				{
+					Component above = null;
+					for (Transform p = c.transform; above == null && p != null && ft.Assembly == t.Assembly; p = p.parent) above = p.GetComponent(ft);
+					if (above != null || depth > 0)
+						f.SetValue(o, above ?? (ft == typeof(Transform) ? Child(c.transform, f.Name).transform
+							: Add(Carry(Child(c.transform, f.Name), Lookups(o.GetType())[f.Name].Where(x => x != ft)), ft, depth - 1)));
+				}
+				else if (typeof(UnityEngine.Object).IsAssignableFrom(ft) && !typeof(Component).IsAssignableFrom(ft) && ft != typeof(GameObject)
+					&& !hidden && depth > 0 && !ft.IsAbstract && ft.GetConstructor(Type.EmptyTypes) != null)
+					f.SetValue(o, Activator.CreateInstance(ft));
+				else if (ft == typeof(string)) f.SetValue(o, "");
+				else if (ft.IsArray) f.SetValue(o, Array.CreateInstance(ft.GetElementType(), 0));
+				else if (ft.IsGenericType && ft.GetGenericTypeDefinition() == typeof(List<>)) f.SetValue(o, Activator.CreateInstance(ft));
+			}
+	}
+
+	/// <summary>A serializable class of the game, which Unity's loading makes.</summary>
+	static bool Data(Type t) =>
+		t.IsClass && t.Attributes.HasFlag(TypeAttributes.Serializable) && !typeof(UnityEngine.Object).IsAssignableFrom(t) && t.Assembly == typeof(InitManager).Assembly;
+
+	static bool Singleton(Type t)
+	{
+		for (; t != null; t = t.BaseType)
+			if (t.IsGenericType && (t.GetGenericTypeDefinition() == typeof(SingletonBase<>) || t.GetGenericTypeDefinition() == typeof(SceneSingletonBase<>))) return true;
+		return false;
+	}
+}
