@@ -1,12 +1,15 @@
-// What Unity's scenes and asset bundles hold, made by the host: the scenes of the build (Preload, MainMenu, the
-// level list's scenes and the bundle scenes UIRootScene, UITransitionCanvasScene, GhostScene, OpponentScene) and
-// the panel holder prefabs of panelholders.unity3d. No art: each script gets the objects its references point to.
+// What Unity's scenes, asset bundles and Resources hold, made by the host: the scenes of the build (Preload, MainMenu, the
+// level list's scenes and the bundle scenes UIRootScene, UITransitionCanvasScene, GhostScene, OpponentScene), the panel
+// holder prefabs of panelholders.unity3d, the singleton prefabs of Resources whose objects carry more than the singleton,
+// and the skins of the skeleton data. No art: each script gets the objects its references point to.
 using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
 using AssetBundles;
+using Spine.Unity;
 using UnityEngine;
+using UnityEngine.Audio;
 using UnityEngine.SceneManagement;
 
 public static class HostScenes
@@ -46,6 +49,16 @@ public static class HostScenes
 
 	static readonly UIPanelTags[] holderTags = { UIPanelTags.MainMenu, UIPanelTags.Middle, UIPanelTags.PlayMode };
 
+	/// <summary>The characters' skins, in the server's order, and the loot boxes' skins (named in the code).</summary>
+	static readonly string[] skins = { "Kill Bill", "Blood Baron", "Green Menace", "Blue Thunder", "Erik", "Godfather" };
+	static readonly string[] boxSkins = { "red", "epic", "arena" };
+
+	/// <summary>The sound groups that loop: music played by the music manager, and those started and stopped by the game.</summary>
+	static readonly SoundEventType[] musicGroups = { SoundEventType.Music, SoundEventType.SoundOnApplicationStart, SoundEventType.ArenaMusicInfo,
+		SoundEventType.ArenaMusic1, SoundEventType.ArenaMusic2, SoundEventType.ArenaMusic3 };
+	static readonly SoundEventType[] loopGroups = { SoundEventType.WallSlide, SoundEventType.SingleMusicNormal, SoundEventType.SingleMusicHappy,
+		SoundEventType.SingleMusicCunning, SoundEventType.SingleMusicIntense };
+
 	/// <summary>Tells the scene manager and the asset bundle manager what the build holds.</summary>
 	public static void RegisterAll()
 	{
@@ -57,13 +70,81 @@ public static class HostScenes
 		});
 		SceneManager.RegisterScene("MainMenu", MenuScene);
 		string list = Resources.Load<TextAsset>("LevelDataList").text;
-		foreach (LevelDataEntry level in JsonUtility.FromJson<Data.LevelDataListSerialWrapper>(list).GetList().Where(l => !l.IsMainMenu()))
+		List<LevelDataEntry> levels = JsonUtility.FromJson<Data.LevelDataListSerialWrapper>(list).GetList();
+		foreach (LevelDataEntry level in levels.Where(l => !l.IsMainMenu()))
 			SceneManager.RegisterScene(level.scenePath, () => Settings(level));
 		SceneManager.RegisterScene("UIRootScene", UIRootScene);
 		SceneManager.RegisterScene("UITransitionCanvasScene", TransitionCanvasScene);
 		SceneManager.RegisterScene("GhostScene", () => Scripted("+Ghost", typeof(Ghost)));
 		SceneManager.RegisterScene("OpponentScene", () => Scripted("+Opponent", typeof(Opponent)));
 		foreach (UIPanelTags tag in holderTags) AssetBundleManager.RegisterAsset(HolderBundle, HolderPath(tag), () => Holder(tag));
+		Resources.Register("+EventManager", () => SingletonPrefab(typeof(EventManager), typeof(LevelLifecycleManager), typeof(MenuLifecycleManager), typeof(AppLifecycleManager)));
+		Resources.Register("+LevelManager", () => SingletonPrefab(typeof(LevelManager), typeof(GhostLevelManager), typeof(ArenaLevelManager),
+			typeof(ReplayManager), typeof(ArenaReplayManager), typeof(CameraManager)));
+		Resources.Register("+SoundManager", Sounds);
+		string[] story = levels.Where(l => l.worldNumber >= 0).Select(l => l.levelName).ToArray();
+		Resources.Register("+AchievementsManager", () => Achievements(story));
+		Resources.Register("+GlobalSettings", Skins);
+		SkeletonDataAsset.RegisterSkins(skins.Concat(boxSkins).ToArray());
+	}
+
+	/// <summary>A singleton prefab: the singleton (first) and the scripts that live on its object.</summary>
+	static GameObject SingletonPrefab(params Type[] scripts)
+	{
+		GameObject g = Inactive("+" + scripts[0].Name);
+		foreach (Type t in scripts) Add(g, t, 1);
+		return g;
+	}
+
+	/// <summary>"+SoundManager": the sound and music managers, the mixer with its exposed volumes, and a sound group with one clip per
+	/// sound event (looping groups as above, the rest played once).</summary>
+	static GameObject Sounds()
+	{
+		GameObject g = SingletonPrefab(typeof(SoundManager), typeof(MusicManager));
+		var sounds = g.GetComponent<SoundManager>();
+		sounds.musicMixer = new AudioMixer { name = "Mixer" };
+		sounds.musicMixer.SetFloat(sounds.musicVolumeName, 0f);
+		sounds.musicMixer.SetFloat(sounds.soundsVolumeName, 0f);
+		foreach (SoundEventType e in Enum.GetValues(typeof(SoundEventType)).Cast<SoundEventType>().Where(e => e != SoundEventType.None))
+		{
+			var group = (SoundGroupComponent)Add(Child(g.transform, e.ToString()), typeof(SoundGroupComponent));
+			group.eventType = e;
+			group.groupType = musicGroups.Contains(e) ? SoundGroupType.Continuous : loopGroups.Contains(e) ? SoundGroupType.StartStopLooping : SoundGroupType.PlayOnce;
+			group.soundType = musicGroups.Contains(e) || e.ToString().StartsWith("SingleMusic") ? SoundType.Music : SoundType.Sfx;
+			group.sounds = new[] { new AudioClip { name = e.ToString() } };
+		}
+		return g;
+	}
+
+	/// <summary>"+AchievementsManager": one child per achievement class, its id the class name; the level ones count the story levels
+	/// (finishing the last one for the single-level achievement).</summary>
+	static GameObject Achievements(string[] story)
+	{
+		GameObject g = SingletonPrefab(typeof(AchievementsManager));
+		foreach (Type t in typeof(AchievementBase).Assembly.GetTypes().Where(t => t.IsSubclassOf(typeof(AchievementBase)) && !t.IsAbstract).OrderBy(t => t.Name))
+		{
+			Component a = Add(Child(g.transform, t.Name), t);
+			t.GetField("inID")?.SetValue(a, t.Name);
+			if (a is LevelsCompletedAchievement levels) levels.levelNames.AddRange(story);
+			if (a is LevelFinishedAchievement level) level.targetLevelName = story.Last();
+		}
+		return g;
+	}
+
+	/// <summary>"+GlobalSettings": the skins' data, each with its trail (an inactive particle system that the characters copy).</summary>
+	static GameObject Skins()
+	{
+		GameObject g = SingletonPrefab(typeof(GlobalSettings));
+		var settings = g.GetComponent<GlobalSettings>();
+		foreach (string skin in skins)
+		{
+			GameObject trail = Child(g.transform, skin + " Trail");
+			trail.AddComponent<ParticleSystem>();
+			trail.AddComponent<Renderer>();
+			trail.SetActive(false);
+			settings.skinsArray.Add(new SkinData { spineID = skin, skinName = skin, trail = trail, description1 = "", description2 = "" });
+		}
+		return g;
 	}
 
 	/// <summary>A camera and the LevelSettings object.</summary>
@@ -73,7 +154,9 @@ public static class HostScenes
 		Settings(null);
 	}
 
-	/// <summary>The scene's LevelSettings, tagged so LoadManager finds it; in a level, named after its level list entry and with its StoryText.</summary>
+	/// <summary>The scene's LevelSettings, tagged so LoadManager finds it; in a level, named after its level list entry, with its StoryText,
+	/// its two cameras (ProCamera2D with its fade, which the LevelManager's CameraManager drives; the normal one the main camera), the start
+	/// position and the player.</summary>
 	static void Settings(LevelDataEntry level)
 	{
 		GameObject g = Inactive("LevelSettings");
@@ -85,6 +168,19 @@ public static class HostScenes
 			s.displayName = level.displayName;
 			s.isOnboardingLevel = level.levelName == "onboarding";
 			Add(g, typeof(StoryText), 1);
+			foreach (string cam in new[] { "NormalCamera", "ReplayCamera" })
+			{
+				var c = new GameObject(cam) { tag = cam == "NormalCamera" ? "MainCamera" : "Untagged" };
+				c.AddComponent<Camera>();
+				c.AddComponent<Com.LuisPedroFonseca.ProCamera2D.ProCamera2D>();
+				c.AddComponent<Com.LuisPedroFonseca.ProCamera2D.ProCamera2DTransitionsFX>();
+				if (cam == "NormalCamera") s.normalCamera = c; else s.replayCamera = c;
+			}
+			new GameObject("StartPosition") { tag = TAGS.START_POSITION };
+			GameObject player = Inactive("Player");
+			player.tag = TAGS.PLAYER;
+			Add(player, typeof(Player), 2);
+			player.SetActive(true);
 		}
 		g.SetActive(true);
 	}
@@ -218,7 +314,7 @@ public static class HostScenes
 		["SkinGroupWidget.entryMaster"] = new[] { typeof(ShopSkinEntry) }, ["SkinEpicGroupWidget.bigMaster"] = new[] { typeof(ShopSkinEntryBig) },
 		["MainImagesWidget.defaultMainImageObject"] = new[] { typeof(MainImageInstantiable) }, ["InfoImagesWidget.defaultInfoImageObject"] = new[] { typeof(InfoImageInstantiable) },
 		["LevelSelectImagesWidget.defaultLevelSelectImageObject"] = new[] { typeof(LevelSelectImageInstantiable) },
-		["NotificationsInstantiator.listenerObject"] = new[] { typeof(INotificationWidgetListener) },
+		["NotificationsInstantiator.listenerObject"] = new[] { typeof(INotificationWidgetListener) }, ["Player.toucherMaster"] = new[] { typeof(SpriteRenderer) },
 	};
 
 	/// <summary>The prefab of the panel holders' bundle (carrying its scripts) that a GameObject reference points to, if it is one.</summary>

@@ -140,7 +140,7 @@ public class TimeText : MonoBehaviour {
 		if (!staticText) {
 			if (float.IsInfinity(time) && TextComponentExists()) {
 				SetText(noDataFormat);
-			} else if (!AreTimesSame(oldTime, currentTime) && TextComponentExists()) {
+			} else if (TextComponentExists() && !AreTimesSame(oldTime, currentTime)) {
 				SetText(GetFormattedTime(currentTime));
 			}
 		} else if (diffTimeText) {

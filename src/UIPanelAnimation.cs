@@ -22,6 +22,7 @@ public class UIPanelAnimation : MonoBehaviour, IUIPanelAnimation
     private PanelAnimationParam showing;
     private bool skipShowOnce;
     private bool skipHideOnce;
+    private bool showStarted;
 
     public void Init(Route route, IUIPanel panel)
     {
@@ -88,10 +89,22 @@ public class UIPanelAnimation : MonoBehaviour, IUIPanelAnimation
     }
 
     /// <summary>
+    /// A panel woken with its group rather than by its route's show is put away until it is shown.
+    /// </summary>
+    void Start()
+    {
+        if (!showStarted && myRoute != null)
+        {
+            myRoute.DisableGameObject();
+        }
+    }
+
+    /// <summary>
     /// Puts the panel at the start of its show before the panel's own PreShow runs.
     /// </summary>
     public IEnumerator PreShow(RouteParams returnValue, object param = null)
     {
+        showStarted = true;
         KillTween();
         showing = returnValue.showParam != null ? returnValue.showParam : defaultShow;
         if (canvasGroup != null)

@@ -225,11 +225,11 @@ namespace GameServerStandIn
             Unlock(u);
         }
 
-        /// <summary>The first level is open; every further one opens once the one before is finished or skipped.</summary>
+        /// <summary>The first level is open; every further one opens once the one before is won (a cutscene is won untimed) or skipped.</summary>
         public void Unlock(User u)
         {
             for (int i = 0; i < u.LevelPlays.Count; i++)
-                u.LevelPlays[i].Unlocked |= i == 0 || u.LevelPlays[i - 1].Time > 0 || u.LevelPlays[i - 1].Skipped;
+                u.LevelPlays[i].Unlocked |= i == 0 || u.LevelPlays[i - 1].PlayCount > 0 || u.LevelPlays[i - 1].Skipped;
         }
 
         public UserBox GrantBox(User u, string type)

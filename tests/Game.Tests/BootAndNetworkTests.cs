@@ -59,46 +59,22 @@ public class BootAndNetworkTests
 		return routes;
 	}
 
-	[Fact]
-	public void BootAndServerSync()
+	static string Current => Router.Instance.GetCurrentRouteCall()?.routeId;
+
+	/// <summary>A routed panel as a scene holds it (panel, CanvasGroup, instant UIPanelAnimation, Route), shown.</summary>
+	static void Show<T>(string id) where T : UIPanelBase
 	{
-		GameServer server = GameServer.Start(0);
-		try
-		{
-			string dir = NewDir(), name = UniqueName("boot");
-			Register(dir, name, server.BaseUrl);
-			int id = AppStateManager.Instance.GetUser().id;
-
-			// The next start restores the saved user and pulls the whole server state before it may continue.
-			GameHost.NewLaunch(dir);
-			PointAt(server.BaseUrl);
-			Assert.True(GameHost.Boot(() => PreloaderManager.canContinue, 600), "sync of the returning user");
-			Assert.True(ZenririoNetworkManager.Instance.IsUserAvailable());
-			AppStateManager state = AppStateManager.Instance;
-			Assert.Equal(id, state.GetUser().id);
-			Assert.Equal(name, state.GetUser().name);
-			Assert.Equal(500, state.GetInventory().cSoft.amount);
-			Assert.Equal(50, state.GetInventory().cHard.amount);
-			Assert.Equal(2, state.GetInventory().cArenaTickets.amount);
-			Assert.Equal(state.GetSettingsList().GetLevelList(), state.GetLevelPlayList().GetLevelList());
-			Assert.Equal(8, state.GetLevelPlayList().GetList().Count);
-			Assert.Equal(6, state.GetSkinList().userSkins.Count);
-			Assert.NotNull(state.GetCurrentArena());
-
-			StateUser read = null;
-			ZenririoNetworkManager.Instance.apiUser.GetUser((u, ok) => read = ok ? u : null, state.GetUser());
-			Assert.True(GameHost.Run(() => read != null, 100), "user read back");
-			Assert.Equal(name, read.name);
-			Assert.Equal(id, read.id);
-
-			// With the server down the same start ends in failure.
-			server.Stop();
-			GameHost.NewLaunch(dir);
-			PointAt(server.BaseUrl);
-			Assert.True(GameHost.Boot(() => PreloaderManager.hasFailed, 600), "sync fails");
-			Assert.False(PreloaderManager.canContinue);
-		}
-		finally { server.Stop(); }
+		var go = new GameObject(id, typeof(RectTransform), typeof(CanvasGroup));
+		go.SetActive(false);
+		go.AddComponent<T>();
+		var anim = go.AddComponent<UIPanelAnimation>();
+		anim.defaultShow = new PanelAnimationParam(PanelAnimationDirection.Instant);
+		anim.defaultHide = new PanelAnimationParam(PanelAnimationDirection.Instant);
+		var route = go.AddComponent<Route>();
+		route.id = id;
+		route.InitAndRegister();
+		Router.Instance.StartRoute(id);
+		Assert.True(GameHost.Run(() => Current == id, 100));
 	}
 
 	/// <summary>Sits between the game and the stand-in server: forwards each request unless Answer gives one
@@ -161,119 +137,132 @@ public class BootAndNetworkTests
 	static Func<string, (int, string)?> FailTimes(string request, int times) =>
 		r => r == request && Interlocked.Decrement(ref times) >= 0 ? (500, "Server error") : null;
 
-	[Theory]
-	[InlineData("GET /api/v1/currencies", 1, true)]
-	[InlineData("GET /api/v1/currencies", 2, false)]
-	[InlineData("GET /api/v1/users/{id}", 2, false)]
-	[InlineData("GET /api/v1/settings", 2, false)]
-	[InlineData("GET /api/v1/arenas", 2, true)]
-	[InlineData("GET /api/v1/user-challenges", 2, true)]
-	[InlineData("GET /api/v1/notifications/", 2, true)]
-	public void SyncRetriesEachStepOnce(string request, int failures, bool completes)
-	{
-		using var relay = new Relay();
-		Register(NewDir(), UniqueName("retry"), relay.BaseUrl);
-		request = request.Replace("{id}", AppStateManager.Instance.GetUser().id.ToString());
-		relay.Clear();
-		relay.Answer = FailTimes(request, failures);
+	// ---- Jobs ----
 
-		ZenririoNetworkManager.Instance.RetrySync();
-		Assert.True(GameHost.Run(() => PreloaderManager.canContinue || PreloaderManager.hasFailed, 300));
-		PlayerLoop.RunFrames(10);
-		// Each step is asked again once after a failure, never more.
-		Assert.Equal(2, relay.Bodies(request).Count);
-		// Arenas, challenges and notifications may fail twice; the other steps may not.
-		Assert.Equal(completes, PreloaderManager.canContinue);
-		Assert.Equal(!completes, PreloaderManager.hasFailed);
-	}
-
-	[Theory]
-	[InlineData(200, "{\"status\":\"ok\"}", false, "before", 0)]
-	[InlineData(200, "{\"errors\":[{\"message\":\"\",\"detail\":\"\"}]}", false, "before", 0)]
-	[InlineData(403, "{}", false, "before", 0)]
-	[InlineData(422, "{\"errors\":[{\"message\":\"Name taken\",\"detail\":\"d\"}],\"meta\":{\"user\":{\"id\":7}}}", true, "Name taken", 0)]
-	[InlineData(401, "{\"errors\":[{\"message\":\"\",\"detail\":\"Token unknown\"}]}", true, "Token unknown", 0)]
-	[InlineData(400, "{\"errors\":[{\"message\":\"Facebook id taken\"}],\"meta\":{\"user\":{\"id\":7,\"name\":\"Other\"}}}", true, "Facebook id taken", 7)]
-	[InlineData(404, "{\"errors\":[{\"message\":\"Route not found\"}]}", true, "404 response.", 0)]
-	[InlineData(500, "{\"errors\":[{\"message\":\"Server error\"}]}", true, "500 response.", 0)]
-	[InlineData(200, "<html>busy</html>", true, "<html>busy</html>", 0)]
-	[InlineData(200, "", true, "before", 0)]
-	public void IsFailedRequestClassifiesAnswers(int status, string body, bool failed, string message, int otherUserId)
-	{
-		GameHost.NewLaunch();
-		AppStateManager.Instance.Init();
-		using var relay = new Relay { Answer = r => (status, body) };
-		foreach (bool withUser in new[] { false, true })
-		{
-			var uwr = UnityEngine.Networking.UnityWebRequest.Get(relay.BaseUrl + "/api/v1/anything");
-			uwr.SendWebRequest();
-			Assert.True(GameHost.Run(() => uwr.isDone, 100));
-			ZenririoNetwork.lastErrorMessage = "before";
-			ZenririoNetwork.isOnline = true;
-			var user = new StateUser();
-			Assert.Equal(failed, withUser ? ZenririoNetwork.IsFailedRequestUser(uwr, user) : ZenririoNetwork.IsFailedRequest(uwr));
-			Assert.Equal(message, ZenririoNetwork.lastErrorMessage);
-			// An answer of any kind keeps the client online; a 400 with another user fills that user in (restore flow).
-			Assert.True(ZenririoNetwork.isOnline);
-			Assert.Equal(withUser ? otherUserId : 0, user.id);
-		}
-	}
-
+	/// <summary>Against a stand-in server of its own: a registered player's next start syncs everything and opens the main
+	/// menu; with that server down the same start fails.</summary>
 	[Fact]
-	public void IsFailedRequestMarksAnUnreachableServerOffline()
+	public void BootAndServerSync()
 	{
-		GameHost.NewLaunch();
-		var uwr = UnityEngine.Networking.UnityWebRequest.Get(DownUrl() + "/api/status");
-		uwr.SendWebRequest();
-		Assert.True(GameHost.Run(() => uwr.isDone, 100));
-		ZenririoNetwork.isOnline = true;
-		Assert.True(ZenririoNetwork.IsFailedRequest(uwr));
-		Assert.False(ZenririoNetwork.isOnline);
-		Assert.Equal("Cannot connect to destination host", ZenririoNetwork.lastErrorMessage);
-	}
-
-	[Fact]
-	public void SingletonMadeFromResourcesOutlivesSceneLoadsAndDestroysCopies()
-	{
-		GameHost.NewLaunch();
+		GameServer server = GameServer.Start(0);
 		try
 		{
-			Assert.Null(GameObject.Find("+TimeManager"));
-			TimeManager first = TimeManager.Instance;
-			Assert.Equal("+TimeManager", first.gameObject.name);
-			SceneManager.LoadScene("MainMenu");
-			PlayerLoop.RunFrames(2);
-			Assert.True(first != null, "kept across the scene load");
-			Assert.Same(first, TimeManager.Instance);
+			string dir = NewDir(), name = UniqueName("boot");
+			Register(dir, name, server.BaseUrl);
+			int id = AppStateManager.Instance.GetUser().id;
 
-			var copy = new GameObject("+TimeManager").AddComponent<TimeManager>();
-			Assert.True(copy == null, "the copy is destroyed in its Awake");
-			Assert.Same(first, TimeManager.Instance);
-			Assert.Single(UnityEngine.Object.FindObjectsOfType<TimeManager>());
+			// The next start restores the saved user and pulls the whole server state before it may continue.
+			GameHost.NewLaunch(dir);
+			PointAt(server.BaseUrl);
+			Assert.True(GameHost.Boot(() => Current == "MAIN_MENU", 600), "sync of the returning user, then the main menu");
+			Assert.True(PreloaderManager.canContinue && ZenririoNetworkManager.Instance.IsUserAvailable());
+			AppStateManager state = AppStateManager.Instance;
+			Assert.Equal(id, state.GetUser().id);
+			Assert.Equal(name, state.GetUser().name);
+			Assert.Equal(500, state.GetInventory().cSoft.amount);
+			Assert.Equal(50, state.GetInventory().cHard.amount);
+			Assert.Equal(2, state.GetInventory().cArenaTickets.amount);
+			Assert.Equal(state.GetSettingsList().GetLevelList(), state.GetLevelPlayList().GetLevelList());
+			Assert.Equal(8, state.GetLevelPlayList().GetList().Count);
+			Assert.Equal(6, state.GetSkinList().userSkins.Count);
+			Assert.NotNull(state.GetCurrentArena());
+
+			StateUser read = null;
+			ZenririoNetworkManager.Instance.apiUser.GetUser((u, ok) => read = ok ? u : null, state.GetUser());
+			Assert.True(GameHost.Run(() => read != null, 100), "user read back");
+			Assert.Equal(name, read.name);
+			Assert.Equal(id, read.id);
+
+			// With the server down the same start ends in failure.
+			server.Stop();
+			GameHost.NewLaunch(dir);
+			PointAt(server.BaseUrl);
+			Assert.True(GameHost.Boot(() => PreloaderManager.hasFailed, 600), "sync fails");
+			Assert.False(PreloaderManager.canContinue);
 		}
-		finally
-		{
-			// The destroyed copy's OnDestroy sets isDestroying for the rest of the process; later launches need it clear.
-			typeof(SingletonBase<TimeManager>).GetField("isDestroying", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, false);
-		}
+		finally { server.Stop(); }
 	}
 
 	[Fact]
-	public void RealtimeWaitEndsAfterItsFramesWhileTheGameIsPaused()
+	public void OnboardingAndRegistration()
 	{
+		// A first start: nobody is saved, so the onboarding level loads.
 		GameHost.NewLaunch();
-		var pause = new GameObject("pause");
-		TimeManager.Instance.SetMyTimeScale(pause, 0f, 100);
-		var realtime = new GameObject("realtime").AddComponent<TimedDestroy>();
-		realtime.ignoreTimescale = true;
-		realtime.timeToDestroy = 1f;
-		var scaled = new GameObject("scaled").AddComponent<TimedDestroy>();
-		PlayerLoop.RunFrame(); // Start starts the waits
-		int frames = 0;
-		while (realtime != null && frames < 100) { PlayerLoop.RunFrame(); frames++; }
-		// One second of 0.02 s frames, although the game's time stands still.
-		Assert.Equal(50, frames);
-		Assert.True(scaled != null);
+		Assert.True(GameHost.Boot(() => LoadManager.Instance.currentSceneData?.levelSettings?.isOnboardingLevel == true, 600));
+		PlayerLoop.RunFrames(60); // its intro
+		Assert.False(ZenririoNetworkManager.Instance.IsUserAvailable());
+
+		// Its win opens the character choice (LevelManager.WinAnimation on the onboarding level; playing is job 6's test).
+		Router.Instance.StartRoute("CHOOSE_MEH_PANEL");
+		Assert.True(GameHost.Run(() => Current == "CHOOSE_MEH_PANEL", 300));
+		var choose = UnityEngine.Object.FindObjectOfType<ChooseMehPanel>();
+		choose.SkinPressed(2);
+		choose.SelectPressed();
+		Assert.True(GameHost.Run(() => Current == "INPUT_PANEL", 300));
+		Assert.Equal("Blood Baron", Data.GetFirstTimeSkinSelection());
+
+		var input = UnityEngine.Object.FindObjectOfType<InputPanel>();
+		input.SetUsername("ab");
+		Assert.True(input.errorText.gameObject.activeSelf);
+		PlayerLoop.RunFrames(30);
+		string name = UniqueName("new");
+		input.SetUsername(name + "\u200B");
+		Assert.True(GameHost.Run(() => Current == "MAIN_MENU", 600), "registered, synced, skin given, main menu");
+
+		AppStateManager state = AppStateManager.Instance;
+		Assert.Equal(name, state.GetUser().name);
+		Assert.True(state.GetUser().id > 0);
+		Assert.Equal("Blood Baron", state.GetSkinList().selectedSkin.skin.name);
+		Assert.Equal(string.Empty, Data.GetFirstTimeSkinSelection());
+		StateUser read = null;
+		ZenririoNetworkManager.Instance.apiUser.GetUser((u, ok) => read = ok ? u : null, state.GetUser());
+		Assert.True(GameHost.Run(() => read != null, 100));
+		Assert.Equal(name, read.name);
+	}
+
+	[Fact]
+	public void ConnectionFailureAndRetry()
+	{
+		string dir = NewDir();
+		Register(dir, UniqueName("retry"));
+
+		// The server is out of reach at the next start: the failure screen opens.
+		GameHost.NewLaunch(dir);
+		PointAt(DownUrl());
+		Assert.True(GameHost.Boot(() => Current == "FAILURE_PANEL", 900), "failure screen");
+		Assert.True(PreloaderManager.hasFailed);
+		Assert.False(ZenririoNetwork.isOnline);
+
+		// It is back: Try Again syncs and opens the main menu.
+		PointAt(GameHost.Server.BaseUrl);
+		UnityEngine.Object.FindObjectOfType<FailurePanel>().TryAgainPressed();
+		Assert.True(GameHost.Run(() => Current == "MAIN_MENU", 900), "main menu after the retry");
+		Assert.True(PreloaderManager.canContinue);
+		Assert.False(PreloaderManager.hasFailed);
+		Assert.Equal(500, AppStateManager.Instance.GetInventory().cSoft.amount);
+	}
+
+	[Fact]
+	public void MainMenuHub()
+	{
+		using var relay = new Relay();
+		Register(NewDir(), UniqueName("hub"), relay.BaseUrl);
+		relay.Clear();
+		Router.Instance.StartRoute("MAIN_MENU");
+		Assert.True(GameHost.Run(() => Current == "MAIN_MENU", 300));
+		StateArena arena = AppStateManager.Instance.GetCurrentArena().arena;
+		StateTemporary temp = AppStateManager.Instance.GetStateTemporary();
+		Assert.True(GameHost.Run(() => temp.arenaRanks != null && temp.levelRanks != null && temp.bestRanks != null
+			&& arena.currentGlobalCount >= 0 && arena.rankingLists != null, 300), "ranks and arena data");
+		foreach (string board in new[] { "arena-total", "level-total", "best-total" })
+			Assert.Single(relay.Bodies("GET /api/v1/leaderboards/" + board + "/ranking"));
+		Assert.Single(relay.Bodies("GET /api/v1/arenas/" + arena.id + "/leaderboard"));
+
+		var main = UnityEngine.Object.FindObjectOfType<MainPanel>();
+		Assert.Equal(arena.currentGlobalCount.ToString(), main.galacticCount.text);
+		// The arena stays shut until six levels are finished.
+		main.ArenaButtonPressed();
+		Assert.True(GameHost.Run(() => Current == "NOT_TALL_ENOUGH_PANEL", 300));
 	}
 
 	[Fact]
@@ -349,21 +338,7 @@ public class BootAndNetworkTests
 		Assert.Equal("shop_open", Batches()[2].Single().GetProperty("parameters").GetProperty("type").GetString());
 	}
 
-	/// <summary>A routed panel as a scene holds it (panel, CanvasGroup, instant UIPanelAnimation, Route), shown.</summary>
-	static void Show<T>(string id) where T : UIPanelBase
-	{
-		var go = new GameObject(id, typeof(RectTransform), typeof(CanvasGroup));
-		go.SetActive(false);
-		go.AddComponent<T>();
-		var anim = go.AddComponent<UIPanelAnimation>();
-		anim.defaultShow = new PanelAnimationParam(PanelAnimationDirection.Instant);
-		anim.defaultHide = new PanelAnimationParam(PanelAnimationDirection.Instant);
-		var route = go.AddComponent<Route>();
-		route.id = id;
-		route.InitAndRegister();
-		Router.Instance.StartRoute(id);
-		Assert.True(GameHost.Run(() => Router.Instance.GetCurrentRouteCall()?.routeId == id, 100));
-	}
+	// ---- Rules ----
 
 	[Fact]
 	public void FourFailedStatusChecksInARowOpenTheFailurePanelOutsideGameplay()
@@ -403,5 +378,114 @@ public class BootAndNetworkTests
 		Assert.Equal(1, Opened());
 		Calls(1, down);
 		Assert.Equal(2, Opened());
+	}
+
+	[Theory]
+	[InlineData(200, "{\"status\":\"ok\"}", false, "before", 0)]
+	[InlineData(200, "{\"errors\":[{\"message\":\"\",\"detail\":\"\"}]}", false, "before", 0)]
+	[InlineData(403, "{}", false, "before", 0)]
+	[InlineData(422, "{\"errors\":[{\"message\":\"Name taken\",\"detail\":\"d\"}],\"meta\":{\"user\":{\"id\":7}}}", true, "Name taken", 0)]
+	[InlineData(401, "{\"errors\":[{\"message\":\"\",\"detail\":\"Token unknown\"}]}", true, "Token unknown", 0)]
+	[InlineData(400, "{\"errors\":[{\"message\":\"Facebook id taken\"}],\"meta\":{\"user\":{\"id\":7,\"name\":\"Other\"}}}", true, "Facebook id taken", 7)]
+	[InlineData(404, "{\"errors\":[{\"message\":\"Route not found\"}]}", true, "404 response.", 0)]
+	[InlineData(500, "{\"errors\":[{\"message\":\"Server error\"}]}", true, "500 response.", 0)]
+	[InlineData(200, "<html>busy</html>", true, "<html>busy</html>", 0)]
+	[InlineData(200, "", true, "before", 0)]
+	public void IsFailedRequestClassifiesAnswers(int status, string body, bool failed, string message, int otherUserId)
+	{
+		GameHost.NewLaunch();
+		AppStateManager.Instance.Init();
+		using var relay = new Relay { Answer = r => (status, body) };
+		foreach (bool withUser in new[] { false, true })
+		{
+			var uwr = UnityEngine.Networking.UnityWebRequest.Get(relay.BaseUrl + "/api/v1/anything");
+			uwr.SendWebRequest();
+			Assert.True(GameHost.Run(() => uwr.isDone, 100));
+			ZenririoNetwork.lastErrorMessage = "before";
+			ZenririoNetwork.isOnline = true;
+			var user = new StateUser();
+			Assert.Equal(failed, withUser ? ZenririoNetwork.IsFailedRequestUser(uwr, user) : ZenririoNetwork.IsFailedRequest(uwr));
+			Assert.Equal(message, ZenririoNetwork.lastErrorMessage);
+			// An answer of any kind keeps the client online; a 400 with another user fills that user in (restore flow).
+			Assert.True(ZenririoNetwork.isOnline);
+			Assert.Equal(withUser ? otherUserId : 0, user.id);
+		}
+	}
+
+	[Fact]
+	public void IsFailedRequestMarksAnUnreachableServerOffline()
+	{
+		GameHost.NewLaunch();
+		var uwr = UnityEngine.Networking.UnityWebRequest.Get(DownUrl() + "/api/status");
+		uwr.SendWebRequest();
+		Assert.True(GameHost.Run(() => uwr.isDone, 100));
+		ZenririoNetwork.isOnline = true;
+		Assert.True(ZenririoNetwork.IsFailedRequest(uwr));
+		Assert.False(ZenririoNetwork.isOnline);
+		Assert.Equal("Cannot connect to destination host", ZenririoNetwork.lastErrorMessage);
+	}
+
+	[Theory]
+	[InlineData("GET /api/v1/currencies", 1, true)]
+	[InlineData("GET /api/v1/currencies", 2, false)]
+	[InlineData("GET /api/v1/users/{id}", 2, false)]
+	[InlineData("GET /api/v1/settings", 2, false)]
+	[InlineData("GET /api/v1/arenas", 2, true)]
+	[InlineData("GET /api/v1/user-challenges", 2, true)]
+	[InlineData("GET /api/v1/notifications/", 2, true)]
+	public void SyncRetriesEachStepOnce(string request, int failures, bool completes)
+	{
+		using var relay = new Relay();
+		Register(NewDir(), UniqueName("retry"), relay.BaseUrl);
+		request = request.Replace("{id}", AppStateManager.Instance.GetUser().id.ToString());
+		relay.Clear();
+		relay.Answer = FailTimes(request, failures);
+
+		ZenririoNetworkManager.Instance.RetrySync();
+		Assert.True(GameHost.Run(() => PreloaderManager.canContinue || PreloaderManager.hasFailed, 300));
+		PlayerLoop.RunFrames(10);
+		// Each step is asked again once after a failure, never more.
+		Assert.Equal(2, relay.Bodies(request).Count);
+		// Arenas, challenges and notifications may fail twice; the other steps may not.
+		Assert.Equal(completes, PreloaderManager.canContinue);
+		Assert.Equal(!completes, PreloaderManager.hasFailed);
+	}
+
+	// ---- Game files on the frame loop ----
+
+	[Fact]
+	public void SingletonMadeFromResourcesOutlivesSceneLoadsAndDestroysCopies()
+	{
+		GameHost.NewLaunch();
+		Assert.Null(GameObject.Find("+TimeManager"));
+		TimeManager first = TimeManager.Instance;
+		Assert.Equal("+TimeManager", first.gameObject.name);
+		SceneManager.LoadScene("MainMenu");
+		PlayerLoop.RunFrames(2);
+		Assert.True(first != null, "kept across the scene load");
+		Assert.Same(first, TimeManager.Instance);
+
+		var copy = new GameObject("+TimeManager").AddComponent<TimeManager>();
+		Assert.True(copy == null, "the copy is destroyed in its Awake");
+		Assert.Same(first, TimeManager.Instance);
+		Assert.Single(UnityEngine.Object.FindObjectsOfType<TimeManager>());
+	}
+
+	[Fact]
+	public void RealtimeWaitEndsAfterItsFramesWhileTheGameIsPaused()
+	{
+		GameHost.NewLaunch();
+		var pause = new GameObject("pause");
+		TimeManager.Instance.SetMyTimeScale(pause, 0f, 100);
+		var realtime = new GameObject("realtime").AddComponent<TimedDestroy>();
+		realtime.ignoreTimescale = true;
+		realtime.timeToDestroy = 1f;
+		var scaled = new GameObject("scaled").AddComponent<TimedDestroy>();
+		PlayerLoop.RunFrame(); // Start starts the waits
+		int frames = 0;
+		while (realtime != null && frames < 100) { PlayerLoop.RunFrame(); frames++; }
+		// One second of 0.02 s frames, although the game's time stands still.
+		Assert.Equal(50, frames);
+		Assert.True(scaled != null);
 	}
 }

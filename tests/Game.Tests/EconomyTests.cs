@@ -10,20 +10,30 @@ using Xunit;
 
 public class EconomyTests
 {
-	/// <summary>A fresh launch whose player registers as InputPanel does, then waits for the startup sync.</summary>
+	/// <summary>A fresh launch whose player registers as InputPanel does, then the startup sync. The first scene holds what
+	/// Preload holds but the loader (the test plays the new player): camera, LevelSettings, the managers with their prefabs' parts.</summary>
 	static void Registered(string name = "Trader")
 	{
 		GameHost.NewLaunch();
-		DropStaleBillingHandlers();
 		Debug.Messages = new List<(LogType, string)>();
 		// The game mutes its log in GlobalSettings.Start; the tests keep it on to see exceptions.
 		PlayerLoop.Updating += () => Debug.unityLogger.logEnabled = true;
-		new GameObject("+InitManager").AddComponent<InitManager>();
+		UnityEngine.SceneManagement.SceneManager.RegisterScene("Preload", () =>
+		{
+			new GameObject("Main Camera") { tag = "MainCamera" }.AddComponent<Camera>();
+			new GameObject("LevelSettings") { tag = TAGS.LEVEL_SETTINGS }.AddComponent<LevelSettings>();
+			var managers = new GameObject("+LevelManager");
+			foreach (Type t in new[] { typeof(LevelManager), typeof(ArenaLevelManager), typeof(StoryText) }) Wire(managers.AddComponent(t), 1);
+			new GameObject("+InitManager").AddComponent<InitManager>();
+		});
+		UnityEngine.SceneManagement.SceneManager.LoadScene("Preload");
 		PlayerLoop.RunFrames(2);
+		SoundManager.Instance.musicMixer = new UnityEngine.Audio.AudioMixer();
+		SoundManager.Instance.gameObject.AddComponent<MusicManager>();
+		EventManager.Instance.gameObject.AddComponent<MenuLifecycleManager>();
 		PreloaderManager.ResetCanContinue();
 		ZenririoNetworkManager.Instance.Register(name);
 		Assert.True(GameHost.Run(() => PreloaderManager.canContinue, 600), "startup sync");
-		Make<UIRoot>("+UIRoot").gameObject.SetActive(true);
 	}
 
 	static IEnumerable<string> Exceptions => Debug.Messages.Where(m => m.type == LogType.Exception).Select(m => m.message);
@@ -31,62 +41,57 @@ public class EconomyTests
 	static AppStateManager State => AppStateManager.Instance;
 	static StateInventory Inventory => State.GetInventory();
 
-	/// <summary>A component as a scene holds it: each unset object field refers to an object of its type, and
-	/// serializable value classes exist, as the editor leaves them. The object stays inactive until the caller wakes it.</summary>
-	static T Make<T>(string name, Transform parent = null) where T : Component => (T)Make(typeof(T), name, parent, 2);
-
-	static Component Make(Type type, string name, Transform parent, int depth)
+	/// <summary>A component as a scene holds it (inactive until the caller wakes it), see Wire.</summary>
+	static T Make<T>(string name) where T : Component
 	{
 		var go = new GameObject(name, typeof(RectTransform));
-		if (parent == null) go.SetActive(false); else go.transform.SetParent(parent, false);
-		Component c = go.GetComponent(type) ?? go.AddComponent(type);
-		for (Type t = type; t != typeof(MonoBehaviour) && t != typeof(Component) && t != null; t = t.BaseType)
+		go.SetActive(false);
+		return (T)Wire(go.AddComponent<T>(), 2);
+	}
+
+	/// <summary>As the editor leaves a script: each unset object reference points to a child carrying its type, serializable
+	/// classes and their array elements exist.</summary>
+	static Component Wire(Component c, int depth)
+	{
+		for (Type t = c.GetType(); t != typeof(MonoBehaviour) && t != typeof(Component) && t != null; t = t.BaseType)
 			foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
 			{
 				Type ft = f.FieldType;
-				if (!(f.IsPublic || f.IsDefined(typeof(SerializeField))) || f.IsNotSerialized || f.IsDefined(typeof(HideInInspector)) || f.GetValue(c) != null || ft.IsAbstract || ft.IsInterface) continue;
-				if (ft == typeof(GameObject)) f.SetValue(c, new GameObject(f.Name, typeof(RectTransform)) { transform = { parent = go.transform } });
-				else if (typeof(Component).IsAssignableFrom(ft)) { if (depth > 0) f.SetValue(c, Make(ft, f.Name, go.transform, depth - 1)); }
+				if (!(f.IsPublic || f.IsDefined(typeof(SerializeField))) || f.IsNotSerialized || f.IsDefined(typeof(HideInInspector)) || ft.IsAbstract || ft.IsInterface) continue;
+				object v = f.GetValue(c);
+				if (v is Array a && Serializable(ft.GetElementType()))
+					for (int i = 0; i < a.Length; i++) a.SetValue(a.GetValue(i) ?? Activator.CreateInstance(ft.GetElementType()), i);
+				if (v != null) continue;
+				var child = new GameObject(f.Name, typeof(RectTransform)) { transform = { parent = c.transform } };
+				if (ft == typeof(GameObject)) f.SetValue(c, child);
+				else if (typeof(Component).IsAssignableFrom(ft)) { if (depth > 0) f.SetValue(c, Wire(child.GetComponent(ft) ?? child.AddComponent(ft), depth - 1)); }
 				else if (ft.IsArray) f.SetValue(c, Array.CreateInstance(ft.GetElementType(), 0));
-				else if (ft.IsClass && ft.IsSerializable && !typeof(Delegate).IsAssignableFrom(ft) && ft.GetConstructor(Type.EmptyTypes) != null && !typeof(UnityEngine.Object).IsAssignableFrom(ft))
-					f.SetValue(c, Activator.CreateInstance(ft));
+				else if (Serializable(ft)) f.SetValue(c, Activator.CreateInstance(ft));
 			}
 		return c;
 	}
 
-	/// <summary>A routed panel as the panel holders carry it, shown and hidden at once.</summary>
-	static T Panel<T>(string routeId) where T : UIPanelBase
-	{
-		T panel = Make<T>(routeId);
-		panel.gameObject.AddComponent<CanvasGroup>();
-		var anim = panel.gameObject.AddComponent<UIPanelAnimation>();
-		anim.defaultShow = new PanelAnimationParam(PanelAnimationDirection.Instant);
-		anim.defaultHide = new PanelAnimationParam(PanelAnimationDirection.Instant);
-		var route = panel.gameObject.AddComponent<Route>();
-		route.id = routeId;
-		route.InitAndRegister();
-		return panel;
-	}
+	static bool Serializable(Type t) => t.IsClass && t.IsSerializable && !typeof(Delegate).IsAssignableFrom(t) && t.GetConstructor(Type.EmptyTypes) != null && !typeof(UnityEngine.Object).IsAssignableFrom(t);
 
 	static string CurrentRoute => Router.Instance.GetCurrentRouteCall()?.routeId;
 
-	static bool Show(string routeId, object param = null)
+	/// <summary>Starts a route (its panel group loads as the router does it) and returns its panel once it is on top.</summary>
+	static T Show<T>(string routeId, object param = null) where T : UIPanelBase
 	{
 		Router.Instance.StartRoute(routeId, param);
-		return GameHost.Run(() => CurrentRoute == routeId, 300);
+		Assert.True(GameHost.Run(() => CurrentRoute == routeId, 600), routeId);
+		return RouterLists.staticRoutes[routeId].route.GetComponent<T>();
 	}
 
 	/// <summary>A new player on the main menu opens the daily reward panel; its box opens and the gold is added.</summary>
 	static DailyRewardPanel OpenDailyReward(out int gold)
 	{
 		Registered();
-		Panel<UIPanelBase>("MAIN_MENU");
-		DailyRewardPanel panel = Panel<DailyRewardPanel>("DAILY_REWARD_PANEL");
-		Assert.True(Show("MAIN_MENU"));
+		Show<MainPanel>("MAIN_MENU");
 		int soft = Inventory.cSoft.amount;
 		StateUserBox daily = Inventory.GetDailyReward();
 		Assert.NotNull(daily);
-		Assert.True(Show("DAILY_REWARD_PANEL"));
+		DailyRewardPanel panel = Show<DailyRewardPanel>("DAILY_REWARD_PANEL");
 		Assert.True(GameHost.Run(() => daily.opened && Inventory.cSoft.amount > soft, 300), "the daily box opens");
 		gold = Inventory.cSoft.amount - soft;
 		Assert.True(GameHost.Run(() => panel.adButton.gameObject.activeSelf, 100), "the video offer shows");
@@ -125,16 +130,12 @@ public class EconomyTests
 		Assert.Equal(soft, Inventory.cSoft.amount);
 
 		// A watched video pays the gold twice more.
+		panel = OpenDailyReward(out gold);
+		soft = Inventory.cSoft.amount;
 		Ads.RewardedVideo.SetVideoWatched(true);
-		try
-		{
-			panel = OpenDailyReward(out gold);
-			soft = Inventory.cSoft.amount;
-			panel.WatchAd();
-			Assert.True(GameHost.Run(() => CurrentRoute == "MAIN_MENU", 300));
-			Assert.Equal(soft + 2 * gold, Inventory.cSoft.amount);
-		}
-		finally { Ads.RewardedVideo.SetVideoWatched(false); }
+		panel.WatchAd();
+		Assert.True(GameHost.Run(() => CurrentRoute == "MAIN_MENU", 300));
+		Assert.Equal(soft + 2 * gold, Inventory.cSoft.amount);
 		Assert.Empty(Exceptions);
 	}
 
@@ -149,14 +150,6 @@ public class EconomyTests
 	}
 
 	static StateProduct Product(StateProductType type, Func<StateProduct, bool> which) => State.GetProductList().GetProductListByType(type).First(which);
-
-	/// <summary>The billing stand-in's events are static: handlers of managers from earlier launches are dropped.</summary>
-	static void DropStaleBillingHandlers()
-	{
-		foreach (FieldInfo f in typeof(Billing).GetFields(BindingFlags.Static | BindingFlags.NonPublic))
-			if (f.GetValue(null) is Delegate d)
-				f.SetValue(null, Delegate.Combine(d.GetInvocationList().Where(h => !(h.Target is UnityEngine.Object o) || o != null).ToArray()));
-	}
 
 	[Fact]
 	public void ShopAndPurchases()
@@ -298,30 +291,108 @@ public class EconomyTests
 	}
 
 	[Fact]
-	public void ProbeHost()
+	public void ArenaEvent()
 	{
-		Registered2();
-		Router.Instance.StartRoute("MAIN_MENU");
-		Console.WriteLine("main " + GameHost.Run(() => CurrentRoute == "MAIN_MENU", 600) + " " + UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
-		Router.Instance.StartRoute("DAILY_REWARD_PANEL");
-		Console.WriteLine("daily " + GameHost.Run(() => CurrentRoute == "DAILY_REWARD_PANEL", 600) + " soft " + Inventory.cSoft.amount);
-		PlayerLoop.RunFrames(200);
-		Console.WriteLine("soft " + Inventory.cSoft.amount);
-		Router.Instance.StartRoute("ARENA_MAIN");
-		Console.WriteLine("arena " + GameHost.Run(() => CurrentRoute == "ARENA_MAIN", 600));
-		foreach (var e in Exceptions) Console.WriteLine("EXC " + e);
+		Registered();
+		StateArenaDescriptor current = State.GetCurrentArena();
+		StateArena arena = current.arena;
+		Assert.Equal(("3_caves", StateArenaState.Open), (current.level.name, arena.GetArenaState()));
+		ArenaMainPanel main = Show<ArenaMainPanel>("ARENA_MAIN");
+		Assert.True(main.buyButtons.activeSelf && main.ticketButtonEnabled.activeSelf);
+
+		// A ticket buys three tries and the arena level loads; its manager takes the first try.
+		main.StartArenaOnSelectedLevelTicket();
+		Assert.True(GameHost.Run(() => CurrentRoute == "ARENA_PAY_DIALOG", 300));
+		RouterLists.staticRoutes["ARENA_PAY_DIALOG"].route.GetComponent<ArenaPayDialog>().OnAnyClick();
+		Assert.True(GameHost.Run(() => LoadManager.Instance.currentSceneData.playMode == PlayMode.Arena && arena.lastStartedArenaPlay != null, 600), "arena level");
+		Assert.Equal("3_caves", UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
+		Assert.Equal((1, 3, 2, 1, StateCurrencyType.ArenaTicket), (Inventory.cArenaTickets.amount, arena.maxRetries, arena.retries, arena.playCount, arena.currencyType));
+
+		// The run ends in 31.5 s, as the level's win stores it: the best run goes to the server and leads the board.
+		StateArenaPlay run = arena.lastStartedArenaPlay;
+		(run.time, run.replay) = (31.5f, "");
+		arena.EndArenaPlay(run);
+		Assert.True(GameHost.Run(() => arena.serverPlay != null, 300), "run uploaded");
+		Assert.Equal(31.5f, arena.serverPlay.time);
+		StateArenaPlayRankLists board = null;
+		ZenririoNetworkManager.Instance.GetArenaLeaderboard(l => board = l);
+		Assert.True(GameHost.Run(() => board != null, 300), "leaderboard");
+		StateArenaPlay mine = arena.GetArenaRankForScope(RankScope.Global);
+		Assert.Equal((1, 31.5f), (mine.rank, mine.time));
+
+		// The summary offers the ticket back for a video; with none watched, nothing comes back.
+		ArenaSummaryPanel summary = Show<ArenaSummaryPanel>("ARENA_SUMMARY");
+		Assert.True(summary.refundButton.activeSelf && summary.refundTicketImage.activeSelf);
+		summary.OnRefund();
+		Assert.True(GameHost.Run(() => CurrentRoute == "ARENA_MAIN", 600));
+		ZenririoNetworkManager.Instance.GetCurrencies();
+		PlayerLoop.RunFrames(20);
+		Assert.Equal(1, Inventory.cArenaTickets.amount);
 	}
 
-	static void Registered2(string name = "Trader")
+	/// <summary>The challenge panel of a registered player, whose challenges are on the tutorial level; its scene holds the
+	/// LevelSettings with the story text.</summary>
+	static DailyChallengesPanel ChallengePanel()
 	{
-		GameHost.NewLaunch();
-		DropStaleBillingHandlers();
-		Debug.Messages = new List<(LogType, string)>();
-		PlayerLoop.Updating += () => Debug.unityLogger.logEnabled = true;
-		new GameObject("+InitManager").AddComponent<InitManager>();
+		Registered();
+		LevelDataEntry tutorial = Data.GetLevelDataEntry("0_tutorial");
+		UnityEngine.SceneManagement.SceneManager.RegisterScene(tutorial.scenePath, () =>
+		{
+			var settings = new GameObject("LevelSettings") { tag = TAGS.LEVEL_SETTINGS };
+			Wire(settings.AddComponent<StoryText>(), 0);
+			LevelSettings s = settings.AddComponent<LevelSettings>();
+			(s.levelName, s.displayName) = (tutorial.levelName, tutorial.displayName);
+		});
+		return Show<DailyChallengesPanel>("DAILY_CHALLENGES_PANEL");
+	}
+
+	/// <summary>The player's part of a run: the first touch starts it, reaching the carrot after time seconds ends it.
+	/// Returns the route the level ends on.</summary>
+	static string PlayRun(float time)
+	{
+		SceneData scene = null;
+		Assert.True(GameHost.Run(() => (scene = LoadManager.Instance.currentSceneData).levelState == LevelState.ReadyToStart, 600), "level ready");
+		LevelManager.SendLevelEvent(new LevelEvent(LevelEvent.Type.StartTheGameRequest, null));
+		Assert.True(GameHost.Run(() => scene.levelState == LevelState.Playing, 100), "playing");
+		EventManager.Instance.SendPlayerEvent(new PlayerEvent(PlayerEvent.Type.PlayerWon, time));
+		Assert.True(GameHost.Run(() => CurrentRoute.StartsWith("DAILY_CHALLENGE"), 600), "challenge outcome");
+		return CurrentRoute;
+	}
+
+	[Fact]
+	public void DailyChallenge()
+	{
+		DailyChallengesPanel panel = ChallengePanel();
+		StateUserChallenge challenge = State.GetChallengeList().GetActiveChallenge();
+		Assert.Equal((StateChallengeType.AllCoins, "0_tutorial"), (challenge.type, challenge.level.name));
 		PlayerLoop.RunFrames(2);
-		PreloaderManager.ResetCanContinue();
-		ZenririoNetworkManager.Instance.Register(name);
-		Assert.True(GameHost.Run(() => PreloaderManager.canContinue, 600), "startup sync");
+		Assert.Equal(string.Format(DailyChallengesPanel.allCoinsText, "Tutorial", 25), panel.questDescription.text);
+		Assert.True(panel.playButton.activeSelf && !panel.completedText.activeSelf);
+
+		// The level loads in challenge mode; a run in time that misses the coins fails the challenge.
+		panel.PlayTheLevel();
+		Assert.Equal("DAILY_CHALLENGE_FAIL_PANEL", PlayRun(20f));
+		SceneData scene = LoadManager.Instance.currentSceneData;
+		Assert.Equal(("0_tutorial", LevelPlayMode.DailyChallenge, PlayMode.Solo), (scene.levelData.levelName, scene.levelPlayMode, scene.playMode));
+		Assert.Same(challenge, scene.levelChallenge);
+		Assert.Empty(Exceptions);
+	}
+
+	[Fact]
+	public void SpeedRunChallengeIsWonOnlyUnderTheScaledParTime()
+	{
+		DailyChallengesPanel panel = ChallengePanel();
+		// With the coin challenge done, the speed run is the active one: par 20 s times 0.8.
+		State.GetChallengeList().challenges[0].status = false;
+		panel.Init();
+		Assert.Equal(string.Format(DailyChallengesPanel.superParTimeText, "Tutorial", 16), panel.questDescription.text);
+		panel.PlayTheLevel();
+		Assert.Equal("DAILY_CHALLENGE_FAIL_PANEL", PlayRun(16.5f));
+		RouterLists.staticRoutes["DAILY_CHALLENGE_FAIL_PANEL"].route.GetComponent<DailyChallengeFailPanel>().RestartLevel();
+		Assert.Equal("DAILY_CHALLENGES_PANEL", PlayRun(15.5f));
+		// A challenge win is not a level result: the level's own best stays unset.
+		PlayerLoop.RunFrames(50);
+		Assert.Equal(0f, State.GetLevelPlayList().GetLevelPlayByName("0_tutorial").time);
+		Assert.Empty(Exceptions);
 	}
 }

@@ -50,7 +50,11 @@ public static class GameHost
 		if (firstValues == null)
 		{
 			firstValues = new List<(FieldInfo, object)>();
-			Type[] types = typeof(InitManager).Assembly.GetTypes().Where(t => !t.IsGenericTypeDefinition && !t.Name.StartsWith("<")).ToArray();
+			// The platform stand-ins (sign-in, billing, push, ads) are part of the process too.
+			string[] platform = { "SA.", "Firebase.", "VoxelBusters.", "Ads", "Facebook." };
+			Type[] types = typeof(InitManager).Assembly.GetTypes()
+				.Concat(typeof(SPFacebook).Assembly.GetTypes().Where(t => t.Namespace == null || platform.Any(p => t.Namespace.StartsWith(p))))
+				.Where(t => !t.IsGenericTypeDefinition && !t.Name.StartsWith("<")).ToArray();
 			// The closed generic bases too (SingletonBase<T>, SceneSingletonBase<T>, ...): each has its own statics.
 			foreach (Type t in types.Concat(types.SelectMany(t => Bases(t))).Distinct())
 				foreach (FieldInfo f in t.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))

@@ -20,8 +20,6 @@ public class MenuTests
 	static int made;
 	static string NewName(string prefix) => prefix + (DateTime.UtcNow.Ticks / 10000 % 10000000) + made++;
 
-	static readonly PanelAnimationDirection Fade = PanelAnimationDirection.FadeIn;
-
 	/// <summary>What the Preload scene and the prefabs hold: camera, LevelSettings, UI root, InitManager, and the singletons' sibling parts.</summary>
 	static SoundManager Preload(Action before = null, string dataDir = null)
 	{
@@ -193,8 +191,8 @@ public class MenuTests
 	public void RouterShowsFocusesAndGoesBack()
 	{
 		GameHost.NewLaunch();
-		var first = Panel<NotTallEnoughPanel>("NOT_TALL_ENOUGH_PANEL", Fade);
-		var second = Panel<DebugPanel>("DEBUG_PANEL", Fade);
+		var first = Panel<NotTallEnoughPanel>("NOT_TALL_ENOUGH_PANEL", PanelAnimationDirection.FadeIn);
+		var second = Panel<DebugPanel>("DEBUG_PANEL", PanelAnimationDirection.FadeIn);
 
 		Router.Instance.StartRoute("NOT_TALL_ENOUGH_PANEL");
 		Assert.True(GameHost.Run(() => Shown(first), 100));
@@ -309,19 +307,17 @@ public class MenuTests
 		Assert.False((bool)Server(HttpMethod.Get, "devices/" + AppStateManager.Instance.GetUser().device.id)["notifications_enabled"]);
 
 		// Sound and music toggles and sliders, wired as in the panel: flags and volumes to PlayerPrefs, volumes to the mixer.
-		T Widget<T>(out Toggle toggle) where T : Component
+		C Control<C, W>(Action<C, W> wire) where C : Component where W : Component
 		{
-			var go = new GameObject(typeof(T).Name);
+			var go = new GameObject(typeof(W).Name, typeof(RectTransform));
 			go.SetActive(false);
-			toggle = go.AddComponent<Toggle>();
-			T w = go.AddComponent<T>();
+			C control = go.AddComponent<C>();
+			wire(control, go.AddComponent<W>());
 			go.SetActive(true);
-			return w;
+			return control;
 		}
-		var soundToggle = Widget<SoundToggleWidget>(out Toggle fx);
-		fx.onValueChanged.AddListener(soundToggle.SetSound);
-		var musicToggle = Widget<MusicToggleWidget>(out Toggle music);
-		music.onValueChanged.AddListener(musicToggle.SetMusic);
+		Toggle fx = Control<Toggle, SoundToggleWidget>((t, w) => t.onValueChanged.AddListener(w.SetSound));
+		Toggle music = Control<Toggle, MusicToggleWidget>((t, w) => t.onValueChanged.AddListener(w.SetMusic));
 		Assert.True(fx.isOn && music.isOn);
 		fx.isOn = false;
 		music.isOn = false;
@@ -329,20 +325,14 @@ public class MenuTests
 		Assert.Equal(0, PlayerPrefs.GetInt("Music"));
 		Assert.False(DataStructures.settingsController.musicEnabled);
 
-		Slider VolumeSlider(bool sounds)
+		Slider Volume(bool sounds) => Control<Slider, MusicSliderWidget>((slider, w) =>
 		{
-			var go = new GameObject("slider");
-			go.SetActive(false);
-			var slider = go.AddComponent<Slider>();
 			slider.maxValue = 10;
-			var w = go.AddComponent<MusicSliderWidget>();
 			w.soundsInsteadOfMusic = sounds;
 			w.numText = Child<TextMeshProUGUI>(w);
 			slider.onValueChanged.AddListener(w.ValueChanged);
-			go.SetActive(true);
-			return slider;
-		}
-		Slider musicSlider = VolumeSlider(false), fxSlider = VolumeSlider(true);
+		});
+		Slider musicSlider = Volume(false), fxSlider = Volume(true);
 		PlayerLoop.RunFrame();
 		Assert.Equal(5f, musicSlider.value);
 		musicSlider.value = 7;
@@ -414,6 +404,11 @@ public class MenuTests
 		RouteCall card = started.Last();
 		Assert.Equal("LEVEL_INFO", card.routeId);
 		Assert.Equal("0_tutorial", ((ParamUILevelInfo)card.param).level.levelName);
+
+		// Accepting it plays the tutorial level.
+		firstTime.YesPressed();
+		Assert.True(GameHost.Run(() => LoadManager.Instance.currentSceneData.levelSettings?.levelName == "0_tutorial", 300));
+		Assert.True(LoadManager.Instance.currentSceneData.levelData.isTutorial);
 	}
 
 	[Fact]
@@ -582,7 +577,7 @@ public class MenuTests
 	{
 		Preload();
 		var home = Panel<NotTallEnoughPanel>("NOT_TALL_ENOUGH_PANEL");
-		var next = Panel<ArenaUnlocked>("ARENA_UNLOCKED");
+		var next = Wire(Panel<ArenaUnlocked>("ARENA_UNLOCKED"));
 		var dialog = Wire(Panel<UsernameDialog>("USERNAME_DIALOG"));
 		RabbitNetworkManager legacy = RabbitNetworkManager.Instance;
 		Start("NOT_TALL_ENOUGH_PANEL");

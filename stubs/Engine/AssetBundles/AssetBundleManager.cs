@@ -1,7 +1,6 @@
 // Stand-in for the game's AssetBundleManager (customised from Unity's sample): levels go to SceneManager, assets are what the host registers, else blank assets of the type asked for.
 using System;
 using System.Collections.Generic;
-using System.Linq;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 
@@ -37,18 +36,7 @@ namespace AssetBundles
 		{
 			if (!loaded.TryGetValue((assetBundleName, assetName, type), out UnityEngine.Object o) || !o)
 				loaded[(assetBundleName, assetName, type)] = o = registered.TryGetValue((assetBundleName, assetName), out var build)
-					? Prefab(build()) : Resources.Blank(assetName, type);
-			return o;
-		}
-
-		/// <summary>Takes a built object tree out of the scene: an active prefab, as a bundle's asset is.</summary>
-		static UnityEngine.Object Prefab(UnityEngine.Object o)
-		{
-			if (o is GameObject root)
-			{
-				foreach (GameObject g in root.Tree(true).ToList()) { g.isPrefab = true; g.sceneName = null; PlayerLoop.objects.Remove(g); }
-				root.activeSelf_ = true;
-			}
+					? Resources.Prefab(build()) : Resources.Blank(assetName, type);
 			return o;
 		}
 	}

@@ -5,12 +5,17 @@ using UnityEngine.UI;
 
 namespace Spine.Unity
 {
-	/// <summary>Holds the skeleton data; without exported data it starts with only the "default" skin, and skins and animations are added by name as they are asked for.</summary>
+	/// <summary>Holds the skeleton data: the "default" skin and the skins the host says the exported data holds; skins and animations
+	/// are also added by name as they are asked for.</summary>
 	public class SkeletonDataAsset : UnityEngine.Object
 	{
 		public float defaultMix;
 		SkeletonData skeletonData;
 		AnimationStateData stateData;
+		static string[] exportedSkins = new string[0];
+
+		/// <summary>Host API (not in spine-unity): the names of the skins that the exported skeleton data holds.</summary>
+		public static void RegisterSkins(params string[] names) => exportedSkins = names;
 
 		public SkeletonData GetSkeletonData(bool quiet)
 		{
@@ -18,6 +23,7 @@ namespace Spine.Unity
 			{
 				skeletonData = new SkeletonData { name = name, defaultSkin = new Skin("default") };
 				skeletonData.skins.Add(skeletonData.defaultSkin);
+				foreach (string skin in exportedSkins) skeletonData.FindSkin(skin);
 			}
 			return skeletonData;
 		}

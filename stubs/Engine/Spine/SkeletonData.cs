@@ -184,7 +184,6 @@ namespace Spine
 		}
 
 		public SlotData FindSlot(string slotName) => slots.FirstOrDefault(s => s.name == slotName);
-		public Skin FindSkin(string skinName) => skins.FirstOrDefault(s => s.name == skinName);
 		public EventData FindEvent(string eventDataName) => events.FirstOrDefault(e => e.Name == eventDataName);
 
 		/// <summary>The animation of that name; one the data lacks is made on demand, DefaultAnimationDuration long.</summary>
@@ -199,10 +198,10 @@ namespace Spine
 			return a;
 		}
 
-		/// <summary>The skin of that name; one the data lacks is made on demand (empty).</summary>
-		internal Skin FindOrAddSkin(string skinName)
+		/// <summary>The skin of that name; one the data lacks is made on demand (empty), as animations are.</summary>
+		public Skin FindSkin(string skinName)
 		{
-			Skin s = FindSkin(skinName);
+			Skin s = skins.FirstOrDefault(x => x.name == skinName);
 			if (s == null) skins.Add(s = new Skin(skinName));
 			return s;
 		}
@@ -226,7 +225,7 @@ namespace Spine
 
 		public Slot FindSlot(string slotName) => slots.FirstOrDefault(s => s.data.name == slotName);
 
-		public void SetSkin(string skinName) => SetSkin(data.FindOrAddSkin(skinName));
+		public void SetSkin(string skinName) => SetSkin(data.FindSkin(skinName));
 
 		/// <summary>Each slot's attachment (the setup one when there was no skin) is swapped for the new skin's of the same name.</summary>
 		public void SetSkin(Skin newSkin)

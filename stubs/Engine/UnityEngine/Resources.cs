@@ -1,4 +1,4 @@
-// Stand-in for Unity's Resources and TextAsset: text files from the Resources folder beside the program; other assets load as blank prefabs.
+// Stand-in for Unity's Resources and TextAsset: text files from the Resources folder beside the program; prefabs the host registers; other assets load as blank prefabs.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -19,6 +19,12 @@ namespace UnityEngine
 	public sealed class Resources
 	{
 		static readonly Dictionary<(string, Type), Object> loaded = new Dictionary<(string, Type), Object>();
+		static readonly Dictionary<string, Func<Object>> registered = new Dictionary<string, Func<Object>>();
+		static readonly Dictionary<string, Object> prefabs = new Dictionary<string, Object>();
+
+		/// <summary>Host API (not in Unity): the prefab at that path, made by build on its first load, as AssetBundleManager.RegisterAsset's;
+		/// a load for a component type gives the prefab's component of that type.</summary>
+		public static void Register(string path, Func<Object> build) => registered[path] = build;
 
 		/// <summary>The folder Resources beside the running program.</summary>
 		public static string Folder => Path.Combine(AppContext.BaseDirectory, "Resources");
@@ -28,6 +34,11 @@ namespace UnityEngine
 		public static Object Load(string path, Type systemTypeInstance)
 		{
 			if (loaded.TryGetValue((path, systemTypeInstance), out Object o) && Object.IsAlive(o)) return o;
+			if (registered.TryGetValue(path, out Func<Object> build))
+			{
+				if (!prefabs.TryGetValue(path, out Object p) || !Object.IsAlive(p)) prefabs[path] = p = Prefab(build());
+				return p is GameObject g && typeof(Component).IsAssignableFrom(systemTypeInstance) ? g.GetComponent(systemTypeInstance) : systemTypeInstance.IsInstanceOfType(p) ? p : null;
+			}
 			string file = FindFile(path);
 			if (file != null && systemTypeInstance.IsAssignableFrom(typeof(TextAsset))) o = Text(file);
 			else if (systemTypeInstance == typeof(TextAsset)) return null;
@@ -75,6 +86,17 @@ namespace UnityEngine
 			return o;
 		}
 
-		internal static void Reset() => loaded.Clear();
+		/// <summary>Takes a built object tree out of the scene: an active prefab, as an asset is.</summary>
+		internal static Object Prefab(Object o)
+		{
+			if (o is GameObject root)
+			{
+				foreach (GameObject g in root.Tree(true).ToList()) { g.isPrefab = true; g.sceneName = null; PlayerLoop.objects.Remove(g); }
+				root.activeSelf_ = true;
+			}
+			return o;
+		}
+
+		internal static void Reset() { loaded.Clear(); prefabs.Clear(); }
 	}
 }
