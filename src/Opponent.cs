@@ -85,9 +85,9 @@ public class Opponent : Character {
             if (state == PLAYERSTATE.DEAD) {
                 return;
             }
-            // Only sets the flag. WaitForLoose is not started from here.
             if (!waitForLooseStarted) {
                 waitForLooseStarted = true;
+                StartCoroutine(WaitForLoose());
             }
         } else if (other.tag == TAGS.SHOORIKEN) {
 

@@ -176,7 +176,7 @@ namespace GameServerStandIn
             Settings.Add(new("daily_challenge_par_time_multiplier", "0.8"));
             Settings.Add(new("duplicate_skin_divider", "5"));
             Settings.Add(new("client_daily_reward_hours", "[0,6,12,18]"));
-            Settings.Add(new("client_epic_step", "4"));
+            Settings.Add(new("client_epic_step", "6"));
             Settings.Add(new("client_arena_price_step", "2"));
 
             var start = DateTime.UtcNow.Date.AddDays(-1);
