@@ -384,7 +384,11 @@ public static class HostScenes
 	/// the game's scripts points to that script on the object or above it, if there is one. While depth lasts, other empty
 	/// references to components get a blank child carrying the component (wired with one level less), GameObject references a
 	/// blank child or the prefab they stand for, other assets a blank asset.</summary>
-	static void Wire(Component c, int depth) => Fill(c, c.GetType(), c, depth, 0);
+	public static T Wire<T>(T c, int depth) where T : Component
+	{
+		Fill(c, c.GetType(), c, depth, 0);
+		return c;
+	}
 
 	/// <summary>Fills the fields of a script (or of a serializable class it holds), making children under the script c.</summary>
 	static void Fill(object o, Type type, Component c, int depth, int nesting)

@@ -19,10 +19,6 @@ using Xunit;
 
 public class BootAndNetworkTests
 {
-	static string NewDir() => Path.Combine(Path.GetTempPath(), "game-tests", Guid.NewGuid().ToString("N"));
-
-	static string UniqueName(string prefix) => prefix + Guid.NewGuid().ToString("N").Substring(0, 8);
-
 	/// <summary>Points the game at baseUrl as the setting GAME_SERVER_URL does (ZenririoNetwork reads it once, at first use).</summary>
 	static void PointAt(string baseUrl) =>
 		typeof(ZenririoNetwork).GetField("_debugApiUrl", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, baseUrl + "/api");
@@ -40,15 +36,8 @@ public class BootAndNetworkTests
 	/// <summary>A launch without a saved user (as InitManager brings the services up) that registers name and syncs.</summary>
 	static void Register(string dir, string name, string server = null)
 	{
-		GameHost.NewLaunch(dir);
-		if (server != null) PointAt(server);
-		new GameObject("+InitManager").AddComponent<InitManager>();
-		PlayerLoop.RunFrames(2);
-		PreloaderManager.ResetCanContinue();
-		bool done = false;
-		ZenririoNetworkManager.Instance.Register(name, () => done = true);
-		Assert.True(GameHost.Run(() => done && PreloaderManager.canContinue, 600), "registration and sync");
-		PlayerLoop.RunFrames(20); // the calls that follow the sync (device, experience, daily boxes) end
+		GameHost.Launch(dir, uiRoot: false, before: () => { if (server != null) PointAt(server); });
+		GameHost.Register(name);
 	}
 
 	/// <summary>Route ids the Router queues from now on.</summary>
@@ -57,24 +46,6 @@ public class BootAndNetworkTests
 		var routes = new List<string>();
 		Router.AddRouterEventsListener((s, e) => { if (e.type == RouterEvent.Type.RouteQueued) routes.Add(e.newRouteCall.routeId); });
 		return routes;
-	}
-
-	static string Current => Router.Instance.GetCurrentRouteCall()?.routeId;
-
-	/// <summary>A routed panel as a scene holds it (panel, CanvasGroup, instant UIPanelAnimation, Route), shown.</summary>
-	static void Show<T>(string id) where T : UIPanelBase
-	{
-		var go = new GameObject(id, typeof(RectTransform), typeof(CanvasGroup));
-		go.SetActive(false);
-		go.AddComponent<T>();
-		var anim = go.AddComponent<UIPanelAnimation>();
-		anim.defaultShow = new PanelAnimationParam(PanelAnimationDirection.Instant);
-		anim.defaultHide = new PanelAnimationParam(PanelAnimationDirection.Instant);
-		var route = go.AddComponent<Route>();
-		route.id = id;
-		route.InitAndRegister();
-		Router.Instance.StartRoute(id);
-		Assert.True(GameHost.Run(() => Current == id, 100));
 	}
 
 	/// <summary>Sits between the game and the stand-in server: forwards each request unless Answer gives one
@@ -147,14 +118,14 @@ public class BootAndNetworkTests
 		GameServer server = GameServer.Start(0);
 		try
 		{
-			string dir = NewDir(), name = UniqueName("boot");
+			string dir = GameHost.NewDir(), name = GameHost.NewName("boot");
 			Register(dir, name, server.BaseUrl);
 			int id = AppStateManager.Instance.GetUser().id;
 
 			// The next start restores the saved user and pulls the whole server state before it may continue.
 			GameHost.NewLaunch(dir);
 			PointAt(server.BaseUrl);
-			Assert.True(GameHost.Boot(() => Current == "MAIN_MENU", 600), "sync of the returning user, then the main menu");
+			Assert.True(GameHost.Boot(() => GameHost.Current == "MAIN_MENU", 600), "sync of the returning user, then the main menu");
 			Assert.True(PreloaderManager.canContinue && ZenririoNetworkManager.Instance.IsUserAvailable());
 			AppStateManager state = AppStateManager.Instance;
 			Assert.Equal(id, state.GetUser().id);
@@ -194,20 +165,20 @@ public class BootAndNetworkTests
 
 		// Its win opens the character choice (LevelManager.WinAnimation on the onboarding level; playing is job 6's test).
 		Router.Instance.StartRoute("CHOOSE_MEH_PANEL");
-		Assert.True(GameHost.Run(() => Current == "CHOOSE_MEH_PANEL", 300));
+		Assert.True(GameHost.Run(() => GameHost.Current == "CHOOSE_MEH_PANEL", 300));
 		var choose = UnityEngine.Object.FindObjectOfType<ChooseMehPanel>();
 		choose.SkinPressed(2);
 		choose.SelectPressed();
-		Assert.True(GameHost.Run(() => Current == "INPUT_PANEL", 300));
+		Assert.True(GameHost.Run(() => GameHost.Current == "INPUT_PANEL", 300));
 		Assert.Equal("Blood Baron", Data.GetFirstTimeSkinSelection());
 
 		var input = UnityEngine.Object.FindObjectOfType<InputPanel>();
 		input.SetUsername("ab");
 		Assert.True(input.errorText.gameObject.activeSelf);
 		PlayerLoop.RunFrames(30);
-		string name = UniqueName("new");
+		string name = GameHost.NewName("new");
 		input.SetUsername(name + "\u200B");
-		Assert.True(GameHost.Run(() => Current == "MAIN_MENU", 600), "registered, synced, skin given, main menu");
+		Assert.True(GameHost.Run(() => GameHost.Current == "MAIN_MENU", 600), "registered, synced, skin given, main menu");
 
 		AppStateManager state = AppStateManager.Instance;
 		Assert.Equal(name, state.GetUser().name);
@@ -223,20 +194,20 @@ public class BootAndNetworkTests
 	[Fact]
 	public void ConnectionFailureAndRetry()
 	{
-		string dir = NewDir();
-		Register(dir, UniqueName("retry"));
+		string dir = GameHost.NewDir();
+		Register(dir, GameHost.NewName("retry"));
 
 		// The server is out of reach at the next start: the failure screen opens.
 		GameHost.NewLaunch(dir);
 		PointAt(DownUrl());
-		Assert.True(GameHost.Boot(() => Current == "FAILURE_PANEL", 900), "failure screen");
+		Assert.True(GameHost.Boot(() => GameHost.Current == "FAILURE_PANEL", 900), "failure screen");
 		Assert.True(PreloaderManager.hasFailed);
 		Assert.False(ZenririoNetwork.isOnline);
 
 		// It is back: Try Again syncs and opens the main menu.
 		PointAt(GameHost.Server.BaseUrl);
 		UnityEngine.Object.FindObjectOfType<FailurePanel>().TryAgainPressed();
-		Assert.True(GameHost.Run(() => Current == "MAIN_MENU", 900), "main menu after the retry");
+		Assert.True(GameHost.Run(() => GameHost.Current == "MAIN_MENU", 900), "main menu after the retry");
 		Assert.True(PreloaderManager.canContinue);
 		Assert.False(PreloaderManager.hasFailed);
 		Assert.Equal(500, AppStateManager.Instance.GetInventory().cSoft.amount);
@@ -246,10 +217,10 @@ public class BootAndNetworkTests
 	public void MainMenuHub()
 	{
 		using var relay = new Relay();
-		Register(NewDir(), UniqueName("hub"), relay.BaseUrl);
+		Register(GameHost.NewDir(), GameHost.NewName("hub"), relay.BaseUrl);
 		relay.Clear();
 		Router.Instance.StartRoute("MAIN_MENU");
-		Assert.True(GameHost.Run(() => Current == "MAIN_MENU", 300));
+		Assert.True(GameHost.Run(() => GameHost.Current == "MAIN_MENU", 300));
 		StateArena arena = AppStateManager.Instance.GetCurrentArena().arena;
 		StateTemporary temp = AppStateManager.Instance.GetStateTemporary();
 		Assert.True(GameHost.Run(() => temp.arenaRanks != null && temp.levelRanks != null && temp.bestRanks != null
@@ -262,14 +233,14 @@ public class BootAndNetworkTests
 		Assert.Equal(arena.currentGlobalCount.ToString(), main.galacticCount.text);
 		// The arena stays shut until six levels are finished.
 		main.ArenaButtonPressed();
-		Assert.True(GameHost.Run(() => Current == "NOT_TALL_ENOUGH_PANEL", 300));
+		Assert.True(GameHost.Run(() => GameHost.Current == "NOT_TALL_ENOUGH_PANEL", 300));
 	}
 
 	[Fact]
 	public void LocalSaveAndReload()
 	{
-		string dir = NewDir();
-		Register(dir, UniqueName("save"));
+		string dir = GameHost.NewDir();
+		Register(dir, GameHost.NewName("save"));
 		AppStateManager state = AppStateManager.Instance;
 		StateUser user = state.GetUser();
 		int[] levels = state.GetLevelPlayList().GetLevelList();
@@ -308,7 +279,7 @@ public class BootAndNetworkTests
 	public void AnalyticsEvents()
 	{
 		using var relay = new Relay();
-		Register(NewDir(), UniqueName("stats"), relay.BaseUrl);
+		Register(GameHost.NewDir(), GameHost.NewName("stats"), relay.BaseUrl);
 		string id = AppStateManager.Instance.GetUser().id.ToString();
 		const string post = "POST /api/v1/analytic/events";
 		// Registration posts the player's attribution record at once.
@@ -343,7 +314,7 @@ public class BootAndNetworkTests
 	[Fact]
 	public void FourFailedStatusChecksInARowOpenTheFailurePanelOutsideGameplay()
 	{
-		Register(NewDir(), UniqueName("fails"));
+		Register(GameHost.NewDir(), GameHost.NewName("fails"));
 		List<string> routes = RecordRoutes();
 		int Opened() => routes.Count(r => r == "FAILURE_PANEL");
 		StateUser user = AppStateManager.Instance.GetUser();
@@ -362,11 +333,11 @@ public class BootAndNetworkTests
 		levels.lastFailedUnlock = levels.GetLevelPlayByName("2_forest");
 
 		// Never during play: the count goes on, and the screen opens at the first failure after it.
-		Show<EmptyRoute>("EMPTY_ROUTE");
+		GameHost.Panel<EmptyRoute>("EMPTY_ROUTE", open: true);
 		Calls(5, down);
 		Assert.Equal(0, Opened());
 		Assert.NotNull(levels.lastFailedUnlock);
-		Show<NotTallEnoughPanel>("NOT_TALL_ENOUGH_PANEL");
+		GameHost.Panel<NotTallEnoughPanel>("NOT_TALL_ENOUGH_PANEL", open: true);
 		Calls(1, down);
 		Assert.Equal(1, Opened());
 		Assert.Null(levels.lastFailedUnlock);
@@ -436,7 +407,7 @@ public class BootAndNetworkTests
 	public void SyncRetriesEachStepOnce(string request, int failures, bool completes)
 	{
 		using var relay = new Relay();
-		Register(NewDir(), UniqueName("retry"), relay.BaseUrl);
+		Register(GameHost.NewDir(), GameHost.NewName("retry"), relay.BaseUrl);
 		request = request.Replace("{id}", AppStateManager.Instance.GetUser().id.ToString());
 		relay.Clear();
 		relay.Answer = FailTimes(request, failures);

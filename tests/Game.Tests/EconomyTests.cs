@@ -2,7 +2,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Reflection;
 using TMPro;
 using UnityEngine;
 using VoxelBusters.NativePlugins;
@@ -10,30 +9,19 @@ using Xunit;
 
 public class EconomyTests
 {
-	/// <summary>A fresh launch whose player registers as InputPanel does, then the startup sync. The first scene holds what
-	/// Preload holds but the loader (the test plays the new player): camera, LevelSettings, the managers with their prefabs' parts.</summary>
+	/// <summary>A fresh launch without the loader (the test plays the new player) whose player registers as InputPanel does,
+	/// then the startup sync; the game loads its own UI root. The level managers come without the camera manager.</summary>
 	static void Registered(string name = "Trader")
 	{
-		GameHost.NewLaunch();
-		Debug.Messages = new List<(LogType, string)>();
-		// The game mutes its log in GlobalSettings.Start; the tests keep it on to see exceptions.
-		PlayerLoop.Updating += () => Debug.unityLogger.logEnabled = true;
-		UnityEngine.SceneManagement.SceneManager.RegisterScene("Preload", () =>
+		GameHost.Launch(uiRoot: false, before: () =>
 		{
-			new GameObject("Main Camera") { tag = "MainCamera" }.AddComponent<Camera>();
-			new GameObject("LevelSettings") { tag = TAGS.LEVEL_SETTINGS }.AddComponent<LevelSettings>();
+			Debug.Messages = new List<(LogType, string)>();
+			// The game mutes its log in GlobalSettings.Start; the tests keep it on to see exceptions.
+			PlayerLoop.Updating += () => Debug.unityLogger.logEnabled = true;
 			var managers = new GameObject("+LevelManager");
-			foreach (Type t in new[] { typeof(LevelManager), typeof(ArenaLevelManager), typeof(StoryText) }) Wire(managers.AddComponent(t), 1);
-			new GameObject("+InitManager").AddComponent<InitManager>();
+			foreach (Type t in new[] { typeof(LevelManager), typeof(ArenaLevelManager), typeof(StoryText) }) HostScenes.Wire(managers.AddComponent(t), 1);
 		});
-		UnityEngine.SceneManagement.SceneManager.LoadScene("Preload");
-		PlayerLoop.RunFrames(2);
-		SoundManager.Instance.musicMixer = new UnityEngine.Audio.AudioMixer();
-		SoundManager.Instance.gameObject.AddComponent<MusicManager>();
-		EventManager.Instance.gameObject.AddComponent<MenuLifecycleManager>();
-		PreloaderManager.ResetCanContinue();
-		ZenririoNetworkManager.Instance.Register(name);
-		Assert.True(GameHost.Run(() => PreloaderManager.canContinue, 600), "startup sync");
+		GameHost.Register(name);
 	}
 
 	static IEnumerable<string> Exceptions => Debug.Messages.Where(m => m.type == LogType.Exception).Select(m => m.message);
@@ -41,45 +29,18 @@ public class EconomyTests
 	static AppStateManager State => AppStateManager.Instance;
 	static StateInventory Inventory => State.GetInventory();
 
-	/// <summary>A component as a scene holds it (inactive until the caller wakes it), see Wire.</summary>
+	/// <summary>A component as a scene holds it, with its references (inactive until the caller wakes it).</summary>
 	static T Make<T>(string name) where T : Component
 	{
 		var go = new GameObject(name, typeof(RectTransform));
 		go.SetActive(false);
-		return (T)Wire(go.AddComponent<T>(), 2);
+		return HostScenes.Wire(go.AddComponent<T>(), 2);
 	}
-
-	/// <summary>As the editor leaves a script: each unset object reference points to a child carrying its type, serializable
-	/// classes and their array elements exist.</summary>
-	static Component Wire(Component c, int depth)
-	{
-		for (Type t = c.GetType(); t != typeof(MonoBehaviour) && t != typeof(Component) && t != null; t = t.BaseType)
-			foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-			{
-				Type ft = f.FieldType;
-				if (!(f.IsPublic || f.IsDefined(typeof(SerializeField))) || f.IsNotSerialized || f.IsDefined(typeof(HideInInspector)) || ft.IsAbstract || ft.IsInterface) continue;
-				object v = f.GetValue(c);
-				if (v is Array a && Serializable(ft.GetElementType()))
-					for (int i = 0; i < a.Length; i++) a.SetValue(a.GetValue(i) ?? Activator.CreateInstance(ft.GetElementType()), i);
-				if (v != null) continue;
-				var child = new GameObject(f.Name, typeof(RectTransform)) { transform = { parent = c.transform } };
-				if (ft == typeof(GameObject)) f.SetValue(c, child);
-				else if (typeof(Component).IsAssignableFrom(ft)) { if (depth > 0) f.SetValue(c, Wire(child.GetComponent(ft) ?? child.AddComponent(ft), depth - 1)); }
-				else if (ft.IsArray) f.SetValue(c, Array.CreateInstance(ft.GetElementType(), 0));
-				else if (Serializable(ft)) f.SetValue(c, Activator.CreateInstance(ft));
-			}
-		return c;
-	}
-
-	static bool Serializable(Type t) => t.IsClass && t.IsSerializable && !typeof(Delegate).IsAssignableFrom(t) && t.GetConstructor(Type.EmptyTypes) != null && !typeof(UnityEngine.Object).IsAssignableFrom(t);
-
-	static string CurrentRoute => Router.Instance.GetCurrentRouteCall()?.routeId;
 
 	/// <summary>Starts a route (its panel group loads as the router does it) and returns its panel once it is on top.</summary>
 	static T Show<T>(string routeId, object param = null) where T : UIPanelBase
 	{
-		Router.Instance.StartRoute(routeId, param);
-		Assert.True(GameHost.Run(() => CurrentRoute == routeId, 600), routeId);
+		GameHost.Open(routeId, param);
 		return RouterLists.staticRoutes[routeId].route.GetComponent<T>();
 	}
 
@@ -109,7 +70,7 @@ public class EconomyTests
 		Assert.True(widget.unavailableGroup.activeSelf && !widget.availableGroup.activeSelf);
 
 		panel.GoBack();
-		Assert.True(GameHost.Run(() => CurrentRoute == "MAIN_MENU", 100));
+		Assert.True(GameHost.Run(() => GameHost.Current == "MAIN_MENU", 100));
 		// The server keeps it opened: the next box list still has no daily reward.
 		ZenririoNetworkManager.Instance.GetUserBoxes();
 		PlayerLoop.RunFrames(20);
@@ -124,7 +85,7 @@ public class EconomyTests
 		DailyRewardPanel panel = OpenDailyReward(out int gold);
 		int soft = Inventory.cSoft.amount;
 		panel.WatchAd();
-		Assert.True(GameHost.Run(() => CurrentRoute == "MAIN_MENU", 300));
+		Assert.True(GameHost.Run(() => GameHost.Current == "MAIN_MENU", 300));
 		ZenririoNetworkManager.Instance.GetCurrencies();
 		PlayerLoop.RunFrames(20);
 		Assert.Equal(soft, Inventory.cSoft.amount);
@@ -134,7 +95,7 @@ public class EconomyTests
 		soft = Inventory.cSoft.amount;
 		Ads.RewardedVideo.SetVideoWatched(true);
 		panel.WatchAd();
-		Assert.True(GameHost.Run(() => CurrentRoute == "MAIN_MENU", 300));
+		Assert.True(GameHost.Run(() => GameHost.Current == "MAIN_MENU", 300));
 		Assert.Equal(soft + 2 * gold, Inventory.cSoft.amount);
 		Assert.Empty(Exceptions);
 	}
@@ -302,7 +263,7 @@ public class EconomyTests
 
 		// A ticket buys three tries and the arena level loads; its manager takes the first try.
 		main.StartArenaOnSelectedLevelTicket();
-		Assert.True(GameHost.Run(() => CurrentRoute == "ARENA_PAY_DIALOG", 300));
+		Assert.True(GameHost.Run(() => GameHost.Current == "ARENA_PAY_DIALOG", 300));
 		RouterLists.staticRoutes["ARENA_PAY_DIALOG"].route.GetComponent<ArenaPayDialog>().OnAnyClick();
 		Assert.True(GameHost.Run(() => LoadManager.Instance.currentSceneData.playMode == PlayMode.Arena && arena.lastStartedArenaPlay != null, 600), "arena level");
 		Assert.Equal("3_caves", UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
@@ -324,7 +285,7 @@ public class EconomyTests
 		ArenaSummaryPanel summary = Show<ArenaSummaryPanel>("ARENA_SUMMARY");
 		Assert.True(summary.refundButton.activeSelf && summary.refundTicketImage.activeSelf);
 		summary.OnRefund();
-		Assert.True(GameHost.Run(() => CurrentRoute == "ARENA_MAIN", 600));
+		Assert.True(GameHost.Run(() => GameHost.Current == "ARENA_MAIN", 600));
 		ZenririoNetworkManager.Instance.GetCurrencies();
 		PlayerLoop.RunFrames(20);
 		Assert.Equal(1, Inventory.cArenaTickets.amount);
@@ -339,7 +300,7 @@ public class EconomyTests
 		UnityEngine.SceneManagement.SceneManager.RegisterScene(tutorial.scenePath, () =>
 		{
 			var settings = new GameObject("LevelSettings") { tag = TAGS.LEVEL_SETTINGS };
-			Wire(settings.AddComponent<StoryText>(), 0);
+			HostScenes.Wire(settings.AddComponent<StoryText>(), 0);
 			LevelSettings s = settings.AddComponent<LevelSettings>();
 			(s.levelName, s.displayName) = (tutorial.levelName, tutorial.displayName);
 		});
@@ -355,8 +316,8 @@ public class EconomyTests
 		LevelManager.SendLevelEvent(new LevelEvent(LevelEvent.Type.StartTheGameRequest, null));
 		Assert.True(GameHost.Run(() => scene.levelState == LevelState.Playing, 100), "playing");
 		EventManager.Instance.SendPlayerEvent(new PlayerEvent(PlayerEvent.Type.PlayerWon, time));
-		Assert.True(GameHost.Run(() => CurrentRoute.StartsWith("DAILY_CHALLENGE"), 600), "challenge outcome");
-		return CurrentRoute;
+		Assert.True(GameHost.Run(() => GameHost.Current.StartsWith("DAILY_CHALLENGE"), 600), "challenge outcome");
+		return GameHost.Current;
 	}
 
 	[Fact]

@@ -8,6 +8,7 @@ using System.Reflection;
 using GameServerStandIn;
 using UnityEngine;
 using UnityEngine.SceneManagement;
+using Xunit;
 
 public static class GameHost
 {
@@ -26,7 +27,7 @@ public static class GameHost
 	{
 		PlayerLoop.Reset();
 		ResetStatics();
-		dataDir ??= Path.Combine(Path.GetTempPath(), "game-tests", Guid.NewGuid().ToString("N"));
+		dataDir ??= NewDir();
 		Directory.CreateDirectory(dataDir);
 		Environment.SetEnvironmentVariable("GAME_DATA_DIR", dataDir);
 		RabbitNetwork.hostName = Server.BaseUrl;
@@ -41,6 +42,70 @@ public static class GameHost
 	}
 
 	public static bool Run(Func<bool> done, int maxFrames = 3000) => PlayerLoop.RunUntil(done, maxFrames);
+
+	/// <summary>A new, unused data folder path.</summary>
+	public static string NewDir() => Path.Combine(Path.GetTempPath(), "game-tests", Guid.NewGuid().ToString("N"));
+
+	/// <summary>A player name no other test uses: the prefix and eight hex digits.</summary>
+	public static string NewName(string prefix) => prefix + Guid.NewGuid().ToString("N").Substring(0, 8);
+
+	/// <summary>A fresh launch holding what Preload holds but the loader: camera, LevelSettings, a bare "+UIRoot" with its canvas
+	/// (unless uiRoot is false: the game loads its own then), what before makes, then InitManager; two frames run.</summary>
+	public static void Launch(string dataDir = null, bool uiRoot = true, Action before = null)
+	{
+		NewLaunch(dataDir);
+		new GameObject("Main Camera") { tag = "MainCamera" }.AddComponent<Camera>();
+		new GameObject("LevelSettings") { tag = TAGS.LEVEL_SETTINGS }.AddComponent<LevelSettings>();
+		if (uiRoot)
+		{
+			var root = new GameObject("+UIRoot");
+			root.SetActive(false);
+			root.AddComponent<UIRoot>().myCanvas = new GameObject("Canvas", typeof(RectTransform)).AddComponent<Canvas>();
+			root.SetActive(true);
+		}
+		before?.Invoke();
+		new GameObject("+InitManager").AddComponent<InitManager>();
+		PlayerLoop.RunFrames(2);
+	}
+
+	/// <summary>A new player registered through the network manager, as InputPanel does it, once the start sync is done (it ends by
+	/// sending the push token) and the calls after it (device, experience, daily boxes) have ended.</summary>
+	public static StateUser Register(string name)
+	{
+		PreloaderManager.ResetCanContinue();
+		bool done = false;
+		ZenririoNetworkManager.Instance.Register(name, () => done = true);
+		Assert.True(Run(() => done && PreloaderManager.canContinue && AppStateManager.Instance.GetUser().device.notificationsEnabled, 600), "registration and sync");
+		PlayerLoop.RunFrames(20);
+		return AppStateManager.Instance.GetUser();
+	}
+
+	/// <summary>The id of the route on top.</summary>
+	public static string Current => Router.Instance.GetCurrentRouteCall()?.routeId;
+
+	/// <summary>Starts a route and runs frames until it is on top.</summary>
+	public static void Open(string id, object param = null)
+	{
+		Router.Instance.StartRoute(id, param);
+		Assert.True(Run(() => Current == id, 600), "route " + id);
+	}
+
+	/// <summary>A routed panel on an object of its own, as a panel holder has it: RectTransform, CanvasGroup, Canvas, the panel,
+	/// UIPanelAnimation (show as given, hide its inverse) and Route with the id, registered; opened if asked.</summary>
+	public static T Panel<T>(string id, PanelAnimationDirection show = PanelAnimationDirection.Instant, bool open = false) where T : UIPanelBase
+	{
+		var go = new GameObject(id, typeof(RectTransform), typeof(CanvasGroup), typeof(Canvas));
+		go.SetActive(false);
+		T panel = go.AddComponent<T>();
+		var anim = go.AddComponent<UIPanelAnimation>();
+		anim.defaultShow = new PanelAnimationParam(show);
+		anim.defaultHide = new PanelAnimationParam(PanelAnimationParam.InverseDirection(show));
+		var route = go.AddComponent<Route>();
+		route.id = id;
+		route.InitAndRegister();
+		if (open) Open(id);
+		return panel;
+	}
 
 	static List<(FieldInfo field, object value)> firstValues;
 

@@ -2,7 +2,6 @@
 // and the Router and Language rules they rest on. Panels are made as a scene would hold them.
 using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
 using System.Net.Http;
 using System.Reflection;
@@ -10,67 +9,12 @@ using System.Text.Json;
 using System.Text.Json.Nodes;
 using TMPro;
 using UnityEngine;
-using UnityEngine.Audio;
 using UnityEngine.UI;
 using Firebase.Messaging;
 using Xunit;
 
 public class MenuTests
 {
-	static int made;
-	static string NewName(string prefix) => prefix + (DateTime.UtcNow.Ticks / 10000 % 10000000) + made++;
-
-	/// <summary>What the Preload scene and the prefabs hold: camera, LevelSettings, UI root, InitManager, and the singletons' sibling parts.</summary>
-	static SoundManager Preload(Action before = null, string dataDir = null)
-	{
-		GameHost.NewLaunch(dataDir);
-		// Plug-in events outlive the objects of earlier launches; a new process starts without them.
-		foreach (Type t in new[] { typeof(SPFacebook), typeof(FirebaseMessaging), typeof(GameCenterManager) })
-			foreach (FieldInfo f in t.GetFields(BindingFlags.Static | BindingFlags.NonPublic).Where(f => typeof(Delegate).IsAssignableFrom(f.FieldType)))
-				f.SetValue(null, null);
-		SPFacebook.SetSignedInUser(null);
-		new GameObject("Main Camera") { tag = "MainCamera" }.AddComponent<Camera>();
-		new GameObject("LevelSettings") { tag = TAGS.LEVEL_SETTINGS }.AddComponent<LevelSettings>();
-		var root = new GameObject("+UIRoot");
-		root.SetActive(false);
-		root.AddComponent<UIRoot>().myCanvas = new GameObject("Canvas", typeof(RectTransform)).AddComponent<Canvas>();
-		root.SetActive(true);
-		before?.Invoke();
-		new GameObject("+InitManager").AddComponent<InitManager>();
-		// What the prefabs hold beside their singletons: the mixer and the music manager, the lifecycle managers.
-		SoundManager sm = SoundManager.Instance;
-		sm.musicMixer = new AudioMixer();
-		sm.gameObject.AddComponent<MusicManager>();
-		foreach (Type t in new[] { typeof(LevelLifecycleManager), typeof(MenuLifecycleManager), typeof(AppLifecycleManager) }) EventManager.Instance.gameObject.AddComponent(t);
-		PlayerLoop.RunFrames(2);
-		return sm;
-	}
-
-	/// <summary>A new player registered through the network manager, with the start sync done.</summary>
-	static StateUser Player(string name)
-	{
-		ZenririoNetworkManager.Instance.Register(name);
-		// The sync ends by sending the push token, which turns the device's notifications on.
-		Assert.True(GameHost.Run(() => AppStateManager.Instance.GetUser().device.notificationsEnabled, 300));
-		PlayerLoop.RunFrames(3);
-		return AppStateManager.Instance.GetUser();
-	}
-
-	/// <summary>A routed panel on its own object: the panel, a CanvasGroup, UIPanelAnimation and Route, registered.</summary>
-	static T Panel<T>(string id, PanelAnimationDirection show = PanelAnimationDirection.Instant) where T : UIPanelBase
-	{
-		var go = new GameObject(id, typeof(RectTransform), typeof(CanvasGroup));
-		go.SetActive(false);
-		T panel = go.AddComponent<T>();
-		var anim = go.AddComponent<UIPanelAnimation>();
-		anim.defaultShow = new PanelAnimationParam(show);
-		anim.defaultHide = new PanelAnimationParam(PanelAnimationParam.InverseDirection(show));
-		var route = go.AddComponent<Route>();
-		route.id = id;
-		route.InitAndRegister();
-		return panel;
-	}
-
 	static T Child<T>(Component parent, params Type[] with) where T : Component
 	{
 		var go = new GameObject(typeof(T).Name, typeof(RectTransform));
@@ -78,35 +22,6 @@ public class MenuTests
 		foreach (Type t in with) go.AddComponent(t);
 		return go.GetComponent<T>() ?? go.AddComponent<T>();
 	}
-
-	/// <summary>Wires a component as its prefab would: each empty reference gets an object of its type on a child
-	/// (game widgets wired the same way, a few levels deep), each empty serialisable setting its defaults.</summary>
-	static T Wire<T>(T c, int depth = 4) where T : Component
-	{
-		foreach (FieldInfo f in c.GetType().GetFields(BindingFlags.Instance | BindingFlags.Public))
-		{
-			Type t = f.FieldType;
-			object v = f.GetValue(c);
-			if (v is UnityEngine.Object o ? o != null : v != null) continue;
-			if (t == typeof(GameObject)) v = Child<RectTransform>(c).gameObject;
-			else if (typeof(Component).IsAssignableFrom(t) && !t.IsAbstract && !typeof(UIPanelBase).IsAssignableFrom(t) && (depth > 0 || Engine(t)))
-			{
-				var go = new GameObject(f.Name, typeof(RectTransform));
-				go.transform.SetParent(c.transform);
-				go.SetActive(false);
-				Component added = go.GetComponent(t) ?? go.AddComponent(t);
-				if (!Engine(t)) Wire(added, depth - 1);
-				go.SetActive(true);
-				v = added;
-			}
-			else if (t.IsClass && t != typeof(string) && !typeof(Delegate).IsAssignableFrom(t) && t.IsDefined(typeof(SerializableAttribute), false) && t.GetConstructor(Type.EmptyTypes) != null) v = Activator.CreateInstance(t);
-			else continue;
-			f.SetValue(c, v);
-		}
-		return c;
-	}
-
-	static bool Engine(Type t) => t.Namespace != null && (t.Namespace.StartsWith("UnityEngine") || t.Namespace == "TMPro");
 
 	static TranslationText Translated(Component parent, string key = "key")
 	{
@@ -119,13 +34,6 @@ public class MenuTests
 
 	static bool Focused(UIPanelBase p) => (bool)typeof(UIPanelBase).GetField("hasFocus", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(p);
 	static bool Shown(UIPanelBase p) => p.gameObject.activeSelf && p.PanelShownAndReady() && Focused(p);
-	static string Current => Router.Instance.GetCurrentRouteCall()?.routeId;
-
-	static void Start(string route, object param = null)
-	{
-		Router.Instance.StartRoute(route, param);
-		Assert.True(GameHost.Run(() => Current == route, 200), "route " + route + " not shown");
-	}
 
 	/// <summary>Route ids the Router was asked to start, in order.</summary>
 	static List<RouteCall> Started()
@@ -191,8 +99,8 @@ public class MenuTests
 	public void RouterShowsFocusesAndGoesBack()
 	{
 		GameHost.NewLaunch();
-		var first = Panel<NotTallEnoughPanel>("NOT_TALL_ENOUGH_PANEL", PanelAnimationDirection.FadeIn);
-		var second = Panel<DebugPanel>("DEBUG_PANEL", PanelAnimationDirection.FadeIn);
+		var first = GameHost.Panel<NotTallEnoughPanel>("NOT_TALL_ENOUGH_PANEL", PanelAnimationDirection.FadeIn);
+		var second = GameHost.Panel<DebugPanel>("DEBUG_PANEL", PanelAnimationDirection.FadeIn);
 
 		Router.Instance.StartRoute("NOT_TALL_ENOUGH_PANEL");
 		Assert.True(GameHost.Run(() => Shown(first), 100));
@@ -206,7 +114,7 @@ public class MenuTests
 		// Escape reaches only the focused panel on top, which goes back one route.
 		Input.SetKeyDown(KeyCode.Escape);
 		Assert.True(GameHost.Run(() => Shown(first) && !second.gameObject.activeSelf, 100));
-		Assert.Equal("NOT_TALL_ENOUGH_PANEL", Current);
+		Assert.Equal("NOT_TALL_ENOUGH_PANEL", GameHost.Current);
 		Assert.Null(Router.Instance.GetLastRouteCall());
 	}
 
@@ -215,12 +123,12 @@ public class MenuTests
 	{
 		GameHost.NewLaunch();
 		string[] ids = RouterLists.staticRoutes.Keys.Take(13).ToArray();
-		var panels = ids.Select(id => Panel<UIPanelBase>(id)).ToArray();
+		var panels = ids.Select(id => GameHost.Panel<UIPanelBase>(id)).ToArray();
 		var started = Started();
 
 		// Requests made in one frame are queued and shown one after another, in order.
 		foreach (string id in ids.Take(12)) Router.Instance.StartRoute(id);
-		Assert.True(GameHost.Run(() => Current == ids[11], 100));
+		Assert.True(GameHost.Run(() => GameHost.Current == ids[11], 100));
 		Assert.Equal(ids.Take(12), started.Select(c => c.routeId));
 		Assert.Single(panels, p => p.gameObject.activeSelf);
 
@@ -229,7 +137,7 @@ public class MenuTests
 		Router.Instance.GoBack(ids[5]);
 		PlayerLoop.RunFrames(5);
 		Assert.Equal(12, started.Count);
-		Assert.Equal(ids[11], Current);
+		Assert.Equal(ids[11], GameHost.Current);
 
 		// The history keeps the last ten routes: going back nine times reaches the third, and no further.
 		for (int i = 11; i > 2; i--)
@@ -270,9 +178,9 @@ public class MenuTests
 	[Fact]
 	public void Settings()
 	{
-		SoundManager sound = Preload();
-		Player(NewName("Set"));
-		var panel = Panel<SettingsPanelNEW>("SETTINGS_PANEL_NEW");
+		GameHost.Launch();
+		GameHost.Register(GameHost.NewName("Set"));
+		var panel = GameHost.Panel<SettingsPanelNEW>("SETTINGS_PANEL_NEW");
 		panel.title = Translated(panel);
 		panel.footer = Translated(panel);
 		panel.processingDialog = Child<RectTransform>(panel).gameObject;
@@ -286,7 +194,7 @@ public class MenuTests
 		panel.notificationsButtonTexts = Options();
 		panel.tabGroups.Add(new SettingsPanelNEW.TabHolder { tab = SettingsPanelNEW.SettingsTab.Main, titleKey = "settings_main_title", footerKey = "settings_main_footer", tabHolder = Child<RectTransform>(panel).gameObject });
 
-		Start("SETTINGS_PANEL_NEW", new SettingsPanelParam { tab = SettingsPanelNEW.SettingsTab.Main });
+		GameHost.Open("SETTINGS_PANEL_NEW", new SettingsPanelParam { tab = SettingsPanelNEW.SettingsTab.Main });
 		PlayerLoop.RunFrames(2);
 		Assert.Equal("Nobody expects", Text(panel.title));
 		Assert.True(panel.notificationsButtonImages.options[1].activeSelf);
@@ -337,9 +245,9 @@ public class MenuTests
 		Assert.Equal(5f, musicSlider.value);
 		musicSlider.value = 7;
 		fxSlider.value = 0;
-		Assert.True(sound.musicMixer.GetFloat("MusicGroupVolume", out float musicDb));
+		Assert.True(SoundManager.Instance.musicMixer.GetFloat("MusicGroupVolume", out float musicDb));
 		Assert.Equal(20f * Mathf.Log10(0.7f), musicDb, 3);
-		Assert.True(sound.musicMixer.GetFloat("FxGroupVolume", out float fxDb));
+		Assert.True(SoundManager.Instance.musicMixer.GetFloat("FxGroupVolume", out float fxDb));
 		Assert.Equal(-144f, fxDb);
 		Assert.Equal(0.7f, PlayerPrefs.GetFloat("MusicVolume"), 3);
 		Assert.Equal(0f, PlayerPrefs.GetFloat("SoundsVolume"));
@@ -350,12 +258,12 @@ public class MenuTests
 	[Fact]
 	public void DebugPanelActions()
 	{
-		Preload();
-		Player(NewName("Dbg"));
-		var menu = Panel<MainMenuPanel>("MAIN_MENU");
-		var debug = Panel<DebugPanel>("DEBUG_PANEL");
+		GameHost.Launch();
+		GameHost.Register(GameHost.NewName("Dbg"));
+		var menu = GameHost.Panel<MainMenuPanel>("MAIN_MENU");
+		var debug = GameHost.Panel<DebugPanel>("DEBUG_PANEL");
 		var label = Translated(menu, "main_menu_title");
-		Start("MAIN_MENU");
+		GameHost.Open("MAIN_MENU");
 		PlayerLoop.RunFrames(30);
 
 		// One tap too many cancels the opening; exactly four quick taps after the first open the panel over the menu.
@@ -378,17 +286,17 @@ public class MenuTests
 	[Fact]
 	public void HelpAndTutorial()
 	{
-		Preload();
-		Player(NewName("Help"));
+		GameHost.Launch();
+		GameHost.Register(GameHost.NewName("Help"));
 		var started = Started();
-		var firstTime = Panel<FirstTimeTutorialPanel>("FIRST_TIME");
-		var after = Panel<FirstTimeAfterPanel>("FIRST_TIME_AFTER");
-		var help = Panel<HelpDialog>("HELP_DIALOG");
+		var firstTime = GameHost.Panel<FirstTimeTutorialPanel>("FIRST_TIME");
+		var after = GameHost.Panel<FirstTimeAfterPanel>("FIRST_TIME_AFTER");
+		var help = GameHost.Panel<HelpDialog>("HELP_DIALOG");
 		help.helpContent = Translated(help).gameObject;
 
 		// A help dialog shows the text its option names and closes back.
-		Start("FIRST_TIME");
-		Start("HELP_DIALOG", HelpDialogOptions.SpaceArena);
+		GameHost.Open("FIRST_TIME");
+		GameHost.Open("HELP_DIALOG", HelpDialogOptions.SpaceArena);
 		PlayerLoop.RunFrame();
 		Assert.StartsWith("Nam eget iaculis", Text(help.helpContent.transform));
 		help.OnCloseClick();
@@ -414,8 +322,8 @@ public class MenuTests
 	[Fact]
 	public void AchievementsAndTrophies()
 	{
-		string dir = Path.Combine(Path.GetTempPath(), "game-tests", NewName("ach"));
-		Preload(Trophies, dir);
+		string dir = GameHost.NewDir();
+		GameHost.Launch(dir, before: Trophies);
 		var shown = new List<AchievementBase>();
 		UIRoot.AddUIListener((s, e) => { if (e.eventType == UIEvent.Type.ShowAchievementCompleted) shown.Add(((AchievementOverlayParam)e.param).achievement); });
 		PlayerLoop.RunFrame();
@@ -432,7 +340,7 @@ public class MenuTests
 		Assert.Equal(1, trophies.GetRareCompleted());
 
 		// Kept on the device: the next start counts it as done and shows no overlay again.
-		Preload(Trophies, dir);
+		GameHost.Launch(dir, before: Trophies);
 		PlayerLoop.RunFrame();
 		Assert.Equal(1, AchievementsManager.Instance.GetAllCompleted());
 		Assert.True(AchievementsManager.Instance.GetAchievementList().Single(a => a.title == "Clumsy").Completed());
@@ -442,12 +350,12 @@ public class MenuTests
 	[Fact]
 	public void Profile()
 	{
-		Preload(() => { Trophies(); PlayerPrefs.SetInt("AchievementBuffer.deaths2", 2); });
-		Player(NewName("Prof"));
+		GameHost.Launch(before: () => { Trophies(); PlayerPrefs.SetInt("AchievementBuffer.deaths2", 2); });
+		GameHost.Register(GameHost.NewName("Prof"));
 		Finish(null, 1);
 		for (int i = 0; i < 3; i++) Data.IncrementCarrots();
 		Data.IncrementRespawn();
-		var profile = Wire(Panel<ProfilePanel>("PROFILE_PANEL"));
+		var profile = HostScenes.Wire(GameHost.Panel<ProfilePanel>("PROFILE_PANEL"), 4);
 		GameObject Tab(List<GameObject> tab)
 		{
 			var g = Child<ScrollRect>(profile).gameObject;
@@ -457,10 +365,10 @@ public class MenuTests
 		}
 		Tab(profile.bioTabActivate);
 		Tab(profile.trophiesTabActivate);
-		var points = Wire(Tab(profile.operaTabActivate).AddComponent<LeaderboardPointsGroup>());
+		var points = HostScenes.Wire(Tab(profile.operaTabActivate).AddComponent<LeaderboardPointsGroup>(), 4);
 		points.pointGroupType = ApiLeaderboardScoreType.Level;
 
-		Start("PROFILE_PANEL", new ProfilePanelParams { tab = ProfilePanelTabType.Bio });
+		GameHost.Open("PROFILE_PANEL", new ProfilePanelParams { tab = ProfilePanelTabType.Bio });
 		Assert.True(profile.bioTabActivate[0].activeSelf && !profile.operaTabActivate[0].activeSelf);
 		Assert.Equal(new[] { "3", "1", "0" }, new[] { profile.carrotsCollected.text, profile.respawns.text, profile.deaths.text });
 		Assert.Equal("0 friends in game. :(", profile.friendsText.text);
@@ -484,11 +392,11 @@ public class MenuTests
 	[Fact]
 	public void LeaderboardsAndRankings()
 	{
-		string far = NewName("Far"), pal = NewName("Pal");
+		string far = GameHost.NewName("Far"), pal = GameHost.NewName("Pal");
 		Rival(far, "DE", null, 8);
 		Rival(pal, "US", "fb" + pal, 4);
-		Preload();
-		StateUser me = Player(NewName("Lead"));
+		GameHost.Launch();
+		StateUser me = GameHost.Register(GameHost.NewName("Lead"));
 		SPFacebook.SetSignedInUser(new FB_UserInfo("fb" + me.name, "Lead", "Tester"), new FB_UserInfo("fb" + pal, "Pal", "Friend"));
 		bool? connected = null;
 		FacebookManager.Instance.LoginFacebook(ok => connected = ok);
@@ -508,7 +416,7 @@ public class MenuTests
 		// The lists, scope by scope: the world, the player's country, the player's Facebook friends.
 		var group = new GameObject("points", typeof(RectTransform), typeof(ScrollRect));
 		group.SetActive(false);
-		var points = Wire(group.AddComponent<LeaderboardPointsGroup>());
+		var points = HostScenes.Wire(group.AddComponent<LeaderboardPointsGroup>(), 4);
 		points.pointGroupType = ApiLeaderboardScoreType.Level;
 		group.SetActive(true);
 		RankedListWidget list = points.rankedListWidget;
@@ -531,26 +439,23 @@ public class MenuTests
 	[Fact]
 	public void PushNotificationsAndMessages()
 	{
-		Preload();
-		StateUser me = Player(NewName("Push"));
+		GameHost.Launch();
+		StateUser me = GameHost.Register(GameHost.NewName("Push"));
 		Finish(null, 1);
 		var started = Started();
-		var menu = Panel<MainMenuPanel>("MAIN_MENU");
-		var inbox = Wire(Panel<MessagesPanel>("MESSAGES_PANEL"));
-		inbox.computerGroup.messagesPanel = inbox;
-		inbox.computerGroup.notificationEntry.AddComponent<MessagesEntry>();
-		Wire(inbox.computerGroup.notificationEntry.GetComponent<MessagesEntry>());
+		var menu = GameHost.Panel<MainMenuPanel>("MAIN_MENU");
+		var inbox = HostScenes.Wire(GameHost.Panel<MessagesPanel>("MESSAGES_PANEL"), 4);
 		MessagesEntry[] Entries() => inbox.computerGroup.content.GetComponentsInChildren<MessagesEntry>();
-		Start("MAIN_MENU");
+		GameHost.Open("MAIN_MENU");
 
 		// The inbox shows the synced messages (the daily reward's) and marks them read on the server.
-		Start("MESSAGES_PANEL");
+		GameHost.Open("MESSAGES_PANEL");
 		Assert.Equal("Daily reward", Entries().Single().titleText.text);
 		PlayerLoop.RunFrames(2);
 		Assert.All(Server(HttpMethod.Get, "notifications/?page_size=20&page=1")["notifications"].AsArray(), n => Assert.True((bool)n["read"]));
 
 		// Someone beats the player's time: the server tells the player, and a push arrives while the inbox is open.
-		Rival(NewName("Fast"), "US", null, 1, 20.0);
+		Rival(GameHost.NewName("Fast"), "US", null, 1, 20.0);
 		JsonNode news = Server(HttpMethod.Get, "notifications/?page_size=20&page=1")["notifications"][0];
 		Assert.Equal("level_rank_change", (string)news["type"]);
 		var push = new FirebaseMessage { Data = { ["id"] = news["id"].ToString(), ["type"] = "level_rank_change", ["level_id"] = news["metadata"]["level"]["id"].ToString() } };
@@ -575,24 +480,24 @@ public class MenuTests
 	[Fact]
 	public void UsernameChangeAndLegacyHighscores()
 	{
-		Preload();
-		var home = Panel<NotTallEnoughPanel>("NOT_TALL_ENOUGH_PANEL");
-		var next = Wire(Panel<ArenaUnlocked>("ARENA_UNLOCKED"));
-		var dialog = Wire(Panel<UsernameDialog>("USERNAME_DIALOG"));
+		GameHost.Launch();
+		var home = GameHost.Panel<NotTallEnoughPanel>("NOT_TALL_ENOUGH_PANEL");
+		var next = HostScenes.Wire(GameHost.Panel<ArenaUnlocked>("ARENA_UNLOCKED"), 4);
+		var dialog = HostScenes.Wire(GameHost.Panel<UsernameDialog>("USERNAME_DIALOG"), 4);
 		RabbitNetworkManager legacy = RabbitNetworkManager.Instance;
-		Start("NOT_TALL_ENOUGH_PANEL");
+		GameHost.Open("NOT_TALL_ENOUGH_PANEL");
 		Router.Instance.StartRouteModal("USERNAME_DIALOG");
 		Assert.True(GameHost.Run(() => Shown(dialog), 60));
 
 		// Until a name is accepted the dialog cannot be left; the route asked for is kept for later.
 		Router.Instance.StartRoute("ARENA_UNLOCKED");
 		PlayerLoop.RunFrames(5);
-		Assert.Equal("USERNAME_DIALOG", Current);
+		Assert.Equal("USERNAME_DIALOG", GameHost.Current);
 		dialog.SetUsername("ab");
 		Assert.Equal("Username must be at least 3 characters long", dialog.errorText.text);
 
 		// A new guest account on the legacy host, which registers the live account of the same name too.
-		string name = NewName("Old");
+		string name = GameHost.NewName("Old");
 		PlayerLoop.RunFrames(30);
 		dialog.SetUsername(name);
 		Assert.True(GameHost.Run(() => Shown(next), 100));
@@ -614,7 +519,7 @@ public class MenuTests
 		PlayerLoop.RunFrames(30);
 		dialog.SetUsername(name);
 		Assert.Equal("You must change your name", dialog.errorText.text);
-		string renamed = NewName("New");
+		string renamed = GameHost.NewName("New");
 		PlayerLoop.RunFrames(30);
 		dialog.SetUsername(renamed);
 		Assert.True(GameHost.Run(() => Shown(next) && !dialog.gameObject.activeSelf, 100));
@@ -637,15 +542,15 @@ public class MenuTests
 	[Fact]
 	public void FacebookConnectFriendsAndRestore()
 	{
-		string mate = NewName("Mate");
+		string mate = GameHost.NewName("Mate");
 		Rival(mate, "US", "fb" + mate, 0);
-		Preload();
-		StateUser first = Player(NewName("Fb"));
+		GameHost.Launch();
+		StateUser first = GameHost.Register(GameHost.NewName("Fb"));
 		Finish(null, 2);
 		string fb = "fb" + first.name;
-		var connect = Wire(Panel<ConnectFacebookPanel>("CONNECT_FACEBOOK_PANEL"));
-		var menu = Panel<MainMenuPanel>("MAIN_MENU");
-		Start("CONNECT_FACEBOOK_PANEL");
+		var connect = HostScenes.Wire(GameHost.Panel<ConnectFacebookPanel>("CONNECT_FACEBOOK_PANEL"), 4);
+		var menu = GameHost.Panel<MainMenuPanel>("MAIN_MENU");
+		GameHost.Open("CONNECT_FACEBOOK_PANEL");
 
 		// Connecting stores the Facebook id on the player and turns the Facebook friends into game friends.
 		SPFacebook.SetSignedInUser(new FB_UserInfo(fb, "Fb", "Player"), new FB_UserInfo("fb" + mate, "Mate", "Friend"), new FB_UserInfo("fbNobody", "No", "Player"));
@@ -656,12 +561,12 @@ public class MenuTests
 		Assert.Equal(mate, AppStateManager.Instance.GetUser().friends.Single().name);
 
 		// On a new device, a new player signs in with that Facebook account: asked, the player restores the old account.
-		Preload();
-		StateUser second = Player(NewName("Fresh"));
-		menu = Panel<MainMenuPanel>("MAIN_MENU");
-		Panel<EmptyRoute>("EMPTY_ROUTE");
-		var detected = Wire(Panel<UserDetectedPanel>("USER_DETECTED_PANEL"));
-		Start("MAIN_MENU");
+		GameHost.Launch();
+		StateUser second = GameHost.Register(GameHost.NewName("Fresh"));
+		menu = GameHost.Panel<MainMenuPanel>("MAIN_MENU");
+		GameHost.Panel<EmptyRoute>("EMPTY_ROUTE");
+		var detected = HostScenes.Wire(GameHost.Panel<UserDetectedPanel>("USER_DETECTED_PANEL"), 4);
+		GameHost.Open("MAIN_MENU");
 		SPFacebook.SetSignedInUser(new FB_UserInfo(fb, "Fb", "Player"));
 		bool? restored = null;
 		FacebookManager.Instance.LoginFacebook(ok => restored = ok);
