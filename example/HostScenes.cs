@@ -12,7 +12,7 @@ using UnityEngine;
 using UnityEngine.Audio;
 using UnityEngine.SceneManagement;
 
-public static class HostScenes
+public static partial class HostScenes
 {
 	const string HolderBundle = "panelholders.unity3d";
 
@@ -216,7 +216,8 @@ public static class HostScenes
 		g.SetActive(true);
 	}
 
-	/// <summary>A panel holder prefab: its group's panels, each with RectTransform, CanvasGroup, Canvas, Route, the panel class and UIPanelAnimation.</summary>
+	/// <summary>A panel holder prefab: its group's panels, each with RectTransform, CanvasGroup, Canvas, UIPanelAnimation, Route
+	/// and the panel class: the animation puts a panel woken with its group away before the panel and its children start.</summary>
 	static GameObject Holder(UIPanelTags tag)
 	{
 		GameObject g = Inactive(tag + "Panels");
@@ -229,9 +230,9 @@ public static class HostScenes
 			panel.AddComponent<RectTransform>();
 			panel.AddComponent<CanvasGroup>();
 			panel.AddComponent<Canvas>();
+			panel.AddComponent<UIPanelAnimation>();
 			panel.AddComponent<Route>().id = r.Key;
 			Add(panel, panelOf[r.Key], 3);
-			panel.AddComponent<UIPanelAnimation>();
 			holder.panels.Add(new UIholderEntry { panel = panel, routeId = r.Key, panelName = r.Key });
 		}
 		return g;

@@ -23,6 +23,7 @@ public class UIPanelAnimation : MonoBehaviour, IUIPanelAnimation
     private bool skipShowOnce;
     private bool skipHideOnce;
     private bool showStarted;
+    private bool shownOnce;
 
     public void Init(Route route, IUIPanel panel)
     {
@@ -100,7 +101,8 @@ public class UIPanelAnimation : MonoBehaviour, IUIPanelAnimation
     }
 
     /// <summary>
-    /// Puts the panel at the start of its show before the panel's own PreShow runs.
+    /// Puts the panel at the start of its show before the panel's own PreShow runs. On its first
+    /// show the panel waits a frame, so that it and its children start before its PreShow reads them.
     /// </summary>
     public IEnumerator PreShow(RouteParams returnValue, object param = null)
     {
@@ -112,7 +114,17 @@ public class UIPanelAnimation : MonoBehaviour, IUIPanelAnimation
             canvasGroup.alpha = IsFade(showing.direction) && !IsInstant(showing) ? 0f : 1f;
         }
         rectTransform.anchoredPosition = IsInstant(showing) ? Vector2.zero : GetStartPosition(showing.direction);
-        return null;
+        if (shownOnce)
+        {
+            return null;
+        }
+        shownOnce = true;
+        return WaitForStart();
+    }
+
+    private IEnumerator WaitForStart()
+    {
+        yield return null;
     }
 
     /// <summary>

@@ -18,8 +18,6 @@ public class EconomyTests
 			Debug.Messages = new List<(LogType, string)>();
 			// The game mutes its log in GlobalSettings.Start; the tests keep it on to see exceptions.
 			PlayerLoop.Updating += () => Debug.unityLogger.logEnabled = true;
-			var managers = new GameObject("+LevelManager");
-			foreach (Type t in new[] { typeof(LevelManager), typeof(ArenaLevelManager), typeof(StoryText) }) HostScenes.Wire(managers.AddComponent(t), 1);
 		});
 		GameHost.Register(name);
 	}
@@ -291,19 +289,10 @@ public class EconomyTests
 		Assert.Equal(1, Inventory.cArenaTickets.amount);
 	}
 
-	/// <summary>The challenge panel of a registered player, whose challenges are on the tutorial level; its scene holds the
-	/// LevelSettings with the story text.</summary>
+	/// <summary>The challenge panel of a registered player, whose challenges are on the tutorial level.</summary>
 	static DailyChallengesPanel ChallengePanel()
 	{
 		Registered();
-		LevelDataEntry tutorial = Data.GetLevelDataEntry("0_tutorial");
-		UnityEngine.SceneManagement.SceneManager.RegisterScene(tutorial.scenePath, () =>
-		{
-			var settings = new GameObject("LevelSettings") { tag = TAGS.LEVEL_SETTINGS };
-			HostScenes.Wire(settings.AddComponent<StoryText>(), 0);
-			LevelSettings s = settings.AddComponent<LevelSettings>();
-			(s.levelName, s.displayName) = (tutorial.levelName, tutorial.displayName);
-		});
 		return Show<DailyChallengesPanel>("DAILY_CHALLENGES_PANEL");
 	}
 
@@ -312,7 +301,7 @@ public class EconomyTests
 	static string PlayRun(float time)
 	{
 		SceneData scene = null;
-		Assert.True(GameHost.Run(() => (scene = LoadManager.Instance.currentSceneData).levelState == LevelState.ReadyToStart, 600), "level ready");
+		bool ok = GameHost.Run(() => (scene = LoadManager.Instance.currentSceneData).levelState == LevelState.ReadyToStart, 600); foreach (var m in Debug.Messages.Skip(20)) System.Console.WriteLine("DBG " + m.type + " " + string.Join(" / ", m.message.Split((char)10).Take(3))); Assert.True(ok, "level ready");
 		LevelManager.SendLevelEvent(new LevelEvent(LevelEvent.Type.StartTheGameRequest, null));
 		Assert.True(GameHost.Run(() => scene.levelState == LevelState.Playing, 100), "playing");
 		EventManager.Instance.SendPlayerEvent(new PlayerEvent(PlayerEvent.Type.PlayerWon, time));
