@@ -2,12 +2,15 @@ using System;
 using UnityEngine;
 
 /// <summary>
-/// Developer buttons; several of them have no effect.
+/// Developer buttons: level locks, saved data and progress, achievements, the FPS panel,
+/// the language and the wallet.
 /// </summary>
 public class DebugPanel : UIPanelBase
 {
 	public void UnlockAllLevels()
 	{
+		Data.UnlockAllLevels();
+		RefreshLevelselect();
 	}
 
 	void RefreshLevelselect()
@@ -22,6 +25,8 @@ public class DebugPanel : UIPanelBase
 
 	public void DeleteData()
 	{
+		SingletonBase<AppStateManager>.Instance.Restore();
+		RefreshLevelselect();
 	}
 
 	public void FlipFpsPanel()
@@ -31,10 +36,20 @@ public class DebugPanel : UIPanelBase
 
 	public void ResetAchievementsPressed()
 	{
+		SingletonBase<AchievementsManager>.Instance.ResetAllAchievements();
 	}
 
 	public void DeleteProgressTest(bool value)
 	{
+		if (value)
+		{
+			Data.DeleteProgress();
+		}
+		else
+		{
+			Data.UndoProgressDeleted();
+		}
+		RefreshLevelselect();
 	}
 
 
@@ -51,9 +66,19 @@ public class DebugPanel : UIPanelBase
 
 	public void OnGetHelium()
 	{
+		AddCurrency(StateCurrencyType.Hard, 100);
 	}
 	public void OnGetCoins()
 	{
+		AddCurrency(StateCurrencyType.Soft, 1000);
+	}
+
+	void AddCurrency(StateCurrencyType type, int amount)
+	{
+		StateInventory inventory = SingletonBase<AppStateManager>.Instance.GetInventory();
+		ApiStructures.Currency currency = inventory.GetCurrencyByType(type).GetApiCurrency();
+		currency.amount += amount;
+		inventory.SetCurrency(currency);
 	}
 
 

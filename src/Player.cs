@@ -1475,6 +1475,7 @@ public partial class Player : Character, ITeleportable
             if (state != PLAYERSTATE.DEAD && !LevelLifecycleManager.IsReplay())
             {
                 respawnCount++;
+                Data.IncrementRespawn();
                 PlayerEvent evt = new PlayerEvent(PlayerEvent.Type.CheckPointActivated, Time.time);
                 evt.param = checkpoint;
                 SingletonBase<EventManager>.Instance.SendPlayerEvent(evt);
@@ -1521,6 +1522,7 @@ public partial class Player : Character, ITeleportable
             {
                 jerry.JERRYKILL();
             }
+            Data.IncrementDeaths();
             SendPlayerEvent(PlayerEvent.Type.PlayerDied);
         }
     }
@@ -1587,6 +1589,7 @@ public partial class Player : Character, ITeleportable
         if (!LevelLifecycleManager.IsReplay())
         {
             PlayYaaySound();
+            Data.IncrementCarrots();
         }
 
         cool.StopCounting();

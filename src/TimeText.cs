@@ -64,9 +64,8 @@ public class TimeText : MonoBehaviour {
 	}
 
 	public void SetTimes (float inTime, float inToDiffTime) {
-		this.time = inTime;
 		this.toDiffTime = inToDiffTime;
-		DrawTime();
+		SetTime(inTime);
 	}
 
 	public void UseDiffText (bool inDiffTimeText, bool inAddSpaceIfNotDiff = false) {
