@@ -50,7 +50,7 @@ public static partial class HostScenes
 	static readonly UIPanelTags[] holderTags = { UIPanelTags.MainMenu, UIPanelTags.Middle, UIPanelTags.PlayMode };
 
 	/// <summary>The characters' skins, in the server's order, and the loot boxes' skins (named in the code).</summary>
-	static readonly string[] skins = { "Kill Bill", "Blood Baron", "Green Menace", "Blue Thunder", "Erik", "Godfather" };
+	static readonly string[] skins = { "Kill Bill", "Blood Baron", "Green Menace", "Blue Thunder", "Erik", "Godfather", "Squatronic", "Big Squatronic" };
 	static readonly string[] boxSkins = { "red", "epic", "arena" };
 
 	/// <summary>The sound groups that loop: music played by the music manager, and those started and stopped by the game.</summary>
@@ -86,6 +86,7 @@ public static partial class HostScenes
 		Resources.Register("+AchievementsManager", () => Achievements(story));
 		Resources.Register("+GlobalSettings", Skins);
 		SkeletonDataAsset.RegisterSkins(skins.Concat(boxSkins).ToArray());
+		BillingSettings();
 	}
 
 	/// <summary>A singleton prefab: the singleton (first) and the scripts that live on its object.</summary>
@@ -199,6 +200,7 @@ public static partial class HostScenes
 		var ui = (UIRoot)Add(g, typeof(UIRoot), 1);
 		ui.panels = RouterLists.staticRoutes.Select((r, i) => new UIPanelEntry { routeID = r.Key, objectName = r.Key, tag = TagOf(r.Value.tag), index = i }).ToList();
 		ui.tagPanelHolders = holderTags.Select(t => new UIPanelTagEntry { tag = t, objectName = t + "Panels", fullPath = HolderPath(t) }).ToList();
+		Overlays(ui);
 		g.SetActive(true);
 	}
 
@@ -263,8 +265,8 @@ public static partial class HostScenes
 
 	static readonly Dictionary<Type, ILookup<string, Type>> lookups = new Dictionary<Type, ILookup<string, Type>>();
 
-	/// <summary>The components a script (or serializable class) looks up, read off its code: GetComponent&lt;T&gt;() or
-	/// GetComponentInChildren&lt;T&gt;() called on itself (key "", also from its coroutines and lambdas) or on the object of one
+	/// <summary>The components a script (or serializable class) looks up, read off its code: GetComponent&lt;T&gt;(),
+	/// GetComponent(typeof(T)) or GetComponentInChildren&lt;T&gt;() called on itself (key "", also from its coroutines and lambdas) or on the object of one
 	/// of its fields (key: the field's name), for concrete T that is not a singleton.</summary>
 	static ILookup<string, Type> Lookups(Type script)
 	{
@@ -278,14 +280,20 @@ public static partial class HostScenes
 					for (int i = 0; i + 5 < il.Length; i++)
 					{
 						if (il[i + 1] != 0x28 && il[i + 1] != 0x6F) continue;
-						string on = il[i] == 0x02 ? "" : i >= 5 && il[i - 4] == 0x7B ? Field(t, il, i - 3) : null;
-						if (on == "<>4__this") on = "";
-						else if (on != "" && on != null && il[i - 5] != 0x02 && !(i >= 10 && il[i - 9] == 0x7B && Field(t, il, i - 8) == "<>4__this")) continue;
 						MethodBase called;
 						try { called = t.Module.ResolveMethod(BitConverter.ToInt32(il, i + 2)); } catch (Exception) { continue; }
-						if (on != null && called is MethodInfo mi && (mi.Name == "GetComponent" || mi.Name == "GetComponentInChildren") && mi.IsGenericMethod
-							&& (mi.DeclaringType == typeof(Component) || mi.DeclaringType == typeof(GameObject))
-							&& mi.GetGenericArguments()[0] is Type x && typeof(Component).IsAssignableFrom(x) && !x.IsAbstract && !Singleton(x)) pairs.Add((on, x));
+						if (!(called is MethodInfo mi && (mi.Name == "GetComponent" || mi.Name == "GetComponentInChildren")
+							&& (mi.DeclaringType == typeof(Component) || mi.DeclaringType == typeof(GameObject)))) continue;
+						// GetComponent(typeof(T)): ldtoken T and Type.GetTypeFromHandle stand between the object and the call.
+						int p = i;
+						Type x = null;
+						if (mi.IsGenericMethod) x = mi.GetGenericArguments()[0];
+						else if (i >= 10 && il[i - 9] == 0xD0 && il[i - 4] == 0x28)
+							try { (x, p) = (t.Module.ResolveType(BitConverter.ToInt32(il, i - 8)), i - 10); } catch (Exception) { continue; }
+						string on = il[p] == 0x02 ? "" : p >= 5 && il[p - 4] == 0x7B ? Field(t, il, p - 3) : null;
+						if (on == "<>4__this") on = "";
+						else if (on != "" && on != null && il[p - 5] != 0x02 && !(p >= 10 && il[p - 9] == 0x7B && Field(t, il, p - 8) == "<>4__this")) continue;
+						if (on != null && x != null && typeof(Component).IsAssignableFrom(x) && !x.IsAbstract && !Singleton(x)) pairs.Add((on, x));
 					}
 				}
 		return lookups[script] = pairs.Distinct().ToLookup(p => p.on, p => p.type);
@@ -362,6 +370,7 @@ public static partial class HostScenes
 			images.options.AddRange(Enumerable.Range(0, 3).Select(i => new Sprite { name = "option" + i }));
 		if (c is ChooseMehPanel choose)
 			(choose.skin1Name, choose.skin2Name, choose.skin3Name, choose.skin4Name) = ("Kill Bill", "Blood Baron", "Green Menace", "Blue Thunder");
+		if (c is ShopPanel shop) Shop(shop);
 	}
 
 	/// <summary>Adds the components an object is looked up for, unless a kin of one is there already (a Ghost is no Player).</summary>

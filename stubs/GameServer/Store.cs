@@ -119,7 +119,7 @@ namespace GameServerStandIn
             int s = 1;
             foreach (var name in new[] { "Kill Bill", "Blood Baron", "Green Menace", "Blue Thunder" })
                 Skins.Add(new SkinDef { Id = s, Name = name, Parts = 4, Group = "Starters", GroupType = "normal", GroupSeq = 1, Seq = s++ });
-            foreach (var name in new[] { "Erik", "Godfather" })
+            foreach (var name in new[] { "Erik", "Godfather", "Squatronic", "Big Squatronic" })
                 Skins.Add(new SkinDef { Id = s, Name = name, Parts = 10, Group = "Legends", GroupType = "epic", GroupSeq = 2, Seq = s++ - 4 });
 
             int lootId = 1, itemId = 1, boxId = 1;
@@ -145,7 +145,7 @@ namespace GameServerStandIn
             void P(string buyable, string cur, int price, int qty = 1, int skin = 0, string gives = "", string store = "", string title = "") =>
                 Products.Add(new ProductDef { Id = p++, Buyable = buyable, Currency = cur, Price = price, Quantity = qty, SkinId = skin, CurrencyType = gives, StoreId = store, Title = title, Description = title });
             for (int k = 1; k <= 4; k++) { P("skin", "soft", 50, skin: k); P("skin", "hard", 5, skin: k); }
-            for (int k = 5; k <= 6; k++) { P("skin", "hard", 10, skin: k); P("skin", "arena_ticket", 1, skin: k); }
+            for (int k = 5; k <= 8; k++) { P("skin", "hard", 10, skin: k); P("skin", "arena_ticket", 1, skin: k); }
             P("arena_ticket_pack", "hard", 20, 1, gives: "arena_ticket");
             P("arena_ticket_pack", "hard", 80, 5, gives: "arena_ticket");
             P("arena_retries", "soft", 100, 3);

@@ -135,7 +135,7 @@ public class BootAndNetworkTests
 			Assert.Equal(2, state.GetInventory().cArenaTickets.amount);
 			Assert.Equal(state.GetSettingsList().GetLevelList(), state.GetLevelPlayList().GetLevelList());
 			Assert.Equal(8, state.GetLevelPlayList().GetList().Count);
-			Assert.Equal(6, state.GetSkinList().userSkins.Count);
+			Assert.Equal(8, state.GetSkinList().userSkins.Count);
 			Assert.NotNull(state.GetCurrentArena());
 
 			StateUser read = null;
@@ -263,7 +263,7 @@ public class BootAndNetworkTests
 		Assert.Equal(levels, state.GetLevelPlayList().GetLevelList());
 		Assert.Equal(unlocked, state.GetLevelPlayList().GetOrderedList().Select(l => l.unlocked));
 		Assert.Equal((500, 50, 2), (state.GetInventory().cSoft.amount, state.GetInventory().cHard.amount, state.GetInventory().cArenaTickets.amount));
-		Assert.Equal(6, state.GetSkinList().userSkins.Count);
+		Assert.Equal(8, state.GetSkinList().userSkins.Count);
 		temp = state.GetStateTemporary();
 		Assert.Equal("1_meadow", temp.GetLastPlayedLevel().level.name);
 		Assert.Contains(temp.levelRanks.global, r => r.id == user.id);

@@ -1,4 +1,4 @@
-// Jobs 9, 10, 12, 13, 14 and 21 (daily challenge, daily reward, arena, shop, skins, rewarded videos) and the rules under them.
+// Jobs 9, 10, 11, 12, 13, 14 and 21 (daily challenge, daily reward, XP and boxes, arena, shop, skins, rewarded videos) and the rules under them.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -110,27 +110,86 @@ public class EconomyTests
 
 	static StateProduct Product(StateProductType type, Func<StateProduct, bool> which) => State.GetProductList().GetProductListByType(type).First(which);
 
+	/// <summary>The shop lists every skin group and the helium packs; a skin bought in gold from its entry is charged on the
+	/// server, a helium pack fails unpaid in the store and is added once paid.</summary>
 	[Fact]
 	public void ShopAndPurchases()
 	{
-		NPSettings.Billing.Products = new[] { new BillingProduct { ProductIdentifier = "helium_100", Price = 0.99f, CurrencyCode = "EUR" }, new BillingProduct { ProductIdentifier = "helium_550", Price = 4.99f, CurrencyCode = "EUR" } };
 		Registered();
-		Assert.Equal((500, 50, 2), (Inventory.cSoft.amount, Inventory.cHard.amount, Inventory.cArenaTickets.amount));
+		bool chosen = false;
+		ZenririoNetworkManager.Instance.FirstTimeSelectSkin("Kill Bill", () => chosen = true); // the first run's choice
+		Assert.True(GameHost.Run(() => chosen, 300), "first skin");
+		ShopPanel shop = Show<ShopPanel>("SHOP_PANEL");
+		SkinGroupWidget[] groups = shop.skinGroupContent.GetComponentsInChildren<SkinGroupWidget>();
+		Assert.Equal(new[] { "Starters", "Legends" }, groups.Select(g => g.groupTitle.text));
+		Assert.Equal(new[] { 4, 3 }, groups.Select(g => g.content.GetComponentsInChildren<ShopSkinEntry>().Length));
+		Assert.Equal("Big Squatronic", ((SkinEpicGroupWidget)groups[1]).bigHolder.GetComponentInChildren<ShopSkinEntryBig>().skinNameBox.text);
 
-		// A ticket pack is paid in helium on the server; the balances follow.
-		Assert.True(Buy(Product(StateProductType.ArenaTicketPack, p => p.quantity == 1)));
-		Assert.Equal((500, 30, 3), (Inventory.cSoft.amount, Inventory.cHard.amount, Inventory.cArenaTickets.amount));
+		groups[0].content.GetComponentsInChildren<ShopSkinEntry>().Single(e => e.skinNameBox.text == "Blood Baron").OnUnlockButton();
+		shop.buyDialog.OnBuyDialogSoft();
+		Assert.True(GameHost.Run(() => State.GetSkinList().GetSkin("Blood Baron").IsUnlocked(), 300), "skin bought");
+		ZenririoNetworkManager.Instance.GetCurrencies();
+		PlayerLoop.RunFrames(20);
+		Assert.Equal((300, 50), (Inventory.cSoft.amount, Inventory.cHard.amount));
 
-		// A helium pack goes through the store: unpaid there, nothing changes; paid, the server adds it and the pending list empties.
-		StateProduct helium = Product(StateProductType.CurrencyPack, p => p.GetStoreId() == "helium_100");
-		Assert.True(BillingManager.Instance.PurchasesReady());
-		Assert.False(Buy(helium));
-		Assert.Equal(30, Inventory.cHard.amount);
+		ShopHeliumEntry[] packs = null;
+		Assert.True(GameHost.Run(() => (packs = shop.GetComponentInChildren<HeliumTabWidget>().content.GetComponentsInChildren<ShopHeliumEntry>()).Length == 2, 300), "helium packs");
+		Assert.Equal(new[] { "100", "550" }, packs.Select(p => p.ammount.text));
+		PremiumPurchaseWidget result = shop.premiumPurchaseWidget;
+		packs[0].BuyButtonPressed();
+		Assert.True(GameHost.Run(() => result.amountText.text == "0" && result.bad.activeSelf, 300), "unpaid");
+		Assert.Equal(50, Inventory.cHard.amount);
 		Billing.SetNextPurchasePaid();
-		Assert.True(Buy(helium));
-		Assert.True(GameHost.Run(() => Inventory.cHard.amount == 130, 100));
+		packs[0].BuyButtonPressed();
+		Assert.True(GameHost.Run(() => result.amountText.text == "100" && result.good.activeSelf && Inventory.cHard.amount == 150, 300), "paid");
 		var pending = AppStateSerializer.ReadFromBinaryFile<TransactionsRoot>(System.IO.Path.Combine(Application.persistentDataPath, "levels.dat"));
 		Assert.Empty(pending.rootList);
+		Assert.Empty(Exceptions);
+	}
+
+	/// <summary>Job 11: experience from a first three-star finish raises the player a level: the XP overlay fills into level 2 on the
+	/// main menu. The level-up box opens on the lootbox panel (picked, punched, pulled down), its gold and helium paid, the panel goes
+	/// back with the gold, and the gold trophy it completes shows its overlay.</summary>
+	[Fact]
+	public void XpLevelUpsAndLootBoxes()
+	{
+		Registered();
+		Show<MainPanel>("MAIN_MENU");
+		var xpOverlay = UnityEngine.Object.FindObjectOfType<ExperienceOverlay>();
+		StateUser user = State.GetUser();
+		StateExperienceList xp = State.GetExperienceList();
+		var earned = new List<StateExperience> { xp.GetExperienceBoostByNumber(1), xp.GetExperienceByType(StateExperienceType.LevelFinish) };
+		earned.AddRange(new[] { StateExperienceType.CoinQuest, StateExperienceType.RespawnQuest, StateExperienceType.TimeQuest, StateExperienceType.AllQuest }
+			.Select(xp.GetExperienceByType));
+		int points = user.xpPoints + earned.Sum(e => e.points);
+		ZenririoNetworkManager.Instance.apiExperience.PutExperience(ok => { }, earned);
+		Assert.True(GameHost.Run(() => xpOverlay.levelText.text == "2" && xpOverlay.myPanel.anchoredPosition.y == 0f, 600), "XP overlay");
+		Assert.Equal((points, 2), (user.xpPoints, user.xpLevel));
+		Assert.True(GameHost.Run(() => xpOverlay.xpText.text.StartsWith(points + "/"), 200));
+		Assert.True(GameHost.Run(() => !ExperienceOverlay.showingOverlay && xpOverlay.myPanel.anchoredPosition.y == 300f, 600), "XP overlay away");
+
+		Assert.True(GameHost.Run(() => Inventory.GetUnopenedBoxes().Any(b => b.type == StateBoxType.Level2Box), 600), "the level-up box arrived");
+		LootboxPanel panel = Show<LootboxPanel>("LOOTBOX_PANEL");
+		object back = null;
+		Router.AddRouterEventsListener((o, e) => { if (e.type == RouterEvent.Type.BackOneRoute) back = e.newRouteCall.param; });
+		LootboxEntry entry = panel.lootboxGroupHolder.GetComponentsInChildren<LootboxEntry>().Single();
+		panel.OpenTheBoxButton();
+		var tap = new UnityEngine.EventSystems.PointerEventData(null) { position = new Vector2(0, 500) };
+		Assert.True(GameHost.Run(() => { entry.OnPointerClick(tap); return panel.footer.text == "PULL DOWN"; }, 600));
+		PlayerLoop.RunFrames(120);
+		entry.OnBeginDrag(tap);
+		entry.OnEndDrag(new UnityEngine.EventSystems.PointerEventData(null) { position = new Vector2(0, 100) });
+		Assert.True(GameHost.Run(() => panel.openButtonText.text == "OK", 600), "the box opened");
+		Assert.Equal((700, 60), (Inventory.cSoft.amount, Inventory.cHard.amount));
+		panel.OpenTheBoxButton();
+		Assert.True(GameHost.Run(() => back is GoldRecievedParams, 600));
+		Assert.Equal(200, ((GoldRecievedParams)back).ammountRecieved);
+		Assert.Empty(Inventory.GetUnopenedBoxes());
+
+		// 700 gold completes the gold trophy: its overlay slides in.
+		var trophyOverlay = UnityEngine.Object.FindObjectOfType<AchievementOverlay>();
+		Assert.True(GameHost.Run(() => trophyOverlay.myPanel.anchoredPosition.y == 0f, 600), "trophy overlay");
+		Assert.True(AchievementsManager.Instance.GetAchievementList().OfType<GoldCollectedAchievement>().Single().Completed());
 		Assert.Empty(Exceptions);
 	}
 
