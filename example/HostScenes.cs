@@ -361,7 +361,7 @@ public static partial class HostScenes
 	}
 
 	/// <summary>What the editor put in the lists and names a script picks from: an option switcher's three options, the skins of
-	/// the first-run choice (those FirstTimeSelectSkin knows).</summary>
+	/// the first-run choice (those FirstTimeSelectSkin knows), the shop's helium tab.</summary>
 	static void Content(Component c)
 	{
 		if (c is SingleObjectActivateWidget objects && objects.options.Count == 0)
