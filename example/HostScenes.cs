@@ -362,6 +362,7 @@ public static partial class HostScenes
 			images.options.AddRange(Enumerable.Range(0, 3).Select(i => new Sprite { name = "option" + i }));
 		if (c is ChooseMehPanel choose)
 			(choose.skin1Name, choose.skin2Name, choose.skin3Name, choose.skin4Name) = ("Kill Bill", "Blood Baron", "Green Menace", "Blue Thunder");
+		Menu(c);
 	}
 
 	/// <summary>Adds the components an object is looked up for, unless a kin of one is there already (a Ghost is no Player).</summary>

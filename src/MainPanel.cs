@@ -601,7 +601,7 @@ public class MainPanel : UIPanelBase {
     #region Debug Menu Trigger
 
     int numPressed = 0;
-    int clicksNeeded;
+    int clicksNeeded = 4;
     bool cancelCount;
     float lastTapUTime;
     float doubleTapTime = 0.4f;

@@ -23,12 +23,23 @@ public class MenuTests
 		return go.GetComponent<T>() ?? go.AddComponent<T>();
 	}
 
-	static TranslationText Translated(Component parent, string key = "key")
+	/// <summary>A fresh launch whose new player registers, then the main menu from the host's panels; the log is kept.</summary>
+	static StateUser Registered(string prefix)
 	{
-		var t = Child<TranslationText>(parent, typeof(TextMeshProUGUI));
-		t.translationKey = key;
-		return t;
+		GameHost.Launch(uiRoot: false, before: () => Debug.Messages = new List<(LogType, string)>());
+		StateUser me = GameHost.Register(GameHost.NewName(prefix));
+		GameHost.Open("MAIN_MENU");
+		return me;
 	}
+
+	static T Host<T>(string route) where T : Component => RouterLists.staticRoutes[route].route.GetComponent<T>();
+
+	/// <summary>A control of the host's panel, by its object's name.</summary>
+	static T Control<T>(Component panel, string name) where T : Component => panel.GetComponentsInChildren<T>(true).First(c => c.name == name);
+
+	static void Press(Component panel, string button) => Control<Button>(panel, button).onClick.Invoke();
+
+	static bool NoExceptions => !Debug.Messages.Any(m => m.type == LogType.Exception);
 
 	static string Text(Component c) => c.GetComponent<TMP_Text>().text;
 
@@ -176,56 +187,55 @@ public class MenuTests
 	// ---- jobs ----
 
 	[Fact]
+	public void MainMenuHub()
+	{
+		Registered("Hub");
+		Assert.Equal(AppStateManager.Instance.GetInventory().cSoft.amount.ToString(), Host<MainPanel>("MAIN_MENU").goldWidget.text.text);
+		var buttons = new[] { ("StoryButton", "FIRST_TIME"), ("WholeStoryButton", "FIRST_TIME"), ("ArenaButton", "NOT_TALL_ENOUGH_PANEL"),
+			("ProfileButton", "PROFILE_PANEL"), ("TrophyButton", "PROFILE_PANEL"), ("achievementsGroup", "PROFILE_PANEL"), ("DailyRewardWidget", "DAILY_REWARD_PANEL"),
+			("DailyChallengeWidget", "DAILY_CHALLENGES_PANEL"), ("ShopButton", "SHOP_PANEL"), ("SettingsButton", "SETTINGS_PANEL_NEW"), ("MessagesButton", "MESSAGES_PANEL") };
+		foreach ((string button, string route) in buttons)
+		{
+			GameHost.Open("MAIN_MENU");
+			Press(Host<MainPanel>("MAIN_MENU"), button);
+			Assert.True(GameHost.Run(() => GameHost.Current == route, 300), button);
+		}
+		// The daily box's gold reaches the widget.
+		GameHost.Open("MAIN_MENU");
+		Assert.Equal(AppStateManager.Instance.GetInventory().cSoft.amount.ToString(), Host<MainPanel>("MAIN_MENU").goldWidget.text.text);
+		Assert.NotEqual("500", Host<MainPanel>("MAIN_MENU").goldWidget.text.text);
+	}
+
+	[Fact]
 	public void Settings()
 	{
-		GameHost.Launch();
-		GameHost.Register(GameHost.NewName("Set"));
-		var panel = GameHost.Panel<SettingsPanelNEW>("SETTINGS_PANEL_NEW");
-		panel.title = Translated(panel);
-		panel.footer = Translated(panel);
-		panel.processingDialog = Child<RectTransform>(panel).gameObject;
-		SingleObjectActivateWidget Options()
-		{
-			var w = Child<SingleObjectActivateWidget>(panel);
-			w.options = new List<GameObject> { Child<RectTransform>(w).gameObject, Child<RectTransform>(w).gameObject };
-			return w;
-		}
-		panel.notificationsButtonImages = Options();
-		panel.notificationsButtonTexts = Options();
-		panel.tabGroups.Add(new SettingsPanelNEW.TabHolder { tab = SettingsPanelNEW.SettingsTab.Main, titleKey = "settings_main_title", footerKey = "settings_main_footer", tabHolder = Child<RectTransform>(panel).gameObject });
-
-		GameHost.Open("SETTINGS_PANEL_NEW", new SettingsPanelParam { tab = SettingsPanelNEW.SettingsTab.Main });
-		PlayerLoop.RunFrames(2);
-		Assert.Equal("Nobody expects", Text(panel.title));
+		Registered("Set");
+		Press(Host<MainPanel>("MAIN_MENU"), "SettingsButton");
+		Assert.True(GameHost.Run(() => GameHost.Current == "SETTINGS_PANEL_NEW", 300));
+		var panel = Host<SettingsPanelNEW>("SETTINGS_PANEL_NEW");
+		Assert.Equal(("Nobody expects", "Spanish inquisition"), (Text(panel.title), Text(panel.footer)));
 		Assert.True(panel.notificationsButtonImages.options[1].activeSelf);
 
-		// The language switch reaches every shown TranslationText at once.
-		panel.OnHRPressed();
-		Assert.Equal("Nitko ne ocekuje", Text(panel.title));
-		Assert.Equal("Spanjolsku inkviziciju", Text(panel.footer));
-		panel.OnENPressed();
+		// The language tab; the switch reaches every shown text at once.
+		Press(panel, "LanguageButton");
+		Assert.Equal("Language", Text(panel.title));
+		Press(panel, "CroatianButton");
+		Assert.Equal("Jezik", Text(panel.title));
+		Press(panel, "MainButton");
+		Assert.Equal(("Nitko ne ocekuje", "Spanjolsku inkviziciju"), (Text(panel.title), Text(panel.footer)));
+		Press(panel, "EnglishButton");
 		Assert.Equal("Nobody expects", Text(panel.title));
 
 		// Notifications: the device put is sent, and the local flag follows the server's answer.
-		panel.EnableNotificationsPressed();
+		Press(panel, "NotificationsButton");
 		Assert.True(panel.processingDialog.activeSelf);
 		Assert.True(GameHost.Run(() => !panel.processingDialog.activeSelf, 100));
 		Assert.False(AppStateManager.Instance.GetUser().device.notificationsEnabled);
 		Assert.True(panel.notificationsButtonImages.options[0].activeSelf);
 		Assert.False((bool)Server(HttpMethod.Get, "devices/" + AppStateManager.Instance.GetUser().device.id)["notifications_enabled"]);
 
-		// Sound and music toggles and sliders, wired as in the panel: flags and volumes to PlayerPrefs, volumes to the mixer.
-		C Control<C, W>(Action<C, W> wire) where C : Component where W : Component
-		{
-			var go = new GameObject(typeof(W).Name, typeof(RectTransform));
-			go.SetActive(false);
-			C control = go.AddComponent<C>();
-			wire(control, go.AddComponent<W>());
-			go.SetActive(true);
-			return control;
-		}
-		Toggle fx = Control<Toggle, SoundToggleWidget>((t, w) => t.onValueChanged.AddListener(w.SetSound));
-		Toggle music = Control<Toggle, MusicToggleWidget>((t, w) => t.onValueChanged.AddListener(w.SetMusic));
+		// Sound and music toggles and sliders: flags and volumes to PlayerPrefs, volumes to the mixer.
+		Toggle fx = Control<Toggle>(panel, "SoundToggle"), music = Control<Toggle>(panel, "MusicToggle");
 		Assert.True(fx.isOn && music.isOn);
 		fx.isOn = false;
 		music.isOn = false;
@@ -233,15 +243,7 @@ public class MenuTests
 		Assert.Equal(0, PlayerPrefs.GetInt("Music"));
 		Assert.False(DataStructures.settingsController.musicEnabled);
 
-		Slider Volume(bool sounds) => Control<Slider, MusicSliderWidget>((slider, w) =>
-		{
-			slider.maxValue = 10;
-			w.soundsInsteadOfMusic = sounds;
-			w.numText = Child<TextMeshProUGUI>(w);
-			slider.onValueChanged.AddListener(w.ValueChanged);
-		});
-		Slider musicSlider = Volume(false), fxSlider = Volume(true);
-		PlayerLoop.RunFrame();
+		Slider musicSlider = Control<Slider>(panel, "MusicSlider"), fxSlider = Control<Slider>(panel, "SoundSlider");
 		Assert.Equal(5f, musicSlider.value);
 		musicSlider.value = 7;
 		fxSlider.value = 0;
@@ -253,68 +255,60 @@ public class MenuTests
 		Assert.Equal(0f, PlayerPrefs.GetFloat("SoundsVolume"));
 		Assert.Equal(1, PlayerPrefs.GetInt("Music"));
 		Assert.True(music.isOn == false && DataStructures.settingsController.musicEnabled);
+		Assert.Equal("7", Text(Control<MusicSliderWidget>(panel, "MusicSlider").numText));
 	}
 
 	[Fact]
 	public void DebugPanelActions()
 	{
-		GameHost.Launch();
-		GameHost.Register(GameHost.NewName("Dbg"));
-		var menu = GameHost.Panel<MainMenuPanel>("MAIN_MENU");
-		var debug = GameHost.Panel<DebugPanel>("DEBUG_PANEL");
-		var label = Translated(menu, "main_menu_title");
-		GameHost.Open("MAIN_MENU");
+		Registered("Dbg");
+		var menu = Host<MainPanel>("MAIN_MENU");
 		PlayerLoop.RunFrames(30);
 
 		// One tap too many cancels the opening; exactly four quick taps after the first open the panel over the menu.
-		for (int i = 0; i < 6; i++) { menu.DebugButtonPressed(); PlayerLoop.RunFrame(); }
+		for (int i = 0; i < 6; i++) { Press(menu, "DebugButton"); PlayerLoop.RunFrame(); }
 		PlayerLoop.RunFrames(40);
-		Assert.False(debug.gameObject.activeSelf);
-		for (int i = 0; i < 5; i++) { menu.DebugButtonPressed(); PlayerLoop.RunFrame(); }
-		Assert.True(GameHost.Run(() => Shown(debug), 60));
+		Assert.Equal("MAIN_MENU", GameHost.Current);
+		for (int i = 0; i < 5; i++) { Press(menu, "DebugButton"); PlayerLoop.RunFrame(); }
+		Assert.True(GameHost.Run(() => GameHost.Current == "DEBUG_PANEL", 60));
 		Assert.True(menu.gameObject.activeSelf);
 
+		var debug = Host<DebugPanel>("DEBUG_PANEL");
 		debug.OnHRPressed();
-		Assert.Equal("Glavni Izbornik", Text(label));
+		Assert.Equal("Zatvara se za", Text(menu.arenaStatusText));
 		debug.OnENPressed();
-		Assert.Equal("Main menu", Text(label));
+		Assert.Equal("Closing in", Text(menu.arenaStatusText));
 
 		Router.Instance.GoBack("DEBUG_PANEL");
-		Assert.True(GameHost.Run(() => Shown(menu) && !debug.gameObject.activeSelf, 60));
+		Assert.True(GameHost.Run(() => GameHost.Current == "MAIN_MENU" && !debug.gameObject.activeSelf, 60));
 	}
 
 	[Fact]
 	public void HelpAndTutorial()
 	{
-		GameHost.Launch();
-		GameHost.Register(GameHost.NewName("Help"));
+		Registered("Help");
 		var started = Started();
-		var firstTime = GameHost.Panel<FirstTimeTutorialPanel>("FIRST_TIME");
-		var after = GameHost.Panel<FirstTimeAfterPanel>("FIRST_TIME_AFTER");
-		var help = GameHost.Panel<HelpDialog>("HELP_DIALOG");
-		help.helpContent = Translated(help).gameObject;
 
 		// A help dialog shows the text its option names and closes back.
 		GameHost.Open("FIRST_TIME");
 		GameHost.Open("HELP_DIALOG", HelpDialogOptions.SpaceArena);
-		PlayerLoop.RunFrame();
+		var help = Host<HelpDialog>("HELP_DIALOG");
 		Assert.StartsWith("Nam eget iaculis", Text(help.helpContent.transform));
 		help.OnCloseClick();
-		Assert.True(GameHost.Run(() => Shown(firstTime) && !help.gameObject.activeSelf, 60));
+		Assert.True(GameHost.Run(() => GameHost.Current == "FIRST_TIME" && !help.gameObject.activeSelf, 60));
 
 		// Declining the tutorial marks it done and leads to the first level's card.
 		Assert.False(Data.GetFirstTutorialFinished());
-		firstTime.NoPressed();
-		Assert.True(GameHost.Run(() => Shown(after), 60));
+		Host<FirstTimeTutorialPanel>("FIRST_TIME").NoPressed();
+		Assert.True(GameHost.Run(() => GameHost.Current == "FIRST_TIME_AFTER", 60));
 		Assert.True(Data.GetFirstTutorialFinished());
-		after.OKPressed();
-		PlayerLoop.RunFrame();
-		RouteCall card = started.Last();
-		Assert.Equal("LEVEL_INFO", card.routeId);
-		Assert.Equal("0_tutorial", ((ParamUILevelInfo)card.param).level.levelName);
+		Host<FirstTimeAfterPanel>("FIRST_TIME_AFTER").OKPressed();
+		Assert.True(GameHost.Run(() => GameHost.Current == "LEVEL_INFO", 300));
+		Assert.Equal("0_tutorial", ((ParamUILevelInfo)started.Last().param).level.levelName);
 
 		// Accepting it plays the tutorial level.
-		firstTime.YesPressed();
+		GameHost.Open("FIRST_TIME");
+		Host<FirstTimeTutorialPanel>("FIRST_TIME").YesPressed();
 		Assert.True(GameHost.Run(() => LoadManager.Instance.currentSceneData.levelSettings?.levelName == "0_tutorial", 300));
 		Assert.True(LoadManager.Instance.currentSceneData.levelData.isTutorial);
 	}
@@ -350,43 +344,44 @@ public class MenuTests
 	[Fact]
 	public void Profile()
 	{
-		GameHost.Launch(before: () => { Trophies(); PlayerPrefs.SetInt("AchievementBuffer.deaths2", 2); });
-		GameHost.Register(GameHost.NewName("Prof"));
+		StateUser me = Registered("Prof");
 		Finish(null, 1);
 		for (int i = 0; i < 3; i++) Data.IncrementCarrots();
 		Data.IncrementRespawn();
-		var profile = HostScenes.Wire(GameHost.Panel<ProfilePanel>("PROFILE_PANEL"), 4);
-		GameObject Tab(List<GameObject> tab)
-		{
-			var g = Child<ScrollRect>(profile).gameObject;
-			g.SetActive(false);
-			tab.Add(g);
-			return g;
-		}
-		Tab(profile.bioTabActivate);
-		Tab(profile.trophiesTabActivate);
-		var points = HostScenes.Wire(Tab(profile.operaTabActivate).AddComponent<LeaderboardPointsGroup>(), 4);
-		points.pointGroupType = ApiLeaderboardScoreType.Level;
-
-		GameHost.Open("PROFILE_PANEL", new ProfilePanelParams { tab = ProfilePanelTabType.Bio });
+		Press(Host<MainPanel>("MAIN_MENU"), "ProfileButton");
+		Assert.True(GameHost.Run(() => GameHost.Current == "PROFILE_PANEL", 300));
+		var profile = Host<ProfilePanel>("PROFILE_PANEL");
+		StateUser now = AppStateManager.Instance.GetUser();
+		Assert.Equal((me.name, "01", now.xpPoints + " XP"), (profile.GetComponentInChildren<PlayerNameWidget>().text.text,
+			profile.GetComponentInChildren<PlayerLevelWidget>().text.text, profile.GetComponentInChildren<PlayerXPWidget>().text.text));
 		Assert.True(profile.bioTabActivate[0].activeSelf && !profile.operaTabActivate[0].activeSelf);
 		Assert.Equal(new[] { "3", "1", "0" }, new[] { profile.carrotsCollected.text, profile.respawns.text, profile.deaths.text });
 		Assert.Equal("0 friends in game. :(", profile.friendsText.text);
-		Assert.True(profile.facebookButton.activeSelf);
 
-		// Trophies: the totals, then one group for each category holding its trophies.
-		var groups = profile.groupsContent.GetComponentsInChildren<TrophiesGroup>();
-		Assert.Equal(Enum.GetValues(typeof(AchievementCategory)).Length, groups.Length);
-		Assert.Equal("2", profile.groupsContent.GetComponentInChildren<TrophiesTitleGroup>().total.text);
-		Assert.Equal("1", profile.groupsContent.GetComponentInChildren<TrophiesTitleGroup>().totalFinished.text);
-		Assert.Equal("Clumsy", groups[0].content.GetComponentInChildren<TrophiesGroupHorizontalEntry>().first.title.text);
+		// Trophies: the totals, then one group for each category, holding a card for each trophy.
+		Press(profile, "TrophiesButton");
+		Assert.True(profile.trophiesTabActivate[0].activeSelf && !profile.bioTabActivate[0].activeSelf);
+		int count = AchievementsManager.Instance.GetAllCount();
+		Assert.Equal(count.ToString(), profile.groupsContent.GetComponentInChildren<TrophiesTitleGroup>().total.text);
+		Assert.Equal(Enum.GetValues(typeof(AchievementCategory)).Length, profile.groupsContent.GetComponentsInChildren<TrophiesGroup>().Length);
+		Assert.Equal(count, profile.groupsContent.GetComponentsInChildren<TrophiesGroupHorizontalEntry>().Sum(r => (r.first != null ? 1 : 0) + (r.second != null ? 1 : 0)));
 
 		// The level points tab fetches the level-total ranking: the player's row carries the finished level's 25 points.
-		profile.ChangeTab((int)ProfilePanelTabType.Opera);
-		Assert.True(profile.operaTabActivate[0].activeSelf && !profile.bioTabActivate[0].activeSelf);
-		string me = AppStateManager.Instance.GetUser().name;
-		Assert.True(GameHost.Run(() => Rows(points.rankedListWidget).Contains(me), 100));
-		Assert.Equal("25", points.rankedListWidget.playerEntry.pointsText.text);
+		Press(profile, "OperaButton");
+		RankedListWidget levels = profile.operaTabActivate[0].GetComponent<LeaderboardPointsGroup>().rankedListWidget;
+		Assert.True(GameHost.Run(() => Rows(levels).Contains(me.name), 100));
+		Assert.Equal("25", levels.playerEntry.pointsText.text);
+
+		// The arena tab: the history (the player has finished no arena) and the arena points ranking.
+		Press(profile, "ArenaButton");
+		Press(profile, "HistoryButton");
+		Transform history = profile.arenaHistoryActivate[0].transform;
+		Assert.True(GameHost.Run(() => history.Find("NoArenas").gameObject.activeSelf, 100));
+		Assert.False(history.Find("Loading").gameObject.activeSelf);
+		Press(profile, "PointsButton");
+		RankedListWidget arena = profile.arenaPointsActivate[0].GetComponent<LeaderboardPointsGroup>().rankedListWidget;
+		Assert.True(GameHost.Run(() => Rows(arena).Contains(me.name), 100));
+		Assert.True(NoExceptions);
 	}
 
 	[Fact]

@@ -2,6 +2,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Linq;
 using System.Reflection;
 using System.Runtime.CompilerServices;
 
@@ -103,13 +104,35 @@ namespace UnityEngine
 					f.SetValue(to, Value(f.GetValue(from), map));
 		}
 
+		/// <summary>A call on an object of the copied tree (or a closure over such objects) calls its copy, as Unity remaps the targets
+		/// of an event's persistent calls.</summary>
+		static Delegate Listener(Delegate d, Dictionary<object, object> map)
+		{
+			object target = d.Target == null || d.GetInvocationList().Length > 1 ? null : Closure(d.Target, map);
+			return target == null ? d : Delegate.CreateDelegate(d.GetType(), target, d.Method);
+		}
+
+		/// <summary>The copy of an object of the tree, or of a closure (or closures nested in it) that holds one; else null.</summary>
+		static object Closure(object o, Dictionary<object, object> map)
+		{
+			if (map.TryGetValue(o, out object copy)) return copy;
+			if (!o.GetType().IsDefined(typeof(CompilerGeneratedAttribute), false)) return null;
+			FieldInfo[] fields = o.GetType().GetFields(Fields);
+			object[] values = fields.Select(f => f.GetValue(o) is object x && !x.GetType().IsValueType ? Closure(x, map) : null).ToArray();
+			if (values.All(v => v == null)) return null;
+			map[o] = copy = RuntimeHelpers.GetUninitializedObject(o.GetType());
+			for (int i = 0; i < fields.Length; i++) fields[i].SetValue(copy, values[i] ?? fields[i].GetValue(o));
+			return copy;
+		}
+
 		/// <summary>Objects inside the copied tree map to their copies; lists, arrays and [Serializable] classes are copied; the rest is shared.</summary>
 		static object Value(object v, Dictionary<object, object> map)
 		{
 			if (v == null) return null;
 			if (map.TryGetValue(v, out object m)) return m;
 			Type t = v.GetType();
-			if (v is Object || t.IsValueType || v is string || v is Delegate || v is Type || v is MemberInfo) return v;
+			if (v is Delegate d) return Listener(d, map);
+			if (v is Object || t.IsValueType || v is string || v is Type || v is MemberInfo) return v;
 			if (v is Array a)
 			{
 				Type et = t.GetElementType();

@@ -1,4 +1,4 @@
-// Stand-in for Unity's UnityEvent: runs the listeners added in code when invoked; no listeners are wired in an editor here.
+// Stand-in for Unity's UnityEvent: runs the listeners added in code when invoked (the host adds those that the editor wires); no persistent calls.
 using System;
 using System.Collections.Generic;
 
