@@ -1,5 +1,5 @@
 // Menu jobs (profile, rankings, trophies, settings, Facebook, messages, help, legacy account, debug panel)
-// and the Router and Language rules they rest on. Panels are made as a scene would hold them.
+// and the Router and Language rules they rest on. The hub, profile, rankings, settings, help and debug panel go through the host's panels.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -38,8 +38,6 @@ public class MenuTests
 	static T Control<T>(Component panel, string name) where T : Component => panel.GetComponentsInChildren<T>(true).First(c => c.name == name);
 
 	static void Press(Component panel, string button) => Control<Button>(panel, button).onClick.Invoke();
-
-	static bool NoExceptions => !Debug.Messages.Any(m => m.type == LogType.Exception);
 
 	static string Text(Component c) => c.GetComponent<TMP_Text>().text;
 
@@ -381,7 +379,7 @@ public class MenuTests
 		Press(profile, "PointsButton");
 		RankedListWidget arena = profile.arenaPointsActivate[0].GetComponent<LeaderboardPointsGroup>().rankedListWidget;
 		Assert.True(GameHost.Run(() => Rows(arena).Contains(me.name), 100));
-		Assert.True(NoExceptions);
+		Assert.DoesNotContain(Debug.Messages, m => m.type == LogType.Exception);
 	}
 
 	[Fact]
@@ -390,8 +388,7 @@ public class MenuTests
 		string far = GameHost.NewName("Far"), pal = GameHost.NewName("Pal");
 		Rival(far, "DE", null, 8);
 		Rival(pal, "US", "fb" + pal, 4);
-		GameHost.Launch();
-		StateUser me = GameHost.Register(GameHost.NewName("Lead"));
+		StateUser me = Registered("Lead");
 		SPFacebook.SetSignedInUser(new FB_UserInfo("fb" + me.name, "Lead", "Tester"), new FB_UserInfo("fb" + pal, "Pal", "Friend"));
 		bool? connected = null;
 		FacebookManager.Instance.LoginFacebook(ok => connected = ok);
@@ -408,12 +405,9 @@ public class MenuTests
 		Assert.Equal(2, temp.levelRanks.friends[0].rank);
 		Assert.True(temp.levelRanks.country[0].rank < temp.levelRanks.global[0].rank);
 
-		// The lists, scope by scope: the world, the player's country, the player's Facebook friends.
-		var group = new GameObject("points", typeof(RectTransform), typeof(ScrollRect));
-		group.SetActive(false);
-		var points = HostScenes.Wire(group.AddComponent<LeaderboardPointsGroup>(), 4);
-		points.pointGroupType = ApiLeaderboardScoreType.Level;
-		group.SetActive(true);
+		// The profile's level points lists, scope by scope: the world, the player's country, the player's Facebook friends.
+		GameHost.Open("PROFILE_PANEL", new ProfilePanelParams { tab = ProfilePanelTabType.Opera });
+		var points = Host<ProfilePanel>("PROFILE_PANEL").operaTabActivate[0].GetComponent<LeaderboardPointsGroup>();
 		RankedListWidget list = points.rankedListWidget;
 		Assert.True(GameHost.Run(() => Rows(list).Contains(me.name), 100));
 		Assert.Contains(far, Rows(list));
