@@ -361,7 +361,8 @@ public static partial class HostScenes
 	}
 
 	/// <summary>What the editor put in the lists and names a script picks from: an option switcher's three options, the skins of
-	/// the first-run choice (those FirstTimeSelectSkin knows), the shop's helium tab.</summary>
+	/// the first-run choice (those FirstTimeSelectSkin knows), the shop's helium tab, what the
+	/// menu panels hold.</summary>
 	static void Content(Component c)
 	{
 		if (c is SingleObjectActivateWidget objects && objects.options.Count == 0)
@@ -371,6 +372,7 @@ public static partial class HostScenes
 		if (c is ChooseMehPanel choose)
 			(choose.skin1Name, choose.skin2Name, choose.skin3Name, choose.skin4Name) = ("Kill Bill", "Blood Baron", "Green Menace", "Blue Thunder");
 		if (c is ShopPanel shop) Shop(shop);
+		Menu(c);
 	}
 
 	/// <summary>Adds the components an object is looked up for, unless a kin of one is there already (a Ghost is no Player).</summary>
