@@ -277,6 +277,32 @@ public class MenuTests
 		debug.OnENPressed();
 		Assert.Equal("Closing in", Text(menu.arenaStatusText));
 
+		// Every level unlocked; the progress deleted (the levels lock again) and brought back.
+		LevelDataEntry summit = Data.GetLevelDataEntry("7_summit");
+		Assert.True(Data.GetLevelDynamicData(summit).locked);
+		debug.UnlockAllLevels();
+		Assert.All(Data.GetLevelDataList(), l => Assert.False(Data.GetLevelDynamicData(l).locked));
+		debug.DeleteProgressTest(true);
+		Assert.True(Data.GetProgressDeleted() && Data.GetLevelDynamicData(summit).locked);
+		debug.DeleteProgressTest(false);
+		Assert.False(Data.GetProgressDeleted() || Data.GetLevelDynamicData(summit).locked);
+
+		// Coins and helium go to the wallet, which the menu's gold shows; the gold trophy they complete is reset.
+		StateInventory wallet = AppStateManager.Instance.GetInventory();
+		(int soft, int hard) = (wallet.cSoft.amount, wallet.cHard.amount);
+		debug.OnGetCoins();
+		debug.OnGetHelium();
+		PlayerLoop.RunFrames(2);
+		Assert.Equal((soft + 1000, hard + 100), (wallet.cSoft.amount, wallet.cHard.amount));
+		Assert.Equal((soft + 1000).ToString(), menu.goldWidget.text.text);
+		Assert.True(AchievementsManager.Instance.GetAllCompleted() > 0);
+		debug.ResetAchievementsPressed();
+		Assert.Equal(0, AchievementsManager.Instance.GetAllCompleted());
+
+		// Deleting the data forgets the saved player.
+		debug.DeleteData();
+		Assert.Equal((0, null), (AppStateManager.Instance.GetUser().id, AppStateManager.Instance.GetUser().name));
+
 		Router.Instance.GoBack("DEBUG_PANEL");
 		Assert.True(GameHost.Run(() => GameHost.Current == "MAIN_MENU" && !debug.gameObject.activeSelf, 60));
 	}
