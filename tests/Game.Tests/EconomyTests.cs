@@ -317,6 +317,10 @@ public class EconomyTests
 		Assert.Equal(("3_caves", StateArenaState.Open), (current.level.name, arena.GetArenaState()));
 		ArenaMainPanel main = Show<ArenaMainPanel>("ARENA_MAIN");
 		Assert.True(main.buyButtons.activeSelf && main.ticketButtonEnabled.activeSelf);
+		// The panel's first showing sets up its header and the time left, in days.
+		Assert.NotNull(main.headerInstantiator.myWidget);
+		Assert.StartsWith((arena.TimeUntillEnd() + TimeSpan.FromSeconds(1)).Days.ToString("00") + "d ", main.timeLeftText.GetComponent<UnityEngine.UI.Text>().text);
+		Assert.NotEqual(0, arena.TimeUntillEnd().Days);
 
 		// A ticket buys three tries and the arena level loads; its manager takes the first try.
 		main.StartArenaOnSelectedLevelTicket();
