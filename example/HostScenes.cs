@@ -75,8 +75,9 @@ public static partial class HostScenes
 			SceneManager.RegisterScene(level.scenePath, () => Settings(level));
 		SceneManager.RegisterScene("UIRootScene", UIRootScene);
 		SceneManager.RegisterScene("UITransitionCanvasScene", TransitionCanvasScene);
-		SceneManager.RegisterScene("GhostScene", () => Scripted("+Ghost", typeof(Ghost)));
-		SceneManager.RegisterScene("OpponentScene", () => Scripted("+Opponent", typeof(Opponent)));
+		SceneManager.RegisterScene("GhostScene", () => Character("+Ghost", TAGS.OPPONENT, typeof(Ghost)).SetActive(true));
+		SceneManager.RegisterScene("OpponentScene", () => Character("+Opponent", TAGS.OPPONENT, typeof(Opponent)).SetActive(true));
+		Layout = null;
 		foreach (UIPanelTags tag in holderTags) AssetBundleManager.RegisterAsset(HolderBundle, HolderPath(tag), () => Holder(tag));
 		Resources.Register("+EventManager", () => SingletonPrefab(typeof(EventManager), typeof(LevelLifecycleManager), typeof(MenuLifecycleManager), typeof(AppLifecycleManager)));
 		Resources.Register("+LevelManager", () => SingletonPrefab(typeof(LevelManager), typeof(GhostLevelManager), typeof(ArenaLevelManager),
@@ -152,44 +153,6 @@ public static partial class HostScenes
 	{
 		new GameObject("Main Camera") { tag = "MainCamera" }.AddComponent<Camera>();
 		Settings(null);
-	}
-
-	/// <summary>The scene's LevelSettings, tagged so LoadManager finds it; in a level, named after its level list entry, with its StoryText,
-	/// its two cameras (ProCamera2D with its fade, which the LevelManager's CameraManager drives; the normal one the main camera), the start
-	/// position and the player.</summary>
-	static void Settings(LevelDataEntry level)
-	{
-		GameObject g = Inactive("LevelSettings");
-		g.tag = TAGS.LEVEL_SETTINGS;
-		var s = g.AddComponent<LevelSettings>();
-		if (level != null)
-		{
-			s.levelName = level.levelName;
-			s.displayName = level.displayName;
-			s.isOnboardingLevel = level.levelName == "onboarding";
-			Add(g, typeof(StoryText), 1);
-			foreach (string cam in new[] { "NormalCamera", "ReplayCamera" })
-			{
-				var c = new GameObject(cam) { tag = cam == "NormalCamera" ? "MainCamera" : "Untagged" };
-				c.AddComponent<Camera>();
-				c.AddComponent<Com.LuisPedroFonseca.ProCamera2D.ProCamera2D>();
-				c.AddComponent<Com.LuisPedroFonseca.ProCamera2D.ProCamera2DTransitionsFX>();
-				if (cam == "NormalCamera") s.normalCamera = c; else s.replayCamera = c;
-			}
-			new GameObject("StartPosition") { tag = TAGS.START_POSITION };
-			GameObject player = Inactive("Player");
-			player.tag = TAGS.PLAYER;
-			Add(player, typeof(Player), 2);
-			player.SetActive(true);
-		}
-		g.SetActive(true);
-	}
-
-	static void Scripted(string name, Type script)
-	{
-		GameObject g = Inactive(name);
-		Add(g, script, 2);
-		g.SetActive(true);
 	}
 
 	/// <summary>"+UIRoot": the canvas the panels go under, a panel entry per route and a holder entry per panel group.</summary>
