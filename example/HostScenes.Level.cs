@@ -11,7 +11,8 @@ public static partial class HostScenes
 
 	/// <summary>The scene's LevelSettings, tagged so LoadManager finds it; in a level, with the flags of its level list entry (a
 	/// multiplayer level is played with friends), its StoryText, its two cameras (ProCamera2D with its fade, which the LevelManager's
-	/// CameraManager drives; the normal one the main camera), the start position, the player and the layout.</summary>
+	/// CameraManager drives; the normal one the main camera, with the intro's cinematic), the start position, the player, in a level for dummies the holder of its hints
+	/// and the hints' canvas, and the layout.</summary>
 	static void Settings(LevelDataEntry level)
 	{
 		GameObject g = Inactive("LevelSettings");
@@ -29,10 +30,16 @@ public static partial class HostScenes
 				c.AddComponent<Camera>();
 				c.AddComponent<Com.LuisPedroFonseca.ProCamera2D.ProCamera2D>();
 				c.AddComponent<Com.LuisPedroFonseca.ProCamera2D.ProCamera2DTransitionsFX>();
+				if (cam == "NormalCamera") c.AddComponent<Com.LuisPedroFonseca.ProCamera2D.ProCamera2DCinematics>();
 				if (cam == "NormalCamera") s.normalCamera = c; else s.replayCamera = c;
 			}
 			new GameObject("StartPosition") { tag = TAGS.START_POSITION };
 			Character("Player", TAGS.PLAYER, typeof(Player)).SetActive(true);
+			if (level.isForDummies)
+			{
+				new GameObject("DummiesHolder").AddComponent<DummiesHolder>();
+				Add(Inactive("ForDummiesCanvas"), typeof(ForDummiesCanvas), 1).gameObject.SetActive(true);
+			}
 			Layout?.Invoke(level);
 		}
 		g.SetActive(true);
