@@ -289,10 +289,12 @@ public class EconomyTests
 		Assert.Equal(1, Inventory.cArenaTickets.amount);
 	}
 
-	/// <summary>The challenge panel of a registered player, whose challenges are on the tutorial level.</summary>
+	/// <summary>The challenge panel of a registered player. The server sets the challenges on the tutorial, the one level opened; a level
+	/// for dummies ends as the first tutorial, so they are moved to the next level.</summary>
 	static DailyChallengesPanel ChallengePanel()
 	{
 		Registered();
+		State.GetChallengeList().challenges.ForEach(c => c.level = State.GetLevelPlayList().GetLevelPlayByName("1_meadow").level);
 		return Show<DailyChallengesPanel>("DAILY_CHALLENGES_PANEL");
 	}
 
@@ -314,16 +316,16 @@ public class EconomyTests
 	{
 		DailyChallengesPanel panel = ChallengePanel();
 		StateUserChallenge challenge = State.GetChallengeList().GetActiveChallenge();
-		Assert.Equal((StateChallengeType.AllCoins, "0_tutorial"), (challenge.type, challenge.level.name));
+		Assert.Equal((StateChallengeType.AllCoins, "1_meadow"), (challenge.type, challenge.level.name));
 		PlayerLoop.RunFrames(2);
-		Assert.Equal(string.Format(DailyChallengesPanel.allCoinsText, "Tutorial", 25), panel.questDescription.text);
+		Assert.Equal(string.Format(DailyChallengesPanel.allCoinsText, "Meadow", 32), panel.questDescription.text);
 		Assert.True(panel.playButton.activeSelf && !panel.completedText.activeSelf);
 
 		// The level loads in challenge mode; a run in time that misses the coins fails the challenge.
 		panel.PlayTheLevel();
 		Assert.Equal("DAILY_CHALLENGE_FAIL_PANEL", PlayRun(20f));
 		SceneData scene = LoadManager.Instance.currentSceneData;
-		Assert.Equal(("0_tutorial", LevelPlayMode.DailyChallenge, PlayMode.Solo), (scene.levelData.levelName, scene.levelPlayMode, scene.playMode));
+		Assert.Equal(("1_meadow", LevelPlayMode.DailyChallenge, PlayMode.Solo), (scene.levelData.levelName, scene.levelPlayMode, scene.playMode));
 		Assert.Same(challenge, scene.levelChallenge);
 		Assert.Empty(Exceptions);
 	}
@@ -332,17 +334,17 @@ public class EconomyTests
 	public void SpeedRunChallengeIsWonOnlyUnderTheScaledParTime()
 	{
 		DailyChallengesPanel panel = ChallengePanel();
-		// With the coin challenge done, the speed run is the active one: par 20 s times 0.8.
+		// With the coin challenge done, the speed run is the active one: par 25 s times 0.8.
 		State.GetChallengeList().challenges[0].status = false;
 		panel.Init();
-		Assert.Equal(string.Format(DailyChallengesPanel.superParTimeText, "Tutorial", 16), panel.questDescription.text);
+		Assert.Equal(string.Format(DailyChallengesPanel.superParTimeText, "Meadow", 20), panel.questDescription.text);
 		panel.PlayTheLevel();
-		Assert.Equal("DAILY_CHALLENGE_FAIL_PANEL", PlayRun(16.5f));
+		Assert.Equal("DAILY_CHALLENGE_FAIL_PANEL", PlayRun(20.5f));
 		RouterLists.staticRoutes["DAILY_CHALLENGE_FAIL_PANEL"].route.GetComponent<DailyChallengeFailPanel>().RestartLevel();
-		Assert.Equal("DAILY_CHALLENGES_PANEL", PlayRun(15.5f));
+		Assert.Equal("DAILY_CHALLENGES_PANEL", PlayRun(19.5f));
 		// A challenge win is not a level result: the level's own best stays unset.
 		PlayerLoop.RunFrames(50);
-		Assert.Equal(0f, State.GetLevelPlayList().GetLevelPlayByName("0_tutorial").time);
+		Assert.Equal(0f, State.GetLevelPlayList().GetLevelPlayByName("1_meadow").time);
 		Assert.Empty(Exceptions);
 	}
 }
