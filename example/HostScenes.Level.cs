@@ -1,5 +1,6 @@
-// What a level scene holds, made by the host: its LevelSettings with the flags of its level list entry, cameras, start position and
-// the player prefab; the characters of GhostScene and OpponentScene. A level's layout (coins, checkpoints, spikes, carrot) is left to Layout.
+// What a level scene holds, made by the host: its LevelSettings with the flags of its level list entry, cameras, start position,
+// the player prefab and a tutorial's hint holder; the characters of GhostScene and OpponentScene. A level's layout (coins,
+// checkpoints, spikes, carrot) is left to Layout.
 using System;
 using Spine.Unity;
 using UnityEngine;
@@ -11,8 +12,8 @@ public static partial class HostScenes
 
 	/// <summary>The scene's LevelSettings, tagged so LoadManager finds it; in a level, with the flags of its level list entry (a
 	/// multiplayer level is played with friends), its StoryText, its two cameras (ProCamera2D with its fade, which the LevelManager's
-	/// CameraManager drives; the normal one the main camera, with the intro's cinematic), the start position, the player, in a level for dummies the holder of its hints
-	/// and the hints' canvas, and the layout.</summary>
+	/// CameraManager drives; the normal one the main camera, with the intro's cinematic), the start position, the player, in a level
+	/// for dummies the holder of its hints and their canvas, and the layout.</summary>
 	static void Settings(LevelDataEntry level)
 	{
 		GameObject g = Inactive("LevelSettings");
