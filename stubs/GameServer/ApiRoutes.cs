@@ -77,7 +77,7 @@ namespace GameServerStandIn
             r.On("POST", "events/unlock-level-replay", (q, a) =>
                 OwnLevelPlay(q, q.Query["level_play_id"], lp => { lp.ReplayUnlocked = true; return Res.Ok(Shape.LevelPlay(lp)); }));
 
-            r.On("GET", "user-challenges", (q, a) => Challenges(q.User));
+            r.On("GET", "user-challenges", (q, a) => Challenges(st, q.User));
             r.On("GET", "settings", (q, a) => Res.Ok(new { settings = st.Settings.Select(kv => new { key = kv.Key, value = kv.Value }).ToArray() }));
             r.On("GET", "notifications", (q, a) => Notifications(q));
             r.On("PUT", "notifications/{id}", (q, a) =>
@@ -536,11 +536,12 @@ namespace GameServerStandIn
             return Res.Ok(new { rewards = Shape.Rewards(new[] { wallet }) });
         }
 
-        /// <summary>Two daily challenges a player, on levels they have opened, new each UTC day.</summary>
-        static Res Challenges(User u)
+        /// <summary>Two daily challenges a player, new each UTC day, on levels they have opened or that the game keeps open (the
+        /// first after the tutorial); never on the tutorial, whose win ends as the first tutorial.</summary>
+        static Res Challenges(Store st, User u)
         {
             int day = (int)(DateTime.UtcNow.Date - DateTime.UnixEpoch).TotalDays;
-            var pool = u.LevelPlays.Where(p => p.Unlocked).Select(p => p.Level).ToList();
+            var pool = u.LevelPlays.Where(p => p.Unlocked || p.Level == st.Levels[1]).Select(p => p.Level).Where(l => l != st.Levels[0]).ToList();
             if (u.ChallengeDay != day && pool.Count > 0)
             {
                 u.ChallengeDay = day;

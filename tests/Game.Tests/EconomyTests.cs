@@ -352,12 +352,10 @@ public class EconomyTests
 		Assert.Equal(1, Inventory.cArenaTickets.amount);
 	}
 
-	/// <summary>The challenge panel of a registered player. The server sets the challenges on the tutorial, the one level opened; a level
-	/// for dummies ends as the first tutorial, so they are moved to the next level.</summary>
+	/// <summary>The challenge panel of a new player, whose challenges are on the level after the tutorial.</summary>
 	static DailyChallengesPanel ChallengePanel()
 	{
 		Registered();
-		State.GetChallengeList().challenges.ForEach(c => c.level = State.GetLevelPlayList().GetLevelPlayByName("1_meadow").level);
 		return Show<DailyChallengesPanel>("DAILY_CHALLENGES_PANEL");
 	}
 
@@ -366,7 +364,7 @@ public class EconomyTests
 	static string PlayRun(float time)
 	{
 		SceneData scene = null;
-		bool ok = GameHost.Run(() => (scene = LoadManager.Instance.currentSceneData).levelState == LevelState.ReadyToStart, 600); foreach (var m in Debug.Messages.Skip(20)) System.Console.WriteLine("DBG " + m.type + " " + string.Join(" / ", m.message.Split((char)10).Take(3))); Assert.True(ok, "level ready");
+		Assert.True(GameHost.Run(() => (scene = LoadManager.Instance.currentSceneData).levelState == LevelState.ReadyToStart, 600), "level ready");
 		LevelManager.SendLevelEvent(new LevelEvent(LevelEvent.Type.StartTheGameRequest, null));
 		Assert.True(GameHost.Run(() => scene.levelState == LevelState.Playing, 100), "playing");
 		EventManager.Instance.SendPlayerEvent(new PlayerEvent(PlayerEvent.Type.PlayerWon, time));
