@@ -46,11 +46,14 @@ public class EconomyTests
 	static DailyRewardPanel OpenDailyReward(out int gold)
 	{
 		Registered();
-		Show<MainPanel>("MAIN_MENU");
+		DailyRewardWidget widget = Show<MainPanel>("MAIN_MENU").GetComponentInChildren<DailyRewardWidget>();
+		Assert.True(widget.availableGroup.activeSelf && !widget.unavailableGroup.activeSelf);
 		int soft = Inventory.cSoft.amount;
 		StateUserBox daily = Inventory.GetDailyReward();
 		Assert.NotNull(daily);
-		DailyRewardPanel panel = Show<DailyRewardPanel>("DAILY_REWARD_PANEL");
+		widget.GetComponent<UnityEngine.UI.Button>().onClick.Invoke();
+		Assert.True(GameHost.Run(() => GameHost.Current == "DAILY_REWARD_PANEL", 100));
+		DailyRewardPanel panel = RouterLists.staticRoutes["DAILY_REWARD_PANEL"].route.GetComponent<DailyRewardPanel>();
 		Assert.True(GameHost.Run(() => daily.opened && Inventory.cSoft.amount > soft, 300), "the daily box opens");
 		gold = Inventory.cSoft.amount - soft;
 		Assert.True(GameHost.Run(() => panel.adButton.gameObject.activeSelf, 100), "the video offer shows");
@@ -63,12 +66,10 @@ public class EconomyTests
 		DailyRewardPanel panel = OpenDailyReward(out int gold);
 		Assert.Contains(gold, new[] { 100, 150, 250 });
 		Assert.False(Inventory.IsDailyRewardAvailable());
-		DailyRewardWidget widget = Make<DailyRewardWidget>("DailyRewardWidget");
-		widget.gameObject.SetActive(true);
-		Assert.True(widget.unavailableGroup.activeSelf && !widget.availableGroup.activeSelf);
-
 		panel.GoBack();
 		Assert.True(GameHost.Run(() => GameHost.Current == "MAIN_MENU", 100));
+		DailyRewardWidget widget = RouterLists.staticRoutes["MAIN_MENU"].route.GetComponentInChildren<DailyRewardWidget>();
+		Assert.True(widget.unavailableGroup.activeSelf && !widget.availableGroup.activeSelf);
 		// The server keeps it opened: the next box list still has no daily reward.
 		ZenririoNetworkManager.Instance.GetUserBoxes();
 		PlayerLoop.RunFrames(20);
