@@ -1,7 +1,8 @@
 // What a level scene holds, made by the host: its LevelSettings with the flags of its level list entry, cameras, start position,
-// the player prefab and a tutorial's hint holder; the characters of GhostScene and OpponentScene. A level's layout (coins,
-// checkpoints, spikes, carrot) is left to Layout.
+// the player prefab and a tutorial's hint holder; the characters of GhostScene and OpponentScene; the texts of the level's gold
+// screen. A level's layout (coins, checkpoints, spikes, carrot) is left to Layout.
 using System;
+using System.Collections.Generic;
 using Spine.Unity;
 using UnityEngine;
 
@@ -76,5 +77,13 @@ public static partial class HostScenes
 			p.circusLineDrawer.gameObject.AddComponent<LineRenderer>();
 		}
 		return g;
+	}
+
+	/// <summary>GOLD_RECIEVED's format texts: their keys, and the one argument each key's placeholder takes until the panel sets it.</summary>
+	static void GoldTexts(GoldRecieved gold)
+	{
+		(gold.adText.translationKey, gold.adBottomText.translationKey, gold.backText.translationKey) =
+			("gold_received_ad_text", gold.adBottomTextDefaultFormat, "gold_received_back_text");
+		foreach (TranslationTextFormat text in new[] { gold.adText, gold.adBottomText, gold.backText }) text.formatArguments = new List<string> { "0" };
 	}
 }

@@ -324,7 +324,7 @@ public static partial class HostScenes
 	}
 
 	/// <summary>What the editor put in the lists and names a script picks from: an option switcher's three options, the skins of
-	/// the first-run choice (those FirstTimeSelectSkin knows), the shop's helium tab, what the
+	/// the first-run choice (those FirstTimeSelectSkin knows), the shop's helium tab, the gold screen's texts, what the
 	/// menu panels hold.</summary>
 	static void Content(Component c)
 	{
@@ -335,6 +335,7 @@ public static partial class HostScenes
 		if (c is ChooseMehPanel choose)
 			(choose.skin1Name, choose.skin2Name, choose.skin3Name, choose.skin4Name) = ("Kill Bill", "Blood Baron", "Green Menace", "Blue Thunder");
 		if (c is ShopPanel shop) Shop(shop);
+		if (c is GoldRecieved gold) GoldTexts(gold);
 		Menu(c);
 	}
 

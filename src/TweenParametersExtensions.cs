@@ -3,13 +3,14 @@ using UnityEngine;
 
 /// <summary>
 /// DOTween calls taking their duration, delay, ease and overshoot from TweenParameters; without an
-/// end value the parameters' own value is the end value.
+/// end value the parameters' own value is the end value. Like the game's other UI tweens they run on
+/// unscaled time, so they go on while the game's time scale is 0.
 /// </summary>
 public static class TweenParametersExtensions
 {
     static Tweener Apply(Tweener tween, float delay, Ease ease, float overshoot)
     {
-        return tween.SetDelay(delay).SetEase(ease, overshoot);
+        return tween.SetDelay(delay).SetEase(ease, overshoot).SetUpdate(true);
     }
 
     public static Tweener DOFade(this CanvasGroup target, TweenParameters p)

@@ -124,7 +124,7 @@ public class WinPanel : UIPanelBase
         InputManager.uiInputDisabled = true;
         // Stops this panel's pending coroutines so nothing else runs after the route starts.
         StopAllCoroutines();
-        GoldRecievedParams param = new GoldRecievedParams { ammountRecieved = PlayerCoins.GetCoinsCollected() };
+        GoldRecievedParams param = new GoldRecievedParams { ammountRecieved = PlayerCoins.GetCoinsCollected(), fromPanel = FromPanel.WinPanel };
         // Stars are copied only as a pair; with either missing, neither is passed on.
         if (myParam != null && myParam.newStars != null && myParam.oldStars != null)
         {

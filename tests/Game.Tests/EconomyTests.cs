@@ -148,28 +148,36 @@ public class EconomyTests
 		Assert.Empty(Exceptions);
 	}
 
-	/// <summary>Job 11: experience from a first three-star finish raises the player a level: the XP overlay fills into level 2 on the
-	/// main menu. The level-up box opens on the lootbox panel (picked, punched, pulled down), its gold and helium paid, the panel goes
-	/// back with the gold, and the gold trophy it completes shows its overlay.</summary>
+	/// <summary>Job 11: a first win on the meadow with all coins raises a new player a level: the XP overlay fills into level 2 and
+	/// the level-up box arrives. Back through the level list on the main menu, where the level's stop still holds the time scale
+	/// at 0, the box opens on the lootbox panel (picked, punched, pulled down), its gold and helium paid, the panel goes back with
+	/// the gold, and the gold trophy it completes shows its overlay.</summary>
 	[Fact]
 	public void XpLevelUpsAndLootBoxes()
 	{
 		Registered();
-		Show<MainPanel>("MAIN_MENU");
+		LevelTests.Restarted(() => { LevelTests.Layout(); PlayerLoop.Updating += () => Debug.unityLogger.logEnabled = true; });
 		var xpOverlay = UnityEngine.Object.FindObjectOfType<ExperienceOverlay>();
 		StateUser user = State.GetUser();
-		StateExperienceList xp = State.GetExperienceList();
-		var earned = new List<StateExperience> { xp.GetExperienceBoostByNumber(1), xp.GetExperienceByType(StateExperienceType.LevelFinish) };
-		earned.AddRange(new[] { StateExperienceType.CoinQuest, StateExperienceType.RespawnQuest, StateExperienceType.TimeQuest, StateExperienceType.AllQuest }
-			.Select(xp.GetExperienceByType));
-		int points = user.xpPoints + earned.Sum(e => e.points);
-		ZenririoNetworkManager.Instance.apiExperience.PutExperience(ok => { }, earned);
+		LevelTests.PlayFromCard("1_meadow");
+		GameObject player = Player.GetPlayer().gameObject;
+		foreach (Coin coin in UnityEngine.Object.FindObjectsOfType<Coin>()) LevelTests.Touch(player, coin.gameObject);
+		LevelTests.Touch(player, GameObject.Find("Carrot"));
+		LevelTests.ShownPanel<WinPanel>().ProceedToLevelInfo();
+		GoldRecieved gold = LevelTests.ShownPanel<GoldRecieved>();
 		Assert.True(GameHost.Run(() => xpOverlay.levelText.text == "2" && xpOverlay.myPanel.anchoredPosition.y == 0f, 600), "XP overlay");
-		Assert.Equal((points, 2), (user.xpPoints, user.xpLevel));
-		Assert.True(GameHost.Run(() => xpOverlay.xpText.text.StartsWith(points + "/"), 200));
+		Assert.True(GameHost.Run(() => xpOverlay.xpText.text.StartsWith(user.xpPoints + "/"), 200));
 		Assert.True(GameHost.Run(() => !ExperienceOverlay.showingOverlay && xpOverlay.myPanel.anchoredPosition.y == 300f, 600), "XP overlay away");
-
+		Assert.Equal(2, user.xpLevel);
 		Assert.True(GameHost.Run(() => Inventory.GetUnopenedBoxes().Any(b => b.type == StateBoxType.Level2Box), 600), "the level-up box arrived");
+
+		gold.ProceedToLevelInfo();
+		LevelTests.ShownPanel<LevelInfoPanelNew>().GoToLevelSelect();
+		LevelTests.ShownPanel<LevelSelectPanelNew>();
+		Input.SetKeyDown(KeyCode.Escape);
+		Assert.True(GameHost.Run(() => GameHost.Current == "MAIN_MENU", 600));
+		Assert.Equal(0f, Time.timeScale);
+		(int soft, int hard) = (Inventory.cSoft.amount, Inventory.cHard.amount);
 		LootboxPanel panel = Show<LootboxPanel>("LOOTBOX_PANEL");
 		object back = null;
 		Router.AddRouterEventsListener((o, e) => { if (e.type == RouterEvent.Type.BackOneRoute) back = e.newRouteCall.param; });
@@ -181,13 +189,13 @@ public class EconomyTests
 		entry.OnBeginDrag(tap);
 		entry.OnEndDrag(new UnityEngine.EventSystems.PointerEventData(null) { position = new Vector2(0, 100) });
 		Assert.True(GameHost.Run(() => panel.openButtonText.text == "OK", 600), "the box opened");
-		Assert.Equal((700, 60), (Inventory.cSoft.amount, Inventory.cHard.amount));
+		Assert.Equal((soft + 200, hard + 10), (Inventory.cSoft.amount, Inventory.cHard.amount));
 		panel.OpenTheBoxButton();
 		Assert.True(GameHost.Run(() => back is GoldRecievedParams, 600));
 		Assert.Equal(200, ((GoldRecievedParams)back).ammountRecieved);
 		Assert.Empty(Inventory.GetUnopenedBoxes());
 
-		// 700 gold completes the gold trophy: its overlay slides in.
+		// Over 666 gold completes the gold trophy: its overlay slides in.
 		var trophyOverlay = UnityEngine.Object.FindObjectOfType<AchievementOverlay>();
 		Assert.True(GameHost.Run(() => trophyOverlay.myPanel.anchoredPosition.y == 0f, 600), "trophy overlay");
 		Assert.True(AchievementsManager.Instance.GetAchievementList().OfType<GoldCollectedAchievement>().Single().Completed());
