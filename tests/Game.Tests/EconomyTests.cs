@@ -111,7 +111,7 @@ public class EconomyTests
 
 	static StateProduct Product(StateProductType type, Func<StateProduct, bool> which) => State.GetProductList().GetProductListByType(type).First(which);
 
-	/// <summary>The shop lists every skin group and the helium packs; a skin bought in gold from its entry is charged on the
+	/// <summary>The shop lists every skin group and the helium packs with their store prices; a skin bought in gold from its entry is charged on the
 	/// server, a helium pack fails unpaid in the store and is added once paid.</summary>
 	[Fact]
 	public void ShopAndPurchases()
@@ -136,6 +136,7 @@ public class EconomyTests
 		ShopHeliumEntry[] packs = null;
 		Assert.True(GameHost.Run(() => (packs = shop.GetComponentInChildren<HeliumTabWidget>().content.GetComponentsInChildren<ShopHeliumEntry>()).Length == 2, 300), "helium packs");
 		Assert.Equal(new[] { "100", "550" }, packs.Select(p => p.ammount.text));
+		Assert.Equal(new[] { "0.99 EUR", "4.99 EUR" }, packs.Select(p => p.price.text));
 		PremiumPurchaseWidget result = shop.premiumPurchaseWidget;
 		packs[0].BuyButtonPressed();
 		Assert.True(GameHost.Run(() => result.amountText.text == "0" && result.bad.activeSelf, 300), "unpaid");

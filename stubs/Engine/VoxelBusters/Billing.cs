@@ -1,5 +1,7 @@
-// Stand-in for VoxelBusters' NPBinding.Billing: answers unpaid; products asked for come back as configured, a purchase fails unless SetNextPurchasePaid was called.
+// Stand-in for VoxelBusters' NPBinding.Billing: answers unpaid; products asked for come back as the store answers them, with a localized price, a purchase fails unless SetNextPurchasePaid was called.
 using System;
+using System.Globalization;
+using System.Linq;
 using UnityEngine;
 
 namespace VoxelBusters.NativePlugins
@@ -30,7 +32,14 @@ namespace VoxelBusters.NativePlugins
 
 		public void RequestForBillingProducts(BillingProduct[] products)
 		{
-			DidFinishRequestForBillingProductsEvent?.Invoke(products ?? new BillingProduct[0], null);
+			BillingProduct[] answered = (products ?? new BillingProduct[0]).Select(p => new BillingProduct
+			{
+				ProductIdentifier = p.ProductIdentifier,
+				Price = p.Price,
+				CurrencyCode = p.CurrencyCode,
+				LocalizedPrice = p.Price.ToString("0.00", CultureInfo.InvariantCulture) + " " + p.CurrencyCode
+			}).ToArray();
+			DidFinishRequestForBillingProductsEvent?.Invoke(answered, null);
 		}
 
 		public void BuyProduct(BillingProduct product)
