@@ -1,8 +1,10 @@
 // What UIRoot's scene holds beside the routes (its always loaded overlays), what the shop's panel holds beside its script's
-// references (the helium tab), and the billing plug-in's settings: the store products that the game server sells.
+// references (the helium and ticket tabs), the buy dialogs' price labels, and the billing plug-in's settings: the store products
+// that the game server sells.
 using System.Collections.Generic;
 using System.Linq;
 using AssetBundles;
+using TMPro;
 using UnityEngine;
 using VoxelBusters.NativePlugins;
 
@@ -19,6 +21,9 @@ public static partial class HostScenes
 	};
 
 	static void BillingSettings() => NPSettings.Billing.Products = storeProducts;
+
+	/// <summary>The arena ticket packs that the server sells for helium, by quantity: one widget each on the shop's ticket tab.</summary>
+	static readonly int[] ticketPacks = { 1, 5 };
 
 	/// <summary>UIRoot's always loaded entries, one per overlay after the routes, and their holder.</summary>
 	static void Overlays(UIRoot ui)
@@ -49,7 +54,8 @@ public static partial class HostScenes
 		return panel;
 	}
 
-	/// <summary>The shop's helium tab: the packs' list, its entry prefab and loading dialog, shown with the helium tab.</summary>
+	/// <summary>The shop's helium tab: the packs' list, its entry prefab and loading dialog, shown with the helium tab. The ticket tab
+	/// (hidden until chosen): a pack widget per ticket pack, its amount's text key set and its button buying the pack.</summary>
 	static void Shop(ShopPanel shop)
 	{
 		const string path = "Assets/Prefabs/ShopHeliumEntry.prefab";
@@ -65,5 +71,23 @@ public static partial class HostScenes
 		helium.shopEntry = ((GameObject)AssetBundleManager.LoadAssetWithName(HolderBundle, path, typeof(GameObject))).GetComponent<ShopHeliumEntry>();
 		Wire(helium, 2);
 		shop.heliumTabActivate.Add(tab);
+		GameObject tickets = Child(shop.transform, "TicketsTab");
+		tickets.SetActive(false);
+		foreach (int pack in ticketPacks)
+		{
+			var widget = (ArenaTicketPurchaseWidget)Add(Child(tickets.transform, "Tickets" + pack), typeof(ArenaTicketPurchaseWidget), 2);
+			widget.amount.translationKey = "shop_arena_ticket_amount";
+			Click(widget.gameObject, widget.OnPurchase);
+			shop.tickets.Add(widget);
+		}
+		shop.ticketsTabActivate.Add(tickets);
+	}
+
+	/// <summary>A buy dialog's price labels: gold and helium, or helium alone on the shop's ticket dialog, which is helium-only.</summary>
+	static void BuyDialog(BuyDialogWidget dialog)
+	{
+		dialog.onlyHelium = dialog.name == nameof(ShopPanel.buyDialogTickets);
+		if (!dialog.onlyHelium) dialog.softPrices.Add(Child(dialog.transform, "SoftPrice").AddComponent<TextMeshProUGUI>());
+		dialog.hardPrices.Add(Child(dialog.transform, "HardPrice").AddComponent<TextMeshProUGUI>());
 	}
 }

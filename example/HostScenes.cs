@@ -324,8 +324,8 @@ public static partial class HostScenes
 	}
 
 	/// <summary>What the editor put in the lists and names a script picks from: an option switcher's three options, the skins of
-	/// the first-run choice (those FirstTimeSelectSkin knows), the shop's helium tab, what the
-	/// menu panels hold.</summary>
+	/// the first-run choice (those FirstTimeSelectSkin knows), the shop's helium and ticket tabs, the buy dialogs' price labels,
+	/// what the menu panels hold.</summary>
 	static void Content(Component c)
 	{
 		if (c is SingleObjectActivateWidget objects && objects.options.Count == 0)
@@ -335,6 +335,7 @@ public static partial class HostScenes
 		if (c is ChooseMehPanel choose)
 			(choose.skin1Name, choose.skin2Name, choose.skin3Name, choose.skin4Name) = ("Kill Bill", "Blood Baron", "Green Menace", "Blue Thunder");
 		if (c is ShopPanel shop) Shop(shop);
+		if (c is BuyDialogWidget dialog) BuyDialog(dialog);
 		Menu(c);
 	}
 

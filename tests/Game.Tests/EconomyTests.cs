@@ -111,8 +111,9 @@ public class EconomyTests
 
 	static StateProduct Product(StateProductType type, Func<StateProduct, bool> which) => State.GetProductList().GetProductListByType(type).First(which);
 
-	/// <summary>The shop lists every skin group and the helium packs with their store prices; a skin bought in gold from its entry is charged on the
-	/// server, a helium pack fails unpaid in the store and is added once paid.</summary>
+	/// <summary>The shop lists every skin group and the helium packs with their store prices; a skin bought in gold from its entry's dialog
+	/// is charged on the server, a ticket pack is bought in helium from its widget's dialog (a dearer one shows the missing helium), a
+	/// helium pack fails unpaid in the store and is added once paid.</summary>
 	[Fact]
 	public void ShopAndPurchases()
 	{
@@ -127,11 +128,33 @@ public class EconomyTests
 		Assert.Equal("Big Squatronic", ((SkinEpicGroupWidget)groups[1]).bigHolder.GetComponentInChildren<ShopSkinEntryBig>().skinNameBox.text);
 
 		groups[0].content.GetComponentsInChildren<ShopSkinEntry>().Single(e => e.skinNameBox.text == "Blood Baron").OnUnlockButton();
+		Assert.Equal(("200", "20"), (shop.buyDialog.softPrices.Single().text, shop.buyDialog.hardPrices.Single().text));
 		shop.buyDialog.OnBuyDialogSoft();
 		Assert.True(GameHost.Run(() => State.GetSkinList().GetSkin("Blood Baron").IsUnlocked(), 300), "skin bought");
 		ZenririoNetworkManager.Instance.GetCurrencies();
 		PlayerLoop.RunFrames(20);
 		Assert.Equal((300, 50), (Inventory.cSoft.amount, Inventory.cHard.amount));
+
+		// A ticket pack is bought in helium from its widget's dialog; five tickets cost more than is left.
+		shop.ChangeTab(ShopTabType.Tickets);
+		PlayerLoop.RunFrames(1);
+		Assert.Equal(new[] { ("1 tickets", "20"), ("5 tickets", "80") }, shop.tickets.Select(t => (t.amount.GetComponent<UnityEngine.UI.Text>().text, t.price.text)));
+		BuyDialogWidget dialog = shop.buyDialogTickets;
+		shop.tickets[0].GetComponent<UnityEngine.UI.Button>().onClick.Invoke();
+		Assert.True(dialog.gameObject.activeSelf && dialog.buyDialogEnough.activeSelf);
+		Assert.Equal("20", dialog.hardPrices.Single().text);
+		dialog.OnBuyDialogHard();
+		Assert.True(GameHost.Run(() => Inventory.cArenaTickets.amount == 3, 300), "tickets bought");
+		ZenririoNetworkManager.Instance.GetCurrencies();
+		PlayerLoop.RunFrames(20);
+		Assert.Equal((30, 3), (Inventory.cHard.amount, Inventory.cArenaTickets.amount));
+		shop.tickets[1].GetComponent<UnityEngine.UI.Button>().onClick.Invoke();
+		Assert.True(dialog.buyDialogNotEnough.activeSelf && !dialog.buyDialogEnough.activeSelf);
+		Assert.Equal("50", dialog.missingHelium.text);
+		dialog.OnBuyHelium();
+		PlayerLoop.RunFrames(20);
+		Assert.Equal((30, 3), (Inventory.cHard.amount, Inventory.cArenaTickets.amount));
+		Assert.DoesNotContain(Debug.Messages, m => m.type == LogType.Error);
 
 		ShopHeliumEntry[] packs = null;
 		Assert.True(GameHost.Run(() => (packs = shop.GetComponentInChildren<HeliumTabWidget>().content.GetComponentsInChildren<ShopHeliumEntry>()).Length == 2, 300), "helium packs");
@@ -140,10 +163,10 @@ public class EconomyTests
 		PremiumPurchaseWidget result = shop.premiumPurchaseWidget;
 		packs[0].BuyButtonPressed();
 		Assert.True(GameHost.Run(() => result.amountText.text == "0" && result.bad.activeSelf, 300), "unpaid");
-		Assert.Equal(50, Inventory.cHard.amount);
+		Assert.Equal(30, Inventory.cHard.amount);
 		Billing.SetNextPurchasePaid();
 		packs[0].BuyButtonPressed();
-		Assert.True(GameHost.Run(() => result.amountText.text == "100" && result.good.activeSelf && Inventory.cHard.amount == 150, 300), "paid");
+		Assert.True(GameHost.Run(() => result.amountText.text == "100" && result.good.activeSelf && Inventory.cHard.amount == 130, 300), "paid");
 		var pending = AppStateSerializer.ReadFromBinaryFile<TransactionsRoot>(System.IO.Path.Combine(Application.persistentDataPath, "levels.dat"));
 		Assert.Empty(pending.rootList);
 		Assert.Empty(Exceptions);
