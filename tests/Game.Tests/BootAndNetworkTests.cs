@@ -333,11 +333,11 @@ public class BootAndNetworkTests
 		levels.lastFailedUnlock = levels.GetLevelPlayByName("2_forest");
 
 		// Never during play: the count goes on, and the screen opens at the first failure after it.
-		GameHost.Panel<EmptyRoute>("EMPTY_ROUTE", open: true);
+		GameHost.Open("EMPTY_ROUTE");
 		Calls(5, down);
 		Assert.Equal(0, Opened());
 		Assert.NotNull(levels.lastFailedUnlock);
-		GameHost.Panel<NotTallEnoughPanel>("NOT_TALL_ENOUGH_PANEL", open: true);
+		GameHost.Open("NOT_TALL_ENOUGH_PANEL");
 		Calls(1, down);
 		Assert.Equal(1, Opened());
 		Assert.Null(levels.lastFailedUnlock);

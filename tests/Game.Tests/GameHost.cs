@@ -90,23 +90,6 @@ public static class GameHost
 		Assert.True(Run(() => Current == id, 600), "route " + id);
 	}
 
-	/// <summary>A routed panel on an object of its own, as a panel holder has it: RectTransform, CanvasGroup, Canvas, the panel,
-	/// UIPanelAnimation (show as given, hide its inverse) and Route with the id, registered; opened if asked.</summary>
-	public static T Panel<T>(string id, PanelAnimationDirection show = PanelAnimationDirection.Instant, bool open = false) where T : UIPanelBase
-	{
-		var go = new GameObject(id, typeof(RectTransform), typeof(CanvasGroup), typeof(Canvas));
-		go.SetActive(false);
-		T panel = go.AddComponent<T>();
-		var anim = go.AddComponent<UIPanelAnimation>();
-		anim.defaultShow = new PanelAnimationParam(show);
-		anim.defaultHide = new PanelAnimationParam(PanelAnimationParam.InverseDirection(show));
-		var route = go.AddComponent<Route>();
-		route.id = id;
-		route.InitAndRegister();
-		if (open) Open(id);
-		return panel;
-	}
-
 	static List<(FieldInfo field, object value)> firstValues;
 
 	/// <summary>The game's static fields back to their first values (copied anew), as in a new process.</summary>

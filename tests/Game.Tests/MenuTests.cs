@@ -1,5 +1,5 @@
 // Menu jobs (profile, rankings, trophies, settings, Facebook, messages, help, legacy account, debug panel)
-// and the Router and Language rules they rest on. The hub, profile, rankings, settings, help and debug panel go through the host's panels.
+// and the Router and Language rules they rest on. The jobs and the Router rules go through the host's panels.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -107,15 +107,16 @@ public class MenuTests
 	[Fact]
 	public void RouterShowsFocusesAndGoesBack()
 	{
-		GameHost.NewLaunch();
-		var first = GameHost.Panel<NotTallEnoughPanel>("NOT_TALL_ENOUGH_PANEL", PanelAnimationDirection.FadeIn);
-		var second = GameHost.Panel<DebugPanel>("DEBUG_PANEL", PanelAnimationDirection.FadeIn);
-
-		Router.Instance.StartRoute("NOT_TALL_ENOUGH_PANEL");
-		Assert.True(GameHost.Run(() => Shown(first), 100));
+		GameHost.Launch(uiRoot: false);
+		PanelAnimationParam fadeIn = new PanelAnimationParam(PanelAnimationDirection.FadeIn), fadeOut = new PanelAnimationParam(PanelAnimationDirection.FadeOut);
+		Router.Instance.StartRoute("NOT_TALL_ENOUGH_PANEL", fadeIn, fadeOut);
+		Assert.True(GameHost.Run(() => GameHost.Current == "NOT_TALL_ENOUGH_PANEL", 600));
+		var first = Host<NotTallEnoughPanel>("NOT_TALL_ENOUGH_PANEL");
+		var second = Host<DebugPanel>("DEBUG_PANEL");
+		Assert.True(Shown(first));
 		Assert.Equal(1f, first.GetComponent<CanvasGroup>().alpha);
 
-		Router.Instance.StartRoute("DEBUG_PANEL");
+		Router.Instance.StartRoute("DEBUG_PANEL", fadeIn, fadeOut);
 		Assert.True(GameHost.Run(() => Shown(second) && !first.gameObject.activeSelf, 100));
 		Assert.False(Focused(first));
 		Assert.Equal("NOT_TALL_ENOUGH_PANEL", Router.Instance.GetLastRouteCall().routeId);
@@ -130,14 +131,15 @@ public class MenuTests
 	[Fact]
 	public void RouterQueueAndHistory()
 	{
-		GameHost.NewLaunch();
-		string[] ids = RouterLists.staticRoutes.Keys.Take(13).ToArray();
-		var panels = ids.Select(id => GameHost.Panel<UIPanelBase>(id)).ToArray();
+		Registered("Router");
+		// Routes of the main menu's panel group but the menu (on top) and the username dialog (which keeps the player until a name is accepted).
+		string[] ids = RouterLists.staticRoutes.Where(r => r.Value.tag == RouteTypeTag.MAIN_MENU && r.Key != "MAIN_MENU" && r.Key != "USERNAME_DIALOG").Select(r => r.Key).Take(13).ToArray();
+		UIPanelBase[] panels = ids.Select(id => Host<UIPanelBase>(id)).ToArray();
 		var started = Started();
 
 		// Requests made in one frame are queued and shown one after another, in order.
 		foreach (string id in ids.Take(12)) Router.Instance.StartRoute(id);
-		Assert.True(GameHost.Run(() => GameHost.Current == ids[11], 100));
+		Assert.True(GameHost.Run(() => GameHost.Current == ids[11], 600));
 		Assert.Equal(ids.Take(12), started.Select(c => c.routeId));
 		Assert.Single(panels, p => p.gameObject.activeSelf);
 
@@ -454,17 +456,14 @@ public class MenuTests
 	[Fact]
 	public void PushNotificationsAndMessages()
 	{
-		GameHost.Launch();
-		StateUser me = GameHost.Register(GameHost.NewName("Push"));
+		StateUser me = Registered("Push");
 		Finish(null, 1);
 		var started = Started();
-		var menu = GameHost.Panel<MainMenuPanel>("MAIN_MENU");
-		var inbox = HostScenes.Wire(GameHost.Panel<MessagesPanel>("MESSAGES_PANEL"), 4);
-		MessagesEntry[] Entries() => inbox.computerGroup.content.GetComponentsInChildren<MessagesEntry>();
-		GameHost.Open("MAIN_MENU");
 
 		// The inbox shows the synced messages (the daily reward's) and marks them read on the server.
 		GameHost.Open("MESSAGES_PANEL");
+		var inbox = Host<MessagesPanel>("MESSAGES_PANEL");
+		MessagesEntry[] Entries() => inbox.computerGroup.content.GetComponentsInChildren<MessagesEntry>();
 		Assert.Equal("Daily reward", Entries().Single().titleText.text);
 		PlayerLoop.RunFrames(2);
 		Assert.All(Server(HttpMethod.Get, "notifications/?page_size=20&page=1")["notifications"].AsArray(), n => Assert.True((bool)n["read"]));
@@ -486,6 +485,7 @@ public class MenuTests
 		// Opening the push leads to the level's card, from the notification, and marks it read.
 		push.NotificationOpened = true;
 		FirebaseMessaging.RaiseMessageReceived(push);
+		Assert.True(GameHost.Run(() => GameHost.Current == "LEVEL_INFO", 300));
 		Assert.True(GameHost.Run(() => (bool)Server(HttpMethod.Get, "notifications/?page_size=20&page=1")["notifications"][0]["read"], 100));
 		var card = (ParamUILevelInfo)started.Last(c => c.routeId == "LEVEL_INFO").param;
 		Assert.True(card.fromNotification);
@@ -495,12 +495,11 @@ public class MenuTests
 	[Fact]
 	public void UsernameChangeAndLegacyHighscores()
 	{
-		GameHost.Launch();
-		var home = GameHost.Panel<NotTallEnoughPanel>("NOT_TALL_ENOUGH_PANEL");
-		var next = HostScenes.Wire(GameHost.Panel<ArenaUnlocked>("ARENA_UNLOCKED"), 4);
-		var dialog = HostScenes.Wire(GameHost.Panel<UsernameDialog>("USERNAME_DIALOG"), 4);
+		GameHost.Launch(uiRoot: false);
 		RabbitNetworkManager legacy = RabbitNetworkManager.Instance;
 		GameHost.Open("NOT_TALL_ENOUGH_PANEL");
+		var next = Host<ArenaUnlocked>("ARENA_UNLOCKED");
+		var dialog = Host<UsernameDialog>("USERNAME_DIALOG");
 		Router.Instance.StartRouteModal("USERNAME_DIALOG");
 		Assert.True(GameHost.Run(() => Shown(dialog), 60));
 
@@ -559,13 +558,12 @@ public class MenuTests
 	{
 		string mate = GameHost.NewName("Mate");
 		Rival(mate, "US", "fb" + mate, 0);
-		GameHost.Launch();
-		StateUser first = GameHost.Register(GameHost.NewName("Fb"));
+		StateUser first = Registered("Fb");
 		Finish(null, 2);
 		string fb = "fb" + first.name;
-		var connect = HostScenes.Wire(GameHost.Panel<ConnectFacebookPanel>("CONNECT_FACEBOOK_PANEL"), 4);
-		var menu = GameHost.Panel<MainMenuPanel>("MAIN_MENU");
 		GameHost.Open("CONNECT_FACEBOOK_PANEL");
+		var connect = Host<ConnectFacebookPanel>("CONNECT_FACEBOOK_PANEL");
+		var menu = Host<MainPanel>("MAIN_MENU");
 
 		// Connecting stores the Facebook id on the player and turns the Facebook friends into game friends.
 		SPFacebook.SetSignedInUser(new FB_UserInfo(fb, "Fb", "Player"), new FB_UserInfo("fb" + mate, "Mate", "Friend"), new FB_UserInfo("fbNobody", "No", "Player"));
@@ -576,12 +574,8 @@ public class MenuTests
 		Assert.Equal(mate, AppStateManager.Instance.GetUser().friends.Single().name);
 
 		// On a new device, a new player signs in with that Facebook account: asked, the player restores the old account.
-		GameHost.Launch();
-		StateUser second = GameHost.Register(GameHost.NewName("Fresh"));
-		menu = GameHost.Panel<MainMenuPanel>("MAIN_MENU");
-		GameHost.Panel<EmptyRoute>("EMPTY_ROUTE");
-		var detected = HostScenes.Wire(GameHost.Panel<UserDetectedPanel>("USER_DETECTED_PANEL"), 4);
-		GameHost.Open("MAIN_MENU");
+		StateUser second = Registered("Fresh");
+		var detected = Host<UserDetectedPanel>("USER_DETECTED_PANEL");
 		SPFacebook.SetSignedInUser(new FB_UserInfo(fb, "Fb", "Player"));
 		bool? restored = null;
 		FacebookManager.Instance.LoginFacebook(ok => restored = ok);
@@ -595,7 +589,8 @@ public class MenuTests
 		detected.ProceedPressed();
 		Assert.True(GameHost.Run(() => restored != null, 1000));
 		Assert.True(restored.Value);
-		Assert.True(GameHost.Run(() => Shown(menu), 100));
+		// The empty route put the menu's panels away; the main menu is shown anew.
+		Assert.True(GameHost.Run(() => GameHost.Current == "MAIN_MENU" && Shown(Host<MainPanel>("MAIN_MENU")), 300));
 		StateUser now = AppStateManager.Instance.GetUser();
 		Assert.Equal(first.id, now.id);
 		Assert.Equal(first.name, now.name);
