@@ -102,7 +102,7 @@ public class MenuTests
 		summit.title = "Summit";
 	}
 
-	// ---- issue 8, Router rules ----
+	// ---- Router rules ----
 
 	[Fact]
 	public void RouterShowsFocusesAndGoesBack()
