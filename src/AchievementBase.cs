@@ -98,6 +98,7 @@ public class AchievementBase : MonoBehaviour
             DoActions();
             PlayerPrefs.SetInt(prefsPrefix + iD, 2);
             PlayerPrefs.Save();
+            completed = true;
             bufferDone = true;
             AchievementsManager.Instance.UpdateCount();
             UIRoot.Instance.SendUIEvent(new UIEvent(UIEvent.Type.ShowAchievementCompleted, new AchievementOverlayParam()

@@ -365,6 +365,14 @@ public class MenuTests
 		Assert.Equal(1, AchievementsManager.Instance.GetAllCompleted());
 		Assert.True(AchievementsManager.Instance.GetAchievementList().Single(a => a.title == "Clumsy").Completed());
 		Assert.False(AchievementsManager.Instance.GetAchievementList().Single(a => a.title == "Summit").Completed());
+
+		// Met in a level that the app left before the level ended: the next start finishes it and counts it as done.
+		PlayerPrefs.SetInt("AchievementBuffer.summit", 1);
+		PlayerPrefs.Save();
+		GameHost.Launch(dir, before: Trophies);
+		PlayerLoop.RunFrame();
+		Assert.Equal(2, PlayerPrefs.GetInt("AchievementBuffer.summit"));
+		Assert.Equal(2, AchievementsManager.Instance.GetAllCompleted());
 	}
 
 	[Fact]
