@@ -160,6 +160,16 @@ public class ApiAnalytic : ApiBase
     private bool singleTest = false;
 
     /// <summary>
+    /// True while a basic post is in flight, so a second one does not repost the same events.
+    /// </summary>
+    private bool basicSendInFlight = false;
+
+    /// <summary>
+    /// Number of events in the body of the request whose response is being handled.
+    /// </summary>
+    private int sentEventCount = 0;
+
+    /// <summary>
     /// Pending events per kind. Each list is cleared only by HandleRequestResponse after a
     /// successful post.
     /// </summary>
@@ -205,7 +215,7 @@ public class ApiAnalytic : ApiBase
 
         // With a threshold of > 10 the batch is sent when the 11th event is queued. An important
         // event forces a send at once, but SendBasicEvents still returns early if no user is
-        // available, and the queue keeps growing.
+        // available or a basic send is in flight, and the queue keeps growing.
         if (basicEvents.Count > 10 || isImportant)
         {
             SendBasicEvents((string s, bool r) => { });
@@ -638,15 +648,45 @@ public class ApiAnalytic : ApiBase
     }
 
     /// <summary>
-    /// Values are inserted as they are, inside quotes, so a value holding a quote or backslash ends
-    /// up in the JSON unchanged. paramFormatObject leaves the value unquoted for nested objects,
-    /// arrays and numbers.
+    /// Values are escaped for JSON and inserted inside quotes. paramFormatObject leaves the value
+    /// unquoted for nested objects, arrays and numbers.
     /// </summary>
     private string paramFormat = "\"{0}\":\"{1}\"";
     private string paramFormatObject = "\"{0}\":{1}";
     public string GenerateJsonParamLine(string paramName, string paramValue)
     {
-        return string.Format(paramFormat, paramName, paramValue);
+        return string.Format(paramFormat, paramName, EscapeJsonString(paramValue));
+    }
+
+    private static string EscapeJsonString(string value)
+    {
+        if (value == null)
+        {
+            return null;
+        }
+        StringBuilder sb = new StringBuilder(value.Length);
+        foreach (char c in value)
+        {
+            switch (c)
+            {
+                case '"': sb.Append("\\\""); break;
+                case '\\': sb.Append("\\\\"); break;
+                case '\n': sb.Append("\\n"); break;
+                case '\r': sb.Append("\\r"); break;
+                case '\t': sb.Append("\\t"); break;
+                default:
+                    if (c < ' ')
+                    {
+                        sb.Append("\\u").Append(((int)c).ToString("x4"));
+                    }
+                    else
+                    {
+                        sb.Append(c);
+                    }
+                    break;
+            }
+        }
+        return sb.ToString();
     }
 
     public string GenerateJsonObjectLine(string paramName, string paramValue)
@@ -846,9 +886,9 @@ public class ApiAnalytic : ApiBase
     }
 
     /// <summary>
-    /// Called only after a successful request. It clears the queue that matches eventType, with any
-    /// unknown type falling back to the basic queue. The queue is cleared as it is now, so events
-    /// added while the request was in flight go too.
+    /// Called only after a successful request. It removes the sent events from the queue that
+    /// matches eventType, with any unknown type falling back to the basic queue. Events added while
+    /// the request was in flight stay queued.
     /// </summary>
     string HandleRequestResponse(UnityWebRequest uwr, string eventType)
     {
@@ -857,17 +897,17 @@ public class ApiAnalytic : ApiBase
         switch (eventType)
         {
             case "user":
-                userEvents.Clear();
+                userEvents.RemoveRange(0, Math.Min(sentEventCount, userEvents.Count));
                 break;
             case "payment":
-                paymentEvents.Clear();
+                paymentEvents.RemoveRange(0, Math.Min(sentEventCount, paymentEvents.Count));
                 break;
             // The ad path posts one event at a time but clears every queued ad event.
             case "adsales_data_new":
                 adEvents.Clear();
                 break;
             default:
-                basicEvents.Clear();
+                basicEvents.RemoveRange(0, Math.Min(sentEventCount, basicEvents.Count));
                 break;
         }
 
@@ -876,14 +916,16 @@ public class ApiAnalytic : ApiBase
 
     public void SendBasicEvents(Action<string, bool> response)
     {
-        // An empty queue or no available user skips the send entirely, so the events stay queued
-        // until a later flush. lastBasicCalledTime is only updated when a send really starts.
-        if (basicEvents.Count <= 0 || !ZenririoNetworkManager.Instance.IsUserAvailable())
+        // An empty queue, a basic send in flight or no available user skips the send entirely, so
+        // the events stay queued until a later flush. lastBasicCalledTime is only updated when a
+        // send really starts.
+        if (basicEvents.Count <= 0 || basicSendInFlight || !ZenririoNetworkManager.Instance.IsUserAvailable())
         {
             return;
         }
 
         lastBasicCalledTime = Time.realtimeSinceStartup;
+        basicSendInFlight = true;
 
         // HandleServerStatus gets a fallback that reports failure to the caller. Every send in
         // this class goes through this same wrapper.
@@ -891,6 +933,7 @@ public class ApiAnalytic : ApiBase
             HandleServerStatus(CSendRequest(ApiCallType.POST, response, "basic"),
                 () =>
                 {
+                    basicSendInFlight = false;
                     response(null, false);
                 }));
     }
@@ -953,12 +996,19 @@ public class ApiAnalytic : ApiBase
     /// </summary>
     IEnumerator CSendRequest(ApiCallType callType, Action<string, bool> response, string eventType)
     {
+        int eventCount = eventType == "user" ? userEvents.Count : (eventType == "payment" ? paymentEvents.Count : basicEvents.Count);
         UnityWebRequest uwr = GetRequestObject(callType, eventType);
         yield return uwr.SendWebRequest();
+
+        if (eventType == "basic")
+        {
+            basicSendInFlight = false;
+        }
 
         // The queue is cleared only on the success branch.
         if (!ZenririoNetwork.IsFailedRequest(uwr))
         {
+            sentEventCount = eventCount;
             response(HandleRequestResponse(uwr, eventType), true);
         }
         else

@@ -307,6 +307,18 @@ public class BootAndNetworkTests
 		Assert.True(GameHost.Run(() => Batches().Count == 3, 3100));
 		Assert.InRange(Time.realtimeSinceStartup, 60f, 61f);
 		Assert.Equal("shop_open", Batches()[2].Single().GetProperty("parameters").GetProperty("type").GetString());
+
+		// A batch on its way is sent once, and an event queued meanwhile goes with the next round.
+		using var answered = new ManualResetEventSlim();
+		relay.Answer = r => { if (r == post) answered.Wait(5000); return null; };
+		for (int i = 0; i < 12; i++) analytic.AddBasicEvent("level_end");
+		Assert.True(GameHost.Run(() => Batches().Count > 3, 100));
+		analytic.AddBasicEvent("shop_close");
+		answered.Set();
+		Assert.True(GameHost.Run(() => Batches().Count > 4, 3100));
+		Assert.Equal(5, Batches().Count);
+		Assert.Equal(12, Batches()[3].Length);
+		Assert.Equal("shop_close", Batches()[4].Single().GetProperty("parameters").GetProperty("type").GetString());
 	}
 
 	// ---- Rules ----
