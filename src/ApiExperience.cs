@@ -123,9 +123,9 @@ public class ApiExperience : ApiBase
             user.UpdateXP(response);
 
             tierInfo = user.GetTierInfo();
-            // The tier is read again after the update with no null check. This assumes the updated
-            // user always has a tier.
-            xpParams.nextNextLevelLimit = tierInfo.high + 1;
+            // The tier is read again after the update. With no tier, the same fallback as above is
+            // used.
+            xpParams.nextNextLevelLimit = tierInfo != null ? tierInfo.high + 1 : 1000;
             xpParams.xpGained = user.xpPoints - xpParams.xpCurrent;
 
             // The XP popup is suppressed when the gain is zero, for example when the ids were
