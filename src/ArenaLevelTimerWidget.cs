@@ -33,7 +33,7 @@ public class ArenaLevelTimerWidget : PlayPanelWidget
 	{
 		base.Awake();
 		
-		if (LoadManager.Instance.currentSceneData.levelSettings.isCutscene)
+		if (LoadManager.Instance.currentSceneData.levelSettings != null && LoadManager.Instance.currentSceneData.levelSettings.isCutscene)
 		{
 			HideInstant();
 			return;
@@ -56,7 +56,7 @@ public class ArenaLevelTimerWidget : PlayPanelWidget
 			return;
 		}
 
-		if (LoadManager.Instance.currentSceneData.levelSettings.isCutscene || LoadManager.Instance.currentSceneData.levelSettings.isForDummies)
+		if (LoadManager.Instance.currentSceneData.levelSettings != null && (LoadManager.Instance.currentSceneData.levelSettings.isCutscene || LoadManager.Instance.currentSceneData.levelSettings.isForDummies))
 		{
 			HideInstant();
 			return;
