@@ -164,6 +164,7 @@ public class ArenaPausePanel : UIPanelBase
         continueButton.GetComponent<CanvasGroup>().DOFade(1, buttonShowTime).SetEase(Ease.InOutQuad).WaitForCompletion();
         if (SingletonBase<AppStateManager>.Instance.GetCurrentArena().arena.retries > 0)
         {
+            resetButton.SetActive(true);
             yield return resetButton.GetComponent<CanvasGroup>().DOFade(1, buttonShowTime).SetEase(Ease.InOutQuad).WaitForCompletion();
         }
         else
