@@ -129,6 +129,8 @@ public class ArenaReplayManager : MultipleObjectsOnSingleton<LevelManager, Arena
         playingReplay = false;
         replayFinishedNormally = false;
 
+        currentRankAvailable = 1;
+
         LoadManager.Instance.currentSceneData.levelState = LevelState.Intro;
         InputManager.playerInputDisabled = true;
         Screen.sleepTimeout = SleepTimeout.NeverSleep;
@@ -233,8 +235,8 @@ public class ArenaReplayManager : MultipleObjectsOnSingleton<LevelManager, Arena
                                 break;
                         }
 
-                        // A failed request, a list that is already set, or a stale preload all end
-                        // in noOpponentList. That flag lets SetUpLists stop waiting.
+                        // A failed request or a list that is already set ends in noOpponentList,
+                        // while a stale preload is ignored. That flag lets SetUpLists stop waiting.
                         if (success && sceneData.opponentActionsList == null && preloadCoroutineStart == thisCoroutine)
                         {
                             Debug.Log("Got apiArenaLeaderboard.GetLeaderboard sceneData.arena==null");
@@ -274,7 +276,7 @@ public class ArenaReplayManager : MultipleObjectsOnSingleton<LevelManager, Arena
                             // by the callback.
                             LoadManager.Instance.currentSceneData.opponentActionsList = opponentActionsList;
                         }
-                        else
+                        else if (preloadCoroutineStart == thisCoroutine)
                         {
                             // Without this flag, the WaitUntil in SetUpLists would never end after
                             // a failed request.
@@ -325,7 +327,7 @@ public class ArenaReplayManager : MultipleObjectsOnSingleton<LevelManager, Arena
                             }
 
                             StateUser player = AppStateManager.Instance.GetUser();
-                            StateArenaPlay myArenaPlay = AppStateManager.Instance.GetCurrentArena().arena.bestArenaPlay;
+                            StateArenaPlay myArenaPlay = sceneData.arena.bestArenaPlay;
                             if (myArenaPlay != null && !float.IsInfinity(myArenaPlay.time) && chosenStateArenaPlayList.FirstOrDefault(rp => rp.user.id == player.id) == null)
                             {
                                 NetworkLevel level = new NetworkLevel();
@@ -341,7 +343,7 @@ public class ArenaReplayManager : MultipleObjectsOnSingleton<LevelManager, Arena
 
                             LoadManager.Instance.currentSceneData.opponentActionsList = opponentActionsList;
                         }
-                        else
+                        else if (preloadCoroutineStart == thisCoroutine)
                         {
                             LoadManager.Instance.currentSceneData.noOpponentList = true;
                         }
@@ -527,6 +529,8 @@ public class ArenaReplayManager : MultipleObjectsOnSingleton<LevelManager, Arena
         bool done = true;
         foreach (ReplayHolder rh in replayHolderList)
         {
+            if (rh.eventsFinished)
+                continue;
             //If the replayer has stopped, mark it finished and rank it
             if (!rh.replayer.isReplaying)
             {
