@@ -32,9 +32,16 @@ public class CreateOfflineReplays : MonoBehaviour
             RabbitNetworkManager.Instance.GetBestGamesJSON(level.levelName, 10, (err, result) =>
             {
                 // The level name is URL-escaped so it is usable as a file name.
+                string json = result as string;
+                if (json == null)
+                {
+                    // A non-string result is not written, so any existing replay file is kept.
+                    debug.text = "Failed: " + level.levelName + " " + err + "\n" + debug.text;
+                    canContinue = true;
+                    return;
+                }
                 debug.text = "Writing: " + "Assets/Resources/OfflineReplays/" + WWW.EscapeURL(level.levelName)+".json" + "\n" + debug.text;
-                // The result is written even when err is set. A non-string result writes as null.
-                File.WriteAllText("Assets/Resources/OfflineReplays/" + WWW.EscapeURL(level.levelName)+".json", result as string);
+                File.WriteAllText("Assets/Resources/OfflineReplays/" + WWW.EscapeURL(level.levelName)+".json", json);
                 canContinue = true;
             });
             // If the callback never fires, the loop stalls here for good.
