@@ -12,6 +12,7 @@ public class GameButton : MonoBehaviour, IUsable
     public bool state = true;
     public bool useOnce;
     private bool alreadyUsed;
+    private bool resetUseOnceOnClick;
     public bool resetUseOnceOnStateChange;
 
     public float timeDelay = 0f;
@@ -60,6 +61,7 @@ public class GameButton : MonoBehaviour, IUsable
     {
         if (working) yield break; //ignore if working on something
         working = true;
+        bool keepUsable = resetUseOnceOnClick;
 
         state = !state;
         UpdateSprites();
@@ -68,7 +70,7 @@ public class GameButton : MonoBehaviour, IUsable
 
         yield return new WaitForSeconds(timeDelay);
 
-        if (useOnce)
+        if (useOnce && !keepUsable)
         {
             alreadyUsed = true;
         }
@@ -101,14 +103,18 @@ public class GameButton : MonoBehaviour, IUsable
     {
         if (checkUseOnceOnButtonToggle && useOnce && alreadyUsed) return state;
 
+        resetUseOnceOnClick = resetUseOnceOnStateChange;
         StartCoroutine(callClicked());
+        resetUseOnceOnClick = false;
         if (resetUseOnceOnStateChange) alreadyUsed = false;
         return state;
     }
 
     public bool UnUse(GameObject caller)
     {
+        resetUseOnceOnClick = resetUseOnceOnStateChange;
         StartCoroutine(callClicked());
+        resetUseOnceOnClick = false;
         if (resetUseOnceOnStateChange) alreadyUsed = false;
         return state;
     }
