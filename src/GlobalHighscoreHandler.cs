@@ -27,7 +27,7 @@ public class GlobalHighscoreHandler
 	public void GetList(int count, int around, Action<List<NetworkHighscoreRow>> cb)
 	{
 		// Friends not yet uploaded are sent first, and the method then calls itself again; if the
-		// upload fails, the cached list is returned and listObject may be null.
+		// upload fails, the cached list is returned, or an empty list if none has been loaded yet.
 		if (type == HighscoreType.friends && SingletonBase<RabbitNetworkManager>.Instance.IsFacebookLoadedFriendsNotSaved())
 		{
 			ForceUpdate();
@@ -41,7 +41,7 @@ public class GlobalHighscoreHandler
 				}
 				else
 				{
-					cb(listObject.GetRankingsList());
+					cb(listObject != null ? listObject.GetRankingsList() : new List<NetworkHighscoreRow>());
 				}
 			});
 		}
