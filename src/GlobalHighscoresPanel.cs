@@ -278,12 +278,8 @@ public class GlobalHighscoresPanel : UIPanelBase
             entryObject.SetActive(true);
         }
 
-        // If the player is not in the list, nothing clears the loading indicator or fades the list
-        // back in here.
-        if (playerEntry != null)
-        {
-            StartCoroutine(ScrollToPlayerScore(playerEntry));
-        }
+        // If the player is not in the list, the list is scrolled to the top instead.
+        StartCoroutine(ScrollToPlayerScore(playerEntry));
     }
 
     /// <summary>
