@@ -455,6 +455,8 @@ public class GoldRecieved : UIPanelBase
         {
             LevelManager.Instance.SendLevelAnalytic(LevelAnalyticType.VideoWatchExit);
             finishInfo.type = ApiEvent.EventType.LevelFinishVideoWatch;
+            // The server pays the coins times the multiplier, so zero gold is sent as 1, as WatchAd shows.
+            if (finishInfo.coinCount == 0) finishInfo.coinCount = 1;
         }
         else
         {
@@ -484,8 +486,8 @@ public class GoldRecieved : UIPanelBase
         if (withVideo)
         {
             // With a video, the passed amount is the earned gold times the multiplier. Zero gold
-            // stays zero here, even though WatchAd displays 1 * multiplier.
-            ammountRecieved *= rewardMultiplier;
+            // counts as 1 here, matching WatchAd, which displays 1 * multiplier.
+            ammountRecieved = (ammountRecieved == 0 ? 1 : ammountRecieved) * rewardMultiplier;
         }
 
         myParams.goldCurrent = goldCurrent;

@@ -96,6 +96,20 @@ public class EconomyTests
 		panel.WatchAd();
 		Assert.True(GameHost.Run(() => GameHost.Current == "MAIN_MENU", 300));
 		Assert.Equal(soft + 2 * gold, Inventory.cSoft.amount);
+
+		// A level won without a coin: the gold screen's video offers the multiplier in gold, and watching it pays that.
+		LevelTests.Restarted(() => { LevelTests.Layout(); PlayerLoop.Updating += () => Debug.unityLogger.logEnabled = true; });
+		LevelTests.PlayFromCard("1_meadow");
+		LevelTests.Touch(Player.GetPlayer().gameObject, GameObject.Find("Carrot"));
+		LevelTests.ShownPanel<WinPanel>().ProceedToLevelInfo();
+		GoldRecieved screen = LevelTests.ShownPanel<GoldRecieved>();
+		int times = State.GetRewardList().GetRewardByRewardType(StateRewardType.LevelFinishVideoWatch).quantity + State.GetSkinList().GetUnlockedSkinCount();
+		Assert.Equal("gimme " + times + " gold!", screen.adText.GetComponent<UnityEngine.UI.Text>().text);
+		soft = Inventory.cSoft.amount;
+		Ads.RewardedVideo.SetVideoWatched(true);
+		screen.WatchAd();
+		LevelTests.ShownPanel<LevelInfoPanelNew>();
+		Assert.True(GameHost.Run(() => Inventory.cSoft.amount == soft + times, 300), "the video's gold paid");
 		Assert.Empty(Exceptions);
 	}
 
