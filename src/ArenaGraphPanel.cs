@@ -67,6 +67,7 @@ public class ArenaGraphPanel : UIPanelBase
         // value range maps onto this many units.
         rootMaxRectY = (windowHeight - (rectRoot.offsetMin.y - rectRoot.offsetMax.y)) / 2;
 
+        maxListCount = 0;
         foreach (List<float> list in listValuesList)
         {
             maxListCount = Mathf.Max(maxListCount, list.Count);
@@ -93,8 +94,7 @@ public class ArenaGraphPanel : UIPanelBase
 
     public void InitGrid(object param)
     {
-        // Calling this again also resets rootMaxRectY and baseList, but maxListCount only ever
-        // grows because it is never reset.
+        // Calling this again also resets rootMaxRectY, baseList and maxListCount.
         CalcualteRootStuff();
         Clear();
         InitGridAndLines();

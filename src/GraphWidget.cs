@@ -145,8 +145,9 @@ public class GraphWidget : MonoBehaviour {
 		// split around the zero line.
 		rootMaxRectY = (rootRect.height - (myRectTransform.offsetMin.y - myRectTransform.offsetMax.y)) / 2;
 
+		// maxListCount is reset so each call reflects only the current runs.
+		maxListCount = 0;
 		foreach (var lengthCheck in listValuesList) {
-			// maxListCount is never reset, so it only grows across repeated calls.
 			maxListCount = Mathf.Max(maxListCount, lengthCheck.Count);
 		}
 
@@ -335,8 +336,8 @@ public class GraphWidget : MonoBehaviour {
 
 		if (value > intervals[intervals.Length - 1])
 		{
-			// Past 60 the step rounds up to roughly a tenth of the value. For 125, this gives 13.
-			return ((int)(value/10)) + 1;
+			// Past 60 the bound rounds up to the next multiple of ten. For 125, this gives 130.
+			return (((int)(value/10)) + 1) * 10;
 		}
 
 		for (int i = 0; i < intervals.Length; i++)
