@@ -700,7 +700,7 @@ public class LevelTimerWidget : PlayPanelWidgetLite
             if (times.Count == 0)
             {
                 current = emptyTimes;
-                return;
+                foundTimeOnThisFrame = true;
             }
             // Picks the first target not yet reached. Once all are passed, the slowest target is
             // kept and shown red as gone over. goneOver is never reset during a run.
