@@ -262,8 +262,7 @@ public class LevelInfoPanelNew : UIPanelBase, ISwiperListener
         myParam = null;
 
         // Because of the "||", a null param never enters this branch. A param of another type
-        // gives a null myParam, and the myParam.level access below then throws. PreShow therefore
-        // needs a ParamUILevelInfo.
+        // gives a null myParam, and the level then falls back in CheckAndSetupLevel.
         if (param != null || param is ParamUILevelInfo)
         {
             myParam = param as ParamUILevelInfo;
@@ -293,7 +292,7 @@ public class LevelInfoPanelNew : UIPanelBase, ISwiperListener
 
         // A param without a level name leaves level null, and CheckAndSetupLevel then picks the
         // current, last shown or first level.
-        if (myParam.level != null && !string.IsNullOrEmpty(myParam.level.levelName))
+        if (myParam != null && myParam.level != null && !string.IsNullOrEmpty(myParam.level.levelName))
         {
             level = myParam.level;
             nextRightSide = myParam.fromRight;
@@ -946,9 +945,7 @@ public class LevelInfoPanelNew : UIPanelBase, ISwiperListener
                     {
                         if (currentRankScope == RankScope.Global)
                         {
-                            // myParam is read without a null check, so this path expects a
-                            // ParamUILevelInfo.
-                            if (!myParam.shownPositionAnimation)
+                            if (myParam == null || !myParam.shownPositionAnimation)
                             {
                                 ShowFXForRank(globalRank);
                             }
@@ -984,9 +981,8 @@ public class LevelInfoPanelNew : UIPanelBase, ISwiperListener
             return;
         }
 
-		// Coming back from the level just played reopens the tab of the mode that was played. This
-		// assumes myParam is not null.
-		if (SingletonBase<LoadManager>.Instance.currentSceneData != null && SingletonBase<LoadManager>.Instance.currentSceneData.levelData.Equals(myParam.level))
+		// Coming back from the level just played reopens the tab of the mode that was played.
+		if (SingletonBase<LoadManager>.Instance.currentSceneData != null && myParam != null && SingletonBase<LoadManager>.Instance.currentSceneData.levelData.Equals(myParam.level))
 		{
             if (SingletonBase<LoadManager>.Instance.currentSceneData.levelPlayMode == LevelPlayMode.RabbitRush)
 			{
@@ -1300,7 +1296,7 @@ public class LevelInfoPanelNew : UIPanelBase, ISwiperListener
 
         // After a win the player's own run joins the best replays, and from anywhere else it is
         // left out.
-        if (myParam.fromPanel == FromPanel.WinPanel)
+        if (myParam != null && myParam.fromPanel == FromPanel.WinPanel)
         {
             SceneSingletonBase<UIRoot>.Instance.SendUIEvent(
                 new UIEvent(
