@@ -205,9 +205,11 @@ public class LineDrawer : MonoBehaviour {
         DOTween.To(() => lineRenderer.colorGradient.alphaKeys[0].alpha, x => SetAlphaForKey(x, 0), targetAlpha * startGradient.alphaKeys[0].alpha, duration).SetEase(ease).SetId(tweenID);
 
         yield return DOTween.To(() => lineRenderer.colorGradient.alphaKeys[1].alpha, x => SetAlphaForKey(x, 1), targetAlpha * startGradient.alphaKeys[1].alpha, duration).SetEase(ease).SetId(tweenID).WaitForCompletion();
-        // After any fade completes the line is cleared and the original gradient is restored,
-        // including after a fade-in.
-        lineRenderer.positionCount = 0;
+        // After a fade-out completes the line is cleared; after any fade the original gradient
+        // is restored.
+        if (targetAlpha == 0) {
+            lineRenderer.positionCount = 0;
+        }
 
         lineRenderer.colorGradient = startGradient;
 
