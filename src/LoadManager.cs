@@ -63,14 +63,16 @@ public class LoadManager : SingletonBase<LoadManager>
         currentSceneData.levelPlay = SingletonBase<AppStateManager>.Instance.GetLevelPlayList().GetLevelPlayByName(currentSceneData.levelData.levelName);
         currentSceneData.playerActionsData = new PlayerActionsData(currentSceneData.levelData.worldNumber, currentSceneData.levelData.worldIndex);
 
-        // This runs even when the check above found no LevelSettings, so a scene without that tag
-        // would throw here.
-        currentSceneData.levelSettings = GameObject.FindGameObjectWithTag(TAGS.LEVEL_SETTINGS).GetComponent<LevelSettings>();
-        currentSceneData.levelTimer = new Timer(currentSceneData.levelSettings.timerType, currentSceneData.levelSettings.levelTimeLimit, false);
+        // A scene without that tag leaves levelSettings null and gets no level timer.
+        GameObject levelSettingsObject = GameObject.FindGameObjectWithTag(TAGS.LEVEL_SETTINGS);
+        currentSceneData.levelSettings = levelSettingsObject != null ? levelSettingsObject.GetComponent<LevelSettings>() : null;
+        if (currentSceneData.levelSettings != null)
+            currentSceneData.levelTimer = new Timer(currentSceneData.levelSettings.timerType, currentSceneData.levelSettings.levelTimeLimit, false);
         currentSceneData.timeSplitsOnLevelCount = FindObjectsOfType<TimeSplit>().Length;
 
         // Daily challenges never switch to friends mode, even when the level allows it.
-        if (currentSceneData.levelSettings.playWithFriends &&
+        if (currentSceneData.levelSettings != null &&
+            currentSceneData.levelSettings.playWithFriends &&
             currentSceneData.levelPlayMode != LevelPlayMode.DailyChallenge)
         {
             currentSceneData.playMode = PlayMode.WithFriends;
@@ -246,11 +248,14 @@ public class LoadManager : SingletonBase<LoadManager>
         System.GC.Collect();
 
         currentSceneData.timeSplitsOnLevelCount = FindObjectsOfType<TimeSplit>().Length;
-        currentSceneData.levelSettings = GameObject.FindGameObjectWithTag(TAGS.LEVEL_SETTINGS).GetComponent<LevelSettings>();
-        currentSceneData.levelTimer = new Timer(currentSceneData.levelSettings.timerType, currentSceneData.levelSettings.levelTimeLimit, false);
+        GameObject levelSettingsObject = GameObject.FindGameObjectWithTag(TAGS.LEVEL_SETTINGS);
+        currentSceneData.levelSettings = levelSettingsObject != null ? levelSettingsObject.GetComponent<LevelSettings>() : null;
+        if (currentSceneData.levelSettings != null)
+            currentSceneData.levelTimer = new Timer(currentSceneData.levelSettings.timerType, currentSceneData.levelSettings.levelTimeLimit, false);
 
         // Only a solo request becomes friends mode, and never for daily challenges.
         if (currentSceneData.playMode == PlayMode.Solo &&
+            currentSceneData.levelSettings != null &&
             currentSceneData.levelSettings.playWithFriends &&
             currentSceneData.levelPlayMode != LevelPlayMode.DailyChallenge)
         {
@@ -270,7 +275,6 @@ public class LoadManager : SingletonBase<LoadManager>
 
         Debug.Log("---sending LEVEL LOADED - levelplaymode:" + currentSceneData.levelPlayMode + " - playmode:" + currentSceneData.playMode);
         LevelManager.SendLevelEvent(new LevelEvent(LevelEvent.Type.LevelLoaded, currentSceneData, lastSceneData));
-        // Stays true if any step above throws, which blocks every later load.
         loadingScene = false;
     }
 
