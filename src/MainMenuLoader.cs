@@ -51,7 +51,10 @@ public class MainMenuLoader : MonoBehaviour
                     {
                         // A matching id uses the stored notification; otherwise one is built from
                         // the message. A successful action ends routing here.
-                        StateNotification notification = list.GetNotificationById(Int32.Parse(m.Data["id"]));
+                        int notificationId;
+                        StateNotification notification = Int32.TryParse(m.Data["id"], out notificationId) ? list.GetNotificationById(notificationId) : null;
+                        if (notification == null)
+                            notification = new StateNotification(m);
                         if (notification.OnNotificationAction())
                         {
                             ApiAnalytic.AnalyticEventBasic evt;

@@ -498,6 +498,18 @@ public class MenuTests
 		var card = (ParamUILevelInfo)started.Last(c => c.routeId == "LEVEL_INFO").param;
 		Assert.True(card.fromNotification);
 		Assert.Equal("0_tutorial", card.level.levelName);
+
+		// A start opened from a push whose message the synced page does not hold leads to the level's card, from the push.
+		push.Data["id"] = ((int)news["id"] + 1000).ToString();
+		GameHost.NewLaunch(Environment.GetEnvironmentVariable("GAME_DATA_DIR"));
+		bool opened = false;
+		Assert.True(GameHost.Boot(() =>
+		{
+			if (!opened && UnityEngine.Object.FindObjectOfType<AppStateManager>()?.GetUser().id == me.id) { FirebaseMessaging.RaiseMessageReceived(push); opened = true; }
+			return GameHost.Current != null;
+		}, 600));
+		Assert.Equal("LEVEL_INFO", GameHost.Current);
+		Assert.True(((ParamUILevelInfo)Router.Instance.GetCurrentRouteCall().param).fromNotification);
 	}
 
 	[Fact]
