@@ -21,8 +21,7 @@ public class NotificationsInstantiable : InstantiableUIWidget
 
     public void OnClick()
     {
-        // Sends "notificationClicked", which NotificationsInstantiator does not handle; it only
-        // reacts to "clicked".
-        instantiator.OnAction("notificationClicked");
+        // Sends "clicked", the action NotificationsInstantiator reacts to.
+        instantiator.OnAction("clicked");
     }
 }
