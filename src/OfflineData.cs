@@ -172,6 +172,7 @@ public class OfflineData
                 levelRank.name = playerRank.name;
                 levelRank.winTime = playerRank.winTime;
                 levelRank.rank = 21;
+                levelRankings.rankings = levelRankings.rankings.Concat(new[] { levelRank }).ToArray();
             }
         }
 
