@@ -37,10 +37,8 @@ public class Parallax : MonoBehaviour {
 
 		for (int i=0;i<layers.Length;i++) 
         {
-            // X uses the camera's absolute x, not its movement, so layers keep drifting while the
-            // camera is off zero. With x=10, scaleX=0.1 and smoothing 0.01, a layer moves 0.01 per
-            // frame.
-            float xDelta = target.position.x * layers[i].scaleX;
+            // X uses only the camera's movement since the last frame, scaled.
+            float xDelta = (target.position.x - lastTargetPosition.x) * layers[i].scaleX;
             float targetX = layers[i].transf.position.x + xDelta;
 
             float parallaxX = Mathf.Lerp(layers[i].transf.position.x, targetX, smoothing);
