@@ -84,8 +84,9 @@ public class PlayPanelWidget : MonoBehaviour
 
     protected virtual void ShowAll()
     {
-        // Stops any coroutines still running on this widget before the fade starts.
+        // Stops any coroutines and fades still running on this widget before the fade starts.
         StopAllCoroutines();
+        canvasGroup.DOKill();
 
         // Restarts from transparent only when not already fully visible, so a panel that is
         // already shown does not flicker. Interactable and blocksRaycasts are left as they are.

@@ -28,6 +28,7 @@ public class PlayPanelWidgetLite : MonoBehaviour
 
     protected virtual void ShowAll(bool setInteractible = false)
     {
+        canvasGroup.DOKill();
         // Fades in only when not fully visible; input is switched on or off whatever the alpha.
         if (canvasGroup.alpha != 1)
         {
