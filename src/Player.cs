@@ -1044,7 +1044,10 @@ public partial class Player : Character, ITeleportable
             if (InputManager.playerInputDisabled && !gameReadyToStart || Input.touchCount >= 2 || Input.GetMouseButtonDown(1))
             {
                 inputBuffer.StopBuffer();
-                state = PLAYERSTATE.IDLE;
+                if (state == PLAYERSTATE.WIND_UP || state == PLAYERSTATE.WALL_SLIDING_WIND_UP)
+                {
+                    state = PLAYERSTATE.IDLE;
+                }
                 break;
             }
 
