@@ -142,8 +142,8 @@ public class PlayerScoring : MonoBehaviour {
         if (collider.sharedMaterial == jumpicaMaterial)
         {
 
-            // numberOfConsecutiveJumps is only ever reset here, never raised, so every bounce adds
-            // 10 as the code stands.
+            // numberOfConsecutiveJumps counts bounces in the current flight, so the first bounce adds
+            // 10, the second 20 and each later one 30.
             if (numberOfConsecutiveJumps == 0)
             {
                 scoreJumpPart += 10;
@@ -156,6 +156,7 @@ public class PlayerScoring : MonoBehaviour {
             {
                 scoreJumpPart += 30;
             }
+            numberOfConsecutiveJumps++;
         }
     }
 
