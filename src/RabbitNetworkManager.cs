@@ -196,6 +196,7 @@ public class RabbitNetworkManager : SingletonBase<RabbitNetworkManager> {
 			SetUpFacebookFriends(SA.Common.Pattern.Singleton<SPFacebook>.Instance.friendsIds.ToArray(), friendsCallback);
 		}else{
 			print("Facebook friends data load failed");
+			friendsCallback("Facebook friends data load failed");
 		}
 	}
 
@@ -458,8 +459,8 @@ public class RabbitNetworkManager : SingletonBase<RabbitNetworkManager> {
 				Debug.Log("Saved friends to server");
 				facebookFriendsUpdated = true;
 				JsonUtility.FromJsonOverwrite(www.downloadHandler.text, player);
+				cb(null, player);
 			}
-			cb(null, player);
 		}else{
 			print("Game is offline");
 			cb("Game offline");
@@ -572,8 +573,8 @@ public class RabbitNetworkManager : SingletonBase<RabbitNetworkManager> {
 			if(!CheckForFail(www, cb)){
 				//Tell notification center to save this string
 				JsonUtility.FromJsonOverwrite(www.downloadHandler.text, player);
+				cb(null, player);
 			}
-			cb(null, player);
 		}else{
 			cb("Game offline");
 		}
@@ -593,10 +594,10 @@ public class RabbitNetworkManager : SingletonBase<RabbitNetworkManager> {
 			www.SetRequestHeader("Content-Type", "application/json");
 			yield return www.Send();
 			if(!CheckForFail(www, cb)){
-				Data.SetNotificationsState(player.notificationsEnabled);
 				JsonUtility.FromJsonOverwrite(www.downloadHandler.text, player);
+				Data.SetNotificationsState(player.notificationsEnabled);
+				cb(null, player);
 			}
-			cb(null, player);
 		}else{
 			cb("Game offline");
 		}
@@ -1415,8 +1416,8 @@ public class RabbitNetworkManager : SingletonBase<RabbitNetworkManager> {
 				//if name all good
 				JsonUtility.FromJsonOverwrite(www.downloadHandler.text, player);
 				player.SaveAsPlayer();
+				cb(null, player);
 			}
-			cb(null, player);
 			SceneSingletonBase<UIRoot>.Instance.SendUIEvent(new UIEvent(UIEvent.Type.TransitionFadeOut, new SyncTransitionParam(false)));
 		}else{
 			cb("Game offline");

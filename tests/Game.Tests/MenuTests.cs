@@ -554,6 +554,15 @@ public class MenuTests
 		dialog.SetUsername(name);
 		Assert.Equal("You must change your name", dialog.errorText.text);
 		string renamed = GameHost.NewName("New");
+		// A rename that the host does not take keeps the dialog open with an error.
+		string token = legacy.player.authToken;
+		legacy.player.authToken = "unknown";
+		PlayerLoop.RunFrames(30);
+		dialog.SetUsername(renamed);
+		Assert.True(GameHost.Run(() => dialog.errorText.text == "An error occured, please try again.", 100));
+		PlayerLoop.RunFrames(10);
+		Assert.True(Shown(dialog));
+		legacy.player.authToken = token;
 		PlayerLoop.RunFrames(30);
 		dialog.SetUsername(renamed);
 		Assert.True(GameHost.Run(() => Shown(next) && !dialog.gameObject.activeSelf, 100));
