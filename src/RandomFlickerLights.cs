@@ -28,11 +28,17 @@ public class RandomFlickerLights : MonoBehaviour
         Init();
     }
 
+    void OnDisable()
+    {
+        if (flickerRoutine != null) StopCoroutine(flickerRoutine);
+        flickerRoutine = null;
+    }
+
     void Init()
     {
         pointLight = GetComponent<Light>();
-        // flickerRoutine is never cleared, so the loop starts only once. Disabling the object
-        // stops the coroutine, and re-enabling does not start it again.
+        // flickerRoutine is cleared on disable, since disabling the object stops the coroutine,
+        // so re-enabling starts the loop again.
         if (flickerRoutine == null)
         {
             PrepareFlicker();
