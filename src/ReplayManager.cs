@@ -211,6 +211,7 @@ public class ReplayManager : MultipleObjectsOnSingleton<LevelManager, ReplayMana
     // When the level loads, determine if I'm active.
     private void OnLevelLoad(object param)
     {
+        currentRankAvailable = 1;
         
         // Assumes the LevelLoad payload is a non-empty SceneData array, unlike PreLevelLoad, which
         // checks it.
@@ -306,8 +307,8 @@ public class ReplayManager : MultipleObjectsOnSingleton<LevelManager, ReplayMana
                             ranks = response.global;
                             break;
                     }
-                    // A failed, duplicate or stale response sets noOpponentList, so SetUpLists and
-                    // StartReplay stop waiting instead of hanging.
+                    // A failed or duplicate response sets noOpponentList, so SetUpLists and
+                    // StartReplay stop waiting instead of hanging; a stale one is ignored.
                     if (success && sceneData.opponentActionsList == null
                         && preloadCoroutineStart == thisCoroutine) {
                         Debug.Log("Got apiLevelLeaderboard.GetLeaderboard without player");
@@ -326,7 +327,7 @@ public class ReplayManager : MultipleObjectsOnSingleton<LevelManager, ReplayMana
                         }
                         SingletonBase<LoadManager>.Instance.currentSceneData.opponentActionsList = tmpSendOpponentList;
                     }
-                    else
+                    else if (preloadCoroutineStart == thisCoroutine)
                     {
                         SingletonBase<LoadManager>.Instance.currentSceneData.noOpponentList = true;
                     }
@@ -388,7 +389,7 @@ public class ReplayManager : MultipleObjectsOnSingleton<LevelManager, ReplayMana
                         }
                         SingletonBase<LoadManager>.Instance.currentSceneData.opponentActionsList = tmpSendOpponentList;
                     }
-                    else
+                    else if (preloadCoroutineStart == thisCoroutine)
                     {
                         SingletonBase<LoadManager>.Instance.currentSceneData.noOpponentList = true;
                     }
@@ -570,10 +571,12 @@ public class ReplayManager : MultipleObjectsOnSingleton<LevelManager, ReplayMana
             // handed out in the order finishes are detected, starting at 1.
             if (!holder.replayer.isReplaying)
             {
-                holder.eventsFinished = true;
-                holder.rank = GiveAvailableRank();
-                
-                RemoveTargetFromCamera(holder.character);
+                if (!holder.eventsFinished) {
+                    holder.eventsFinished = true;
+                    holder.rank = GiveAvailableRank();
+                    
+                    RemoveTargetFromCamera(holder.character);
+                }
             } else {
                 replayFinished = false;
             }
