@@ -43,7 +43,9 @@ public class MenuLifecycleManager : MultipleObjectsOnSingleton<EventManager, Men
                 currentSnapshot.eventType = e.type;
                 currentSnapshot.newRouteCall = e.newRouteCall;
                 currentSnapshot.oldRouteCall = e.oldRouteCall;
-                currentSnapshot.routeTag = RouterLists.staticRoutes[e.newRouteCall.routeId].tag;
+                if (e.newRouteCall != null) {
+                    currentSnapshot.routeTag = RouterLists.staticRoutes[e.newRouteCall.routeId].tag;
+                }
                 currentSnapshot.param = e.param;
                 FinishSnapshot();
                 break;

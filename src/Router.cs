@@ -212,6 +212,7 @@ public class Router:SingletonBase<Router> {
 			Debug.LogWarning("newRoute:"+newRouteCall.routeData.route.id+"  oldroute:"+oldRouteCall.routeData.route.id);
 			Debug.LogWarning("Tried to start already active Route without forceReload=true, ignoring. Route ID:"+newRouteCall.routeData.route.id );
 			processingRequest = false;
+			ProcessQueue();
 			yield break;
 		}
 
@@ -262,14 +263,14 @@ public class Router:SingletonBase<Router> {
 				// leave the history before the new route is shown.
 				RouteCall evenOdlerRouteCall = PopTheStack();
 				evenOdlerRouteCall = PopTheStack();
-				if(evenOdlerRouteCall == null || evenOdlerRouteCall.routeData.route == null){
-					yield break;
-				}
-				yield return StartCoroutine(CallHideGroup(retVal, evenOdlerRouteCall));
-				if(retVal.interrupt){
-					Debug.LogWarning("Even older Route:"+evenOdlerRouteCall.routeData.route.id+" cancelled hiding.");
-					yield return StartCoroutine(CallGainFocus(oldRouteCall));
-					yield break;
+				if(evenOdlerRouteCall != null && evenOdlerRouteCall.routeData.route != null){
+					yield return StartCoroutine(CallHideGroup(retVal, evenOdlerRouteCall));
+					if(retVal.interrupt){
+						Debug.LogWarning("Even older Route:"+evenOdlerRouteCall.routeData.route.id+" cancelled hiding.");
+						yield return StartCoroutine(CallGainFocus(evenOdlerRouteCall));
+						PushOnTheStack(evenOdlerRouteCall);
+						yield break;
+					}
 				}
 			}else{
 				yield return StartCoroutine(CallHideGroup(retVal, oldRouteCall));
@@ -324,7 +325,7 @@ public class Router:SingletonBase<Router> {
 		RouteCall currentRouteCall = PopTheStack();
 		RouteCall oldRouteCall = GetCurrentRouteCall();
 		RouteParams returnValue = new RouteParams();
-		if(param != null){
+		if(param != null && oldRouteCall != null){
 			// Overrides the argument stored for the route being returned to, and it is passed to
 			// that route when shown again.
 			oldRouteCall.param = param;
@@ -338,7 +339,7 @@ public class Router:SingletonBase<Router> {
 		if(returnValue.hideParam != null){
 			returnValue.hideParam.syncHideAnimation = true;
 		}
-		if(returnValue.showParam == null){
+		if(returnValue.showParam == null && oldRouteCall != null){
 			returnValue.showParam = oldRouteCall.routeData.route.myPanelAnimation.GetDefaultShow();
 		}
 
@@ -353,6 +354,7 @@ public class Router:SingletonBase<Router> {
 			// current.
 			PushOnTheStack(currentRouteCall);
 			processingRequest = false;
+			ProcessQueue();
 			yield break;
 		}
 
@@ -367,6 +369,7 @@ public class Router:SingletonBase<Router> {
 				yield return StartCoroutine(CallShowGroup(returnValue, currentRouteCall, true));
 				PushOnTheStack(currentRouteCall);
 				processingRequest = false;
+				ProcessQueue();
 				yield break;
 			}
 		}

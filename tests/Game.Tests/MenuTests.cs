@@ -109,6 +109,9 @@ public class MenuTests
 	{
 		GameHost.Launch(uiRoot: false);
 		PanelAnimationParam fadeIn = new PanelAnimationParam(PanelAnimationDirection.FadeIn), fadeOut = new PanelAnimationParam(PanelAnimationDirection.FadeOut);
+		// A route started over a modal with nothing beneath it takes the modal's place.
+		Router.Instance.StartRouteModal("DEBUG_PANEL");
+		Assert.True(GameHost.Run(() => GameHost.Current == "DEBUG_PANEL", 600));
 		Router.Instance.StartRoute("NOT_TALL_ENOUGH_PANEL", fadeIn, fadeOut);
 		Assert.True(GameHost.Run(() => GameHost.Current == "NOT_TALL_ENOUGH_PANEL", 600));
 		var first = Host<NotTallEnoughPanel>("NOT_TALL_ENOUGH_PANEL");
@@ -164,6 +167,14 @@ public class MenuTests
 		Assert.True(panels[2].gameObject.activeSelf);
 		Router.Instance.GoBack(ids[12]);
 		Assert.True(GameHost.Run(() => Shown(panels[2]) && !panels[12].gameObject.activeSelf, 100));
+
+		// Going back from the only route left keeps the router working, and a repeated request among queued ones holds up none after it.
+		Router.Instance.GoBack(ids[2]);
+		PlayerLoop.RunFrames(5);
+		Router.Instance.StartRoute(ids[3]);
+		Router.Instance.StartRoute(ids[3]);
+		Router.Instance.StartRoute(ids[4]);
+		Assert.True(GameHost.Run(() => Shown(panels[4]), 100));
 	}
 
 	[Theory]
