@@ -20,6 +20,9 @@ public class ScratchCustomLine : MonoBehaviour
     // Use this for initialization
     IEnumerator Start()
     {
+        // Entries destroyed with an earlier scene no longer count towards the ten.
+        clones.RemoveAll(c => c == null);
+
         // Each clone runs Start too and adds one more clone until the shared list holds ten.
         if (clones.Count < numOfClones)
         {
