@@ -118,8 +118,8 @@ public class SettingsPanelNEW : UIPanelBase
         }
         else if (currentTab == SettingsTab.Help)
         {
-            // GetLastRouteCall is dereferenced without a null check here, unlike the Main branch.
-            string lastRouteId = SingletonBase<Router>.Instance.GetLastRouteCall().routeId;
+            // With no previous route call there is no route id, so the level or Main path is taken.
+            string lastRouteId = SingletonBase<Router>.Instance.GetLastRouteCall() != null ? SingletonBase<Router>.Instance.GetLastRouteCall().routeId : null;
 
             if (lastRouteId == "DEATH_PANEL_ALTERNATE" || lastRouteId == "LEVEL_INFO" || lastRouteId == "LEVEL_INFO_D" || lastRouteId == "PAUSE_PANEL")
             {
