@@ -31,7 +31,8 @@ public class Shooriken_kill : MonoBehaviour {
 	
 	private void Collide(Collision2D coll) {
 
-		// speed is never assigned here, so it stays 0 and the bounce sets a zero velocity.
+		// speed is taken from the impact so the bounce keeps its momentum.
+		speed = coll.relativeVelocity.magnitude;
 		rBody.velocity = coll.relativeVelocity.normalized * speed;
 		rBody.isKinematic = false;
 		rBody.gravityScale = 1f;
