@@ -259,7 +259,7 @@ public class ShopPanel : UIPanelBase, IBuyDialogParent
         // Scrolls so the selected group's bottom edge reaches the viewport top, clamped to the
         // scrollable range; for example a group at y -300 with height 200 gives 500, limited by
         // content height minus viewport height.
-        float targetTop = -selectedSkinRect.anchoredPosition.y - selectedSkinRect.rect.height;
+        float targetTop = -selectedSkinRect.anchoredPosition.y + selectedSkinRect.rect.height;
 
         content.anchoredPosition = new Vector2(0, Mathf.Clamp(targetTop, 0, content.rect.height - viewport.rect.height));
         content.parent.parent.GetComponent<ScrollRect>().StopMovement();
