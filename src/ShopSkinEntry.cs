@@ -83,6 +83,8 @@ public class ShopSkinEntry : MonoBehaviour, INotificationWidgetListener {
 
     protected bool deselectingInProgress = false;
 
+    protected bool ownsAnimationState = false;
+
     /// <summary>
     /// While this is not None, DrawAll keeps only the lock lists current and skips every animation,
     /// and unlock or equip presses are ignored. Each path that sets it must reset it, or the whole
@@ -188,6 +190,10 @@ public class ShopSkinEntry : MonoBehaviour, INotificationWidgetListener {
     private void OnDisable() {
         AppStateManager.Instance.GetSkinList().RemoveSkinChangeListener(OnSkinSelection);
         skinEvents -= SkinEventHandler;
+        if (ownsAnimationState) {
+            ownsAnimationState = false;
+            staticAnimationState = SkinAnimationState.None;
+        }
         // Turned off so the effect replays from the start the next time it is enabled.
         particlesAndSounds.SetActive(false);
     }
@@ -498,6 +504,9 @@ public class ShopSkinEntry : MonoBehaviour, INotificationWidgetListener {
                             staticAnimationState = SkinAnimationState.None;
                         }
                     }
+                    else {
+                        staticAnimationState = SkinAnimationState.None;
+                    }
 
                     // onComplete runs on success even when the refreshed skin still reads as
                     // locked.
@@ -536,6 +545,9 @@ public class ShopSkinEntry : MonoBehaviour, INotificationWidgetListener {
                             lastSelected = true;
                             staticAnimationState = SkinAnimationState.None;
                         }
+                    }
+                    else {
+                        staticAnimationState = SkinAnimationState.None;
                     }
 
                     onComplete();
@@ -586,16 +598,20 @@ public class ShopSkinEntry : MonoBehaviour, INotificationWidgetListener {
     /// their animations.
     /// </summary>
     protected IEnumerator EquipAnimation() {
+        ownsAnimationState = true;
         yield return StartCoroutine(SelectAnimation(true, true));
 
+        ownsAnimationState = false;
         staticAnimationState = SkinAnimationState.None;
 
         skinEvents(this, new SkinEntryEvent(false));
     }
 
     protected IEnumerator UnlockAndEquip() {
+        ownsAnimationState = true;
         yield return StartCoroutine(UnlockAndEquipAnimation());
 
+        ownsAnimationState = false;
         staticAnimationState = SkinAnimationState.None;
 
         skinEvents(this, new SkinEntryEvent(false));
