@@ -18,9 +18,8 @@ public class SkinEpicGroupWidget : SkinGroupWidget
             groupTitle.text = products[0].hard.skin.metadata.group.name;
         }
 
-        // Always reads products 0 to 2, so a list shorter than three throws before the size check
-        // below runs.
-        for (int index = 0; index < 3; index++) {
+        // Reads products 0 to 2; a list shorter than three draws only the entries it has.
+        for (int index = 0; index < 3 && index < products.Count; index++) {
             GameObject entryObj = Instantiate(entryMaster, content.transform);
             entryObj.GetComponent<ShopSkinEntry>().Init(products[index], true);
         }

@@ -183,6 +183,11 @@ public class EconomyTests
 		Assert.True(GameHost.Run(() => result.amountText.text == "100" && result.good.activeSelf && Inventory.cHard.amount == 130, 300), "paid");
 		var pending = AppStateSerializer.ReadFromBinaryFile<TransactionsRoot>(System.IO.Path.Combine(Application.persistentDataPath, "levels.dat"));
 		Assert.Empty(pending.rootList);
+
+		// An epic group with fewer than three skins draws the entries it has.
+		var epic = UnityEngine.Object.Instantiate(shop.epicSkinGroupMaster, shop.skinGroupContent.transform).GetComponent<SkinEpicGroupWidget>();
+		epic.SetProductList(State.GetProductList().GetProductSkinGroup().Where(p => p.hard.skin.metadata.group.name == "Legends").Take(2).ToList());
+		Assert.Equal(2, epic.content.GetComponentsInChildren<ShopSkinEntry>().Length);
 		Assert.Empty(Exceptions);
 	}
 
