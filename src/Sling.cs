@@ -82,7 +82,7 @@ public class Sling : MonoBehaviour, IInitializePotentialDragHandler, IDragHandle
 		Vector3 delta = ret;
 
 		Vector2 down = Vector2.down;
-		float downAngle = Vector2.SignedAngle(Vector2.zero, down);
+		float downAngle = Vector2.SignedAngle(Vector2.left, down);
 		// This is the angle of the pull measured from straight down. Unity reports
 		// counterclockwise as positive, so each sign gets its own branch below.
 		float angle = Vector2.SignedAngle(down, ret);
