@@ -181,8 +181,13 @@ public class SoundGroupComponent : MonoBehaviour
     {
         // Peeks at the source the following play would use, without advancing. The override checks
         // in _Play test it.
-        var source = sources[(currentSource + 1) % audioSourcesCount];
-        return sources[(currentSource + 1) % audioSourcesCount];
+        var source = sources[currentSource];
+        return source;
+    }
+
+    private AudioSource GetLastAudioSource()
+    {
+        return sources[(currentSource + audioSourcesCount - 1) % audioSourcesCount];
     }
 
     bool CanIPlay() {
@@ -415,7 +420,7 @@ public class SoundGroupComponent : MonoBehaviour
                 break;
 
             case SoundGroupType.StartStopLooping:
-                if (isPlaying && !GetCurrentAudioSource().isPlaying)
+                if (isPlaying && !GetLastAudioSource().isPlaying)
                 {
                     Debug.Log("looping again");
                     Play();
@@ -423,7 +428,7 @@ public class SoundGroupComponent : MonoBehaviour
                 break;
 
             case SoundGroupType.ArenaContinuous:
-                if (isPlaying && !GetCurrentAudioSource().isPlaying)
+                if (isPlaying && !GetLastAudioSource().isPlaying)
                 {
                     Debug.Log("looping again");
                     Play();
@@ -437,12 +442,12 @@ public class SoundGroupComponent : MonoBehaviour
         if (isPlaying)
         {
             isPlaying = false;
-            GetCurrentAudioSource().Stop();
+            GetLastAudioSource().Stop();
             // The clip from the single looping preload is unloaded only if this group had loaded
             // it and no other user still holds it.
-            if (singleLoopingPreload && alreadyLoaded && UnloadedSound(GetCurrentAudioSource().clip.name))
+            if (singleLoopingPreload && alreadyLoaded && UnloadedSound(GetLastAudioSource().clip.name))
             {
-                GetCurrentAudioSource().clip.UnloadAudioData();
+                GetLastAudioSource().clip.UnloadAudioData();
                 alreadyLoaded = false;
             }
         }
