@@ -246,7 +246,10 @@ public class SpineAnimationController : MonoBehaviour
                 {
                     _animationState.ClearTrack(0);
                     current = null;
-                    SendEvent(new AnimationControllerEvent(AnimationEventType.QueueEmpty));
+                    if (queuedAnimations.Count == 0)
+                    {
+                        SendEvent(new AnimationControllerEvent(AnimationEventType.QueueEmpty));
+                    }
                 }
                 else
                 {
