@@ -23,7 +23,7 @@ public class SpineControllerChatWidget : MonoBehaviour
 
 	IEnumerator _PlayWithDelay()
 	{
-		SkeletonGraphic mySkeletonGraphic = spineHolder.GetComponentInChildren<SkeletonGraphic>();
+		SkeletonGraphic mySkeletonGraphic = spineHolder.GetComponentInChildren<SkeletonGraphic>(true);
         Color oldC = mySkeletonGraphic.color;
 		// Colour is cleared both before and after Initialize, so the transparent colour applies to
 		// the rebuilt graphic as well.
