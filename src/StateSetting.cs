@@ -1,5 +1,6 @@
 using UnityEngine;
 using System.Linq;
+using System.Globalization;
 
 public class StateSetting
 {
@@ -45,7 +46,7 @@ public class StateSetting
   public float GetFloatValue ()
   {
     float ret;
-    if (float.TryParse (value, out ret)) {
+    if (float.TryParse (value, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out ret)) {
       return ret;
     }
     return 0f;

@@ -1,6 +1,7 @@
 // Jobs 9, 10, 11, 12, 13, 14 and 21 (daily challenge, daily reward, XP and boxes, arena, shop, skins, rewarded videos) and the rules under them.
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using TMPro;
 using UnityEngine;
@@ -449,7 +450,10 @@ public class EconomyTests
 		DailyChallengesPanel panel = ChallengePanel();
 		// With the coin challenge done, the speed run is the active one: par 25 s times 0.8.
 		State.GetChallengeList().challenges[0].status = false;
-		panel.Init();
+		// The same on a device whose language writes 0,8.
+		CultureInfo culture = CultureInfo.CurrentCulture;
+		CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+		try { panel.Init(); } finally { CultureInfo.CurrentCulture = culture; }
 		Assert.Equal(string.Format(DailyChallengesPanel.superParTimeText, "Meadow", 20), panel.questDescription.text);
 		panel.PlayTheLevel();
 		Assert.Equal("DAILY_CHALLENGE_FAIL_PANEL", PlayRun(20.5f));
