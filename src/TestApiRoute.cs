@@ -27,9 +27,16 @@ public class TestApiRoute
         else
         {
             NetworkStatus net = new NetworkStatus();
-            net = JsonUtility.FromJson<NetworkStatus>(uwr.downloadHandler.text);
+            try
+            {
+                net = JsonUtility.FromJson<NetworkStatus>(uwr.downloadHandler.text);
+            }
+            catch (System.Exception)
+            {
+                return false;
+            }
 
-            if (!net.success)
+            if (net == null || !net.success)
             {
                 return false;
             }

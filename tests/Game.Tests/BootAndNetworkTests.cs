@@ -392,6 +392,8 @@ public class BootAndNetworkTests
 			// An answer of any kind keeps the client online; a 400 with another user fills that user in (restore flow).
 			Assert.True(ZenririoNetwork.isOnline);
 			Assert.Equal(withUser ? otherUserId : 0, user.id);
+			// None of them is the legacy host's {"success":true}, so its check reads each as offline.
+			Assert.False(new TestApiRoute().HandleRequestResponse(uwr));
 		}
 	}
 
