@@ -104,11 +104,11 @@ public class TimeManager : SingletonBase<TimeManager> {
         var startTimeScale = GetMyTimeScaleValue(gameObject);
         var endTimeScale = 1f;
         var value = startTimeScale;
-        // A zero start is lifted to 0.01, because value is used as a divisor for fixedDeltaTime.
+        // A zero start is lifted to 0.01, so fixedDeltaTime never becomes zero.
         if(value == 0f) value = .01f;
         // This runs on unscaled time, so the tween still progresses while the time scale is near
         // zero. Each step writes the request at power-up priority.
-        timescaleTween = DOTween.To(() => value, x => { SetMyTimeScale(gameObject, x, POWER_UP_PRIORITY); value = x;Time.fixedDeltaTime = originalFixedUpdate / value; }, endTimeScale, duration)
+        timescaleTween = DOTween.To(() => value, x => { SetMyTimeScale(gameObject, x, POWER_UP_PRIORITY); value = x;Time.fixedDeltaTime = originalFixedUpdate * value; }, endTimeScale, duration)
             .SetUpdate(UpdateType.Normal, true).Pause();
         yield return timescaleTween.Play().WaitForCompletion();
         timescaleTween = null;

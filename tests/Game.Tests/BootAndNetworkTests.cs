@@ -457,6 +457,19 @@ public class BootAndNetworkTests
 	}
 
 	[Fact]
+	public void PhysicsStepFollowsTheTimeScaleWhileTimeSpeedsUp()
+	{
+		GameHost.NewLaunch();
+		TimeManager.Instance.SlowDownTime(0.01f, 0.1f);
+		TimeManager.Instance.SpeedUpTime(1f);
+		PlayerLoop.RunFrames(25);
+		Assert.InRange(Time.timeScale, 0.1f, 0.9f);
+		Assert.Equal(0.01f * Time.timeScale, Time.fixedDeltaTime, 5);
+		PlayerLoop.RunFrames(30);
+		Assert.Equal((1f, 0.01f), (Time.timeScale, Time.fixedDeltaTime));
+	}
+
+	[Fact]
 	public void RealtimeWaitEndsAfterItsFramesWhileTheGameIsPaused()
 	{
 		GameHost.NewLaunch();
