@@ -19,7 +19,7 @@ public class BackToLevelSelectWidget : PlayPanelWidget
 		LevelManager.AddLevelEventListener(LevelEventRecieved);
 		UIRoot.AddUIListener(UIRecieved);
 
-		if (LoadManager.Instance.currentSceneData.levelSettings.isForDummies && LoadManager.Instance.currentSceneData.levelState == LevelState.Playing)
+		if (LoadManager.Instance.currentSceneData.levelSettings != null && LoadManager.Instance.currentSceneData.levelSettings.isForDummies && LoadManager.Instance.currentSceneData.levelState == LevelState.Playing)
 		{
 			ShowAll();
 			return;

@@ -13,9 +13,8 @@ public class TryContainerWidget : PlayPanelWidget
         if (!Application.isPlaying) {
             return;
         }
-        // levelSettings is read here before the null check below, so a scene without settings
-        // throws at this line.
-        if (LoadManager.Instance.currentSceneData.levelSettings.isCutscene || LoadManager.Instance.currentSceneData.levelSettings.isForDummies) {
+        // levelSettings may be absent; a scene without settings skips this check.
+        if (LoadManager.Instance.currentSceneData.levelSettings != null && (LoadManager.Instance.currentSceneData.levelSettings.isCutscene || LoadManager.Instance.currentSceneData.levelSettings.isForDummies)) {
             HideInstant();
             return;
         }
