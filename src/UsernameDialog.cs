@@ -201,7 +201,9 @@ public class UsernameDialog : UIPanelBase
             returnValue.interrupt = false;
             if (routeCall != null)
             {
-                Router.Instance.StartRoute(routeCall.routeData.route.id, routeCall.param);
+                RouteCall call = routeCall;
+                routeCall = null;
+                Router.Instance.StartRoute(call.routeData.route.id, call.param);
             }
         }
         yield break;

@@ -581,6 +581,14 @@ public class MenuTests
 		NetworkCanChangeUsername wait = CanChange();
 		Assert.False(wait.canChange);
 		Assert.InRange(wait.time, 86000, 86400);
+		// A rename opened elsewhere and left by tapping outside goes back there, not to the route kept at sign-in.
+		GameHost.Open("NOT_TALL_ENOUGH_PANEL");
+		Router.Instance.StartRouteModal("USERNAME_DIALOG", true);
+		Assert.True(GameHost.Run(() => Shown(dialog), 60));
+		dialog.OnBackgroundClick();
+		Assert.True(GameHost.Run(() => !dialog.gameObject.activeSelf, 100));
+		PlayerLoop.RunFrames(30);
+		Assert.Equal("NOT_TALL_ENOUGH_PANEL", GameHost.Current);
 
 		// Legacy highscores: a finished run counts 100 and 50 a star for the renamed player.
 		string err = "";
