@@ -700,8 +700,8 @@ public class ZenririoNetworkManager : SingletonBase<ZenririoNetworkManager>
     }
 
     /// <summary>
-    /// Counts as the level-list sync step only on success. A failure leaves syncCount short and
-    /// CheckSyncComplete keeps waiting.
+    /// Counts as the level-list sync step only on success. A failure is retried once, and a second
+    /// failure marks the sync as failed.
     /// </summary>
     public void UpdateLevelPlayList()
     {
@@ -715,8 +715,8 @@ public class ZenririoNetworkManager : SingletonBase<ZenririoNetworkManager>
                     {
                         Data.afterLevelUpdates();
                     }
-                    syncCount++;
                 }
+                TryAndCheckRetrying(success, "levelplayregenerate", () => UpdateLevelPlayList());
             }
         );
     }

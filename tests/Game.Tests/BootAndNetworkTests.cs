@@ -418,6 +418,8 @@ public class BootAndNetworkTests
 	[InlineData("GET /api/v1/arenas", 2, true)]
 	[InlineData("GET /api/v1/user-challenges", 2, true)]
 	[InlineData("GET /api/v1/notifications/", 2, true)]
+	[InlineData("POST /api/v1/level-plays/regenerate", 1, true)]
+	[InlineData("POST /api/v1/level-plays/regenerate", 2, false)]
 	public void SyncRetriesEachStepOnce(string request, int failures, bool completes)
 	{
 		using var relay = new Relay();
@@ -425,6 +427,8 @@ public class BootAndNetworkTests
 		request = request.Replace("{id}", AppStateManager.Instance.GetUser().id.ToString());
 		relay.Clear();
 		relay.Answer = FailTimes(request, failures);
+		// Saved level plays that lack a level of the settings' list are regenerated.
+		if (request.EndsWith("regenerate")) AppStateManager.Instance.GetLevelPlayList().levelPlays.RemoveAt(0);
 
 		ZenririoNetworkManager.Instance.RetrySync();
 		Assert.True(GameHost.Run(() => PreloaderManager.canContinue || PreloaderManager.hasFailed, 300));
