@@ -339,10 +339,10 @@ public class ActionUtil
                     ev = new ActionPEvent();
                     // Positions come back rounded to the nearest hundredth, e.g. 235 gives 12.35
                     // against a key frame at 10.
-                    ev.x = ((float)kf.xs[i]) / 100f + kf.x;
-                    ev.y = ((float)kf.ys[i]) / 100f + kf.y;
-                    ev.t = ((float)kf.ts[i]) / 100f + kf.t;
-                    b = (byte)kf.ss[i];
+                    ev.x = kf.xs[i] / 100f + kf.x;
+                    ev.y = kf.ys[i] / 100f + kf.y;
+                    ev.t = kf.ts[i] / 100f + kf.t;
+                    b = kf.ss[i];
                     if (b % 2 == 0)
                     {
                         ev.r = true;

@@ -166,7 +166,7 @@ public class ApiPurchase : ApiBase
         unityWebRequest = UnityWebRequest.Post(ZenririoNetwork.GenerateApiUrl(string.Format(urlSuffix, product.id, quantity, tmpPostUrl), versioned), string.Empty);
         // Replaces the empty upload handler that Post created, so the JSON body is the one
         // actually sent.
-        unityWebRequest.uploadHandler = (UploadHandler)GenerateUploadHandlerPost(GetJsonPost(bProduct, transaction));
+        unityWebRequest.uploadHandler = GenerateUploadHandlerPost(GetJsonPost(bProduct, transaction));
         unityWebRequest.SetRequestHeader("Content-Type", "application/json");
 
         AddApiTokenHeader(unityWebRequest);
@@ -181,7 +181,7 @@ public class ApiPurchase : ApiBase
         string tmpPostUrl = string.Empty;
 
         unityWebRequest = UnityWebRequest.Post(ZenririoNetwork.GenerateApiUrl(string.Format(urlSuffix, product.id, quantity, tmpPostUrl), versioned), string.Empty);
-        unityWebRequest.uploadHandler = (UploadHandler)GenerateUploadHandlerPost(GetJsonPost(bProduct, transaction));
+        unityWebRequest.uploadHandler = GenerateUploadHandlerPost(GetJsonPost(bProduct, transaction));
         unityWebRequest.SetRequestHeader("Content-Type", "application/json");
 
         AddApiTokenHeader(unityWebRequest);

@@ -35,7 +35,7 @@ public class ApiRegistration : ApiBase
         // Logs the same JSON that is sent; GetJsonPost builds it a second time below.
         Debug.Log(GetJsonPost(name));
         unityWebRequest.SetRequestHeader("Content-Type", "application/json");
-        unityWebRequest.uploadHandler = (UploadHandler)GenerateUploadHandlerPost(GetJsonPost(name));
+        unityWebRequest.uploadHandler = GenerateUploadHandlerPost(GetJsonPost(name));
         // Registration is the only call here with an explicit timeout, in seconds, and it sends no
         // API token since none exists yet.
         unityWebRequest.timeout = 10;

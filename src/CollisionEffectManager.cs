@@ -17,7 +17,7 @@ public class CollisionEffectManager : MonoBehaviour
             // with x no greater than y.
             if ((collisionAngle + 360) % 360 <= minMaxAngle.y && (collisionAngle + 360) % 360 >= minMaxAngle.x)
             {
-                GameObject go = (GameObject)Instantiate(collisionObject, coll.contacts[0].point, Quaternion.identity);
+                GameObject go = Instantiate(collisionObject, coll.contacts[0].point, Quaternion.identity);
 
                 go.transform.Rotate(0, 0, collisionAngle);
                 // The clone keeps the prefab's scale.

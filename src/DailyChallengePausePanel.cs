@@ -55,6 +55,6 @@ public class DailyChallengePausePanel : UIPanelBase
     public virtual void UnpauseLevelAndGoBackOneRoute()
     {
         LevelManager.SendLevelEvent(new LevelEvent(LevelEvent.Type.UnpauseRequest));
-        SingletonBase<Router>.Instance.StartRoute("PLAY_PANEL", (PanelAnimationParam)null, (PanelAnimationParam)null);
+        SingletonBase<Router>.Instance.StartRoute("PLAY_PANEL", null, null);
     }
 }

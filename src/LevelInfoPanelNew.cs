@@ -436,7 +436,7 @@ public class LevelInfoPanelNew : UIPanelBase, ISwiperListener
     {
         // This cast through object only matches if ParamUILevelInfo is related to
         // GoldRecievedParams. Otherwise the gold branch never runs here.
-        if ((object)myParam is GoldRecievedParams)
+        if (myParam is GoldRecievedParams)
         {
             GoldRecievedParams goldRecieved = (GoldRecievedParams)(object)myParam;
             

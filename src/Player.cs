@@ -542,7 +542,7 @@ public partial class Player : Character, ITeleportable
 
     protected void PlayStrafeJumpEffect()
     {
-        GameObject effect = (GameObject)Instantiate(strafeJumpObject, transform.position, strafeJumpObject.transform.rotation);
+        GameObject effect = Instantiate(strafeJumpObject, transform.position, strafeJumpObject.transform.rotation);
         effect.transform.localScale = strafeJumpObject.transform.localScale;
     }
 
@@ -636,7 +636,7 @@ public partial class Player : Character, ITeleportable
             return;
         }
         inputBuffer.didDrawToucher = true;
-        GameObject toucher = (GameObject)Instantiate(toucherMaster, worldPosition, Quaternion.identity);
+        GameObject toucher = Instantiate(toucherMaster, worldPosition, Quaternion.identity);
         toucher.GetComponentInChildren<SpriteRenderer>().transform.DOScale(0, 1);
         if (tintColor.HasValue)
         {
@@ -742,7 +742,7 @@ public partial class Player : Character, ITeleportable
             {
                 if (dragVisualTrail == null && dragVisual != null)
                 {
-                    GameObject newVisualTrail = (GameObject)Instantiate(dragVisual, rBody.position, dragVisual.transform.rotation, gameObject.transform);
+                    GameObject newVisualTrail = Instantiate(dragVisual, rBody.position, dragVisual.transform.rotation, gameObject.transform);
                     newVisualTrail.transform.SetZ(100);
                     newVisualTrail.transform.localScale = dragVisual.transform.localScale;
                     dragVisualTrail = newVisualTrail;
@@ -1435,7 +1435,7 @@ public partial class Player : Character, ITeleportable
             if (Time.time - startIdleTime >= pogoBufferTime && shouldDoFloorCollision && floorCollisionObject != null)
             {
                 float angle = Mathf.Sign(floorCollisionVector.x) * Vector2.Angle(new Vector2(0, 1), -floorCollisionVector);
-                GameObject effect = (GameObject)Instantiate(floorCollisionObject, rBody.position + floorCollisionVector + floorCollisionVector.normalized * 0.1f, Quaternion.Euler(new Vector3(0, 0, angle)));
+                GameObject effect = Instantiate(floorCollisionObject, rBody.position + floorCollisionVector + floorCollisionVector.normalized * 0.1f, Quaternion.Euler(new Vector3(0, 0, angle)));
                 effect.transform.localScale = floorCollisionObject.transform.localScale;
 
                 shouldDoFloorCollision = false;
@@ -1670,7 +1670,7 @@ public partial class Player : Character, ITeleportable
 
                         if (wallCollisionObject != null)
                         {
-                            GameObject effect = (GameObject)Instantiate(wallCollisionObject, coll.contacts[0].point, wallCollisionObject.transform.rotation);
+                            GameObject effect = Instantiate(wallCollisionObject, coll.contacts[0].point, wallCollisionObject.transform.rotation);
                             effect.transform.localScale = wallCollisionObject.transform.localScale;
                         }
                         return;
@@ -1690,7 +1690,7 @@ public partial class Player : Character, ITeleportable
 
                 if (roofCollisionObject != null)
                 {
-                    GameObject effect = (GameObject)Instantiate(roofCollisionObject, coll.contacts[0].point, roofCollisionObject.transform.rotation);
+                    GameObject effect = Instantiate(roofCollisionObject, coll.contacts[0].point, roofCollisionObject.transform.rotation);
                     effect.transform.localScale = roofCollisionObject.transform.localScale;
                 }
             }

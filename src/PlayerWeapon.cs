@@ -78,7 +78,7 @@ public class PlayerWeapon : MonoBehaviour
 			{
             	shoorikenRespawnStartTime = Time.time;
 			}
-            SpawnShooriken(mouseWorld - (Vector2)rBody.position);
+            SpawnShooriken(mouseWorld - rBody.position);
             // Throwing the last shooriken ends the phase after a 0.5 second real-time pause.
             if (shoorikenCount <= 0)
             {
@@ -121,7 +121,7 @@ public class PlayerWeapon : MonoBehaviour
     public void SpawnShooriken(Vector2 d)
     {
         {
-            GameObject instance = Instantiate(shoorikenMaster) as GameObject;
+            GameObject instance = Instantiate(shoorikenMaster);
             instance.GetComponent<Shooriken>().Init(rBody, shoorikenSpeed);
             Rigidbody2D rbody = instance.GetComponent<Rigidbody2D>();
             // The shooriken starts at the player's position with its velocity zeroed, so only the

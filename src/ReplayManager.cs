@@ -233,7 +233,7 @@ public class ReplayManager : MultipleObjectsOnSingleton<LevelManager, ReplayMana
         InputManager.playerInputDisabled = true;
         
         // A replay has no player input, so the screen is kept awake during playback.
-        Screen.sleepTimeout = (int)SleepTimeout.NeverSleep;
+        Screen.sleepTimeout = SleepTimeout.NeverSleep;
         
         // The XOR lets switchCameras invert the choice: outside a replay the normal camera is
         // active, unless switchCameras flips it. Finish applies the opposite pairing.
@@ -464,7 +464,7 @@ public class ReplayManager : MultipleObjectsOnSingleton<LevelManager, ReplayMana
                     alreadyHaveOnePlayer = true;
                 }
                 else {
-                    opp = (GameObject)Instantiate(
+                    opp = Instantiate(
                             Opponent.GetInstance(), 
                             SingletonBase<LoadManager>.Instance.currentSceneData.GetStartPosition().transform.position, Quaternion.identity);
                     opp.SetActive(true);

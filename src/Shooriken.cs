@@ -73,7 +73,7 @@ public class Shooriken : MonoBehaviour {
 				transform.position = coll.contacts[0].point;
                 rBody.velocity = Vector2.zero;
                 myCircleCollider.isTrigger = true;
-              	myJoint = gameObject.AddComponent<FixedJoint2D>() as FixedJoint2D;
+              	myJoint = gameObject.AddComponent<FixedJoint2D>();
                 myJoint.connectedBody = coll.rigidbody;
                 myJoint.autoConfigureConnectedAnchor = false;
                 SetNormalLayer();
@@ -128,7 +128,7 @@ public class Shooriken : MonoBehaviour {
 
     void CollideAnim() {
         if (collideFX) {
-            GameObject collideGO = (GameObject)GameObject.Instantiate(collideFX, transform.position, Quaternion.identity);
+            GameObject collideGO = GameObject.Instantiate(collideFX, transform.position, Quaternion.identity);
             collideGO.SetActive(true);
         }
     }
