@@ -567,7 +567,7 @@ public class ArenaReplayManager : MultipleObjectsOnSingleton<LevelManager, Arena
         LoadManager.Instance.currentSceneData.levelState = LevelState.Stopped;
 
         if (setTimescaleTo0)
-            TimeManager.Instance.SetMyTimeScale(this.gameObject, 0, 200);
+            TimeManager.Instance.SetMyTimeScale(this.gameObject, 0, TimeRequest.NORMAL);
 
         LevelManager.SendLevelEvent(new LevelEvent(LevelEvent.Type.LevelStopped, null));
     }
@@ -704,7 +704,7 @@ public class ArenaReplayManager : MultipleObjectsOnSingleton<LevelManager, Arena
         LoadManager.Instance.currentSceneData.levelTimer.Stop();
         // The outro speed is set here, but Finish then sets the time scale to 0 on the same
         // object.
-        TimeManager.Instance.SetMyTimeScale(this.gameObject, outroSpeed, 255);
+        TimeManager.Instance.SetMyTimeScale(this.gameObject, outroSpeed, TimeRequest.PAUSED);
         Finish(startArenaMain);
     }
 
@@ -723,7 +723,7 @@ public class ArenaReplayManager : MultipleObjectsOnSingleton<LevelManager, Arena
         UIRoot.Instance.SendUIEvent(new UIEvent(UIEvent.Type.FadeOutPlayPanels));
 
         //Fade time
-        TimeManager.Instance.SetMyTimeScale(this.gameObject, 0, 255);
+        TimeManager.Instance.SetMyTimeScale(this.gameObject, 0, TimeRequest.PAUSED);
 
         LoadManager.Instance.currentSceneData.levelState = LevelState.Outro;
 
