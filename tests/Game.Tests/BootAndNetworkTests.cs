@@ -163,7 +163,7 @@ public class BootAndNetworkTests
 		PlayerLoop.RunFrames(60); // its intro
 		Assert.False(ZenririoNetworkManager.Instance.IsUserAvailable());
 
-		// Its win opens the character choice (LevelManager.WinAnimation on the onboarding level; playing is job 6's test).
+		// Its win opens the character choice (LevelManager.WinAnimation on the onboarding level; playing a level is PlayStoryLevel's test).
 		Router.Instance.StartRoute("CHOOSE_MEH_PANEL");
 		Assert.True(GameHost.Run(() => GameHost.Current == "CHOOSE_MEH_PANEL", 300));
 		var choose = UnityEngine.Object.FindObjectOfType<ChooseMehPanel>();

@@ -192,7 +192,7 @@ public class EconomyTests
 		Assert.Empty(Exceptions);
 	}
 
-	/// <summary>Job 11: a first win on the meadow with all coins raises a new player a level: the XP overlay fills into level 2 and
+	/// <summary>A first win on the meadow with all coins raises a new player a level: the XP overlay fills into level 2 and
 	/// the level-up box arrives. Back through the level list on the main menu, where the level's stop still holds the time scale
 	/// at 0, the box opens on the lootbox panel (picked, punched, pulled down), its gold and helium paid, the panel goes back with
 	/// the gold, and the gold trophy it completes shows its overlay.</summary>
