@@ -93,11 +93,9 @@ public class ProfileArenaGroupWidget : MonoBehaviour {
                         if (arena.GetArenaState() == StateArenaState.Closed)
                             historyArenas.Add(new HistoryArenaData(arena));
                     }
-
-                    SetupHistoryArenas();
                 }
 
-
+                SetupHistoryArenas();
             });
         // Called at once as well; before the reply arrives it only shows the loading groups.
         SetupHistoryArenas();

@@ -236,6 +236,22 @@ public class BootAndNetworkTests
 		Assert.True(GameHost.Run(() => GameHost.Current == "NOT_TALL_ENOUGH_PANEL", 300));
 	}
 
+	/// <summary>A failed arena history request leaves the profile's history tab on its no-arenas state, not loading.</summary>
+	[Fact]
+	public void FailedArenaHistoryShowsNoArenas()
+	{
+		using var relay = new Relay();
+		Register(GameHost.NewDir(), GameHost.NewName("hist"), relay.BaseUrl);
+		relay.Answer = r => r == "GET /api/v1/arenas/history" ? (500, "Server error") : null;
+		GameHost.Open("PROFILE_PANEL");
+		var profile = RouterLists.staticRoutes["PROFILE_PANEL"].route.GetComponent<ProfilePanel>();
+		foreach (string button in new[] { "ArenaButton", "HistoryButton" })
+			profile.GetComponentsInChildren<UnityEngine.UI.Button>(true).First(b => b.name == button).onClick.Invoke();
+		Transform history = profile.arenaHistoryActivate[0].transform;
+		Assert.True(GameHost.Run(() => relay.Bodies("GET /api/v1/arenas/history").Count > 0 && history.Find("NoArenas").gameObject.activeSelf, 100));
+		Assert.False(history.Find("Loading").gameObject.activeSelf);
+	}
+
 	[Fact]
 	public void LocalSaveAndReload()
 	{
