@@ -207,7 +207,7 @@ public class StateInventory
 
     public void SetBoxes(List<StateUserBox> boxList)
     {
-        OnBoxesListUpdate();
         boxes = boxList;
+        OnBoxesListUpdate();
     }
 }
