@@ -117,16 +117,16 @@ public class SpineAnimationController : MonoBehaviour
         // stops any playing animation straight away.
         _animationState.ClearTracks();
 
+        SendEvent(new AnimationControllerEvent(AnimationEventType.AnimationStopped));
+
         if (myEvents != null)
         {
-            // Every listener is removed first, so the AnimationStopped event below reaches no one.
+            // Every listener is removed once it has had AnimationStopped.
             foreach (var destroyableEvent in myEvents.GetInvocationList())
             {
                 myEvents -= (EventHandler<AnimationControllerEvent>)destroyableEvent;
             }
         }
-
-        SendEvent(new AnimationControllerEvent(AnimationEventType.AnimationStopped));
     }
 
 
